@@ -13,7 +13,7 @@ using System.Runtime.InteropServices;
 using WindowsInput;
 using Excel = Microsoft.Office.Interop.Excel;
 
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 #endregion
 
 namespace SafetyAudit

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Object = System.Object;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

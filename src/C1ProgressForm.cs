@@ -6,9 +6,8 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using SafetyAudit.Properties;
-using TaskGlobal;
 
 namespace SafetyAudit
 {

@@ -1,5 +1,5 @@
 using SafetyAudit.Properties;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using System;
 using System.Drawing;
 using System.Windows;

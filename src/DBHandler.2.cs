@@ -282,7 +282,7 @@ namespace SafetyAudit
                 // For company and project levels, the children are found by ParentId and each is
                 // deleted recursively. The recursive calls share this transaction. An inner
                 // failure rolls it back, but the loop here does not check the result it returns.
-                if (node.Level == SafetyAuditTypes.StructureLevelType.Company || node.Level == SafetyAuditTypes.StructureLevelType.Project)
+                if (node.Level == SafetyAuditTypes.StructureLevelType.Contract || node.Level == SafetyAuditTypes.StructureLevelType.Project)
                 {
                     SQLiteDataReader rdr = sqlCommand("SELECT Id, NodeLevel"
                                                   + "   FROM CompanyStructure"

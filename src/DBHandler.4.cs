@@ -1,5 +1,5 @@
 using System;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using System.Collections.ObjectModel;
 using System.Data;
 
@@ -516,7 +516,7 @@ namespace SafetyAudit
         /// <summary>
         /// Insert a Section for the given language as a new version
         /// </summary>
-        public static RecordUpdateStateType insertSection(int sectionId, string lang, string name, out int lastModified, bool doCommit)
+        public static RecordUpdateStateType insertSection(int sectionId, string lang, string name, out int lastModified, bool doCommit = true)
         {
             lastModified = EpochNow();
             try
@@ -679,7 +679,7 @@ namespace SafetyAudit
             }
         }
 
-        public static RecordUpdateStateType deleteSection(SectionType section, bool doCommit)
+        public static RecordUpdateStateType deleteSection(SectionType section, bool doCommit = true)
         {
             bool checkAssigned = true;
             try

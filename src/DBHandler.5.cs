@@ -21,7 +21,7 @@ namespace SafetyAudit
         /// the insert fails. The commit happens only when doCommit is true and no collective
         /// transaction is open; otherwise the caller owns the commit.
         /// </summary>
-        public static SafetyAuditTypes.RecordUpdateStateType insertSSField(SafetyAuditTypes.SSFieldType ssField, out int lastModified, bool doCommit)
+        public static SafetyAuditTypes.RecordUpdateStateType insertSSField(SafetyAuditTypes.SSFieldType ssField, out int lastModified, bool doCommit = true)
         {
             // creates a SafetyAuditField (section/subsection field) in the database from the parameters passed
 
@@ -318,7 +318,7 @@ namespace SafetyAudit
         /// row of each language of the field as version + 1 with the new EULegislation. One row is
         /// written per language.
         /// </summary>
-        public static SafetyAuditTypes.RecordUpdateStateType updateSSFieldEULegislation(SafetyAuditTypes.SSFieldType ssField, out int lastModified, bool doCommit)
+        public static SafetyAuditTypes.RecordUpdateStateType updateSSFieldEULegislation(SafetyAuditTypes.SSFieldType ssField, out int lastModified, bool doCommit = true)
         {
             lastModified = EpochNow();
 
@@ -574,7 +574,7 @@ namespace SafetyAudit
         /// The "in use" check runs only when no other language row of the field remains. While
         /// other languages exist, only the given language row is removed.
         /// </summary>
-        public static SafetyAuditTypes.RecordUpdateStateType deleteSSField(SafetyAuditTypes.SSFieldType ssField, bool doCommit)
+        public static SafetyAuditTypes.RecordUpdateStateType deleteSSField(SafetyAuditTypes.SSFieldType ssField, bool doCommit = true)
         {
             bool deleteRecord = true;
 

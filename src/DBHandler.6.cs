@@ -4,8 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.Data.SQLite;
 using System.Windows.Forms;
-using Tools;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
 {

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.SQLite;
 using System.Collections.ObjectModel;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
 {

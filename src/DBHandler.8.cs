@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Collections.ObjectModel;
 using System.Data.SQLite;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using System.Runtime.ConstrainedExecution;
 using System.Windows.Forms;
 

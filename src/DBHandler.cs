@@ -9,7 +9,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Text;
 using SafetyAudit.Properties;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
 {

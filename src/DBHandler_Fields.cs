@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Text;
 using System.Windows.Forms;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
 {

@@ -4,7 +4,7 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
 {
@@ -138,7 +138,7 @@ namespace SafetyAudit
         /// <returns>
         /// the update state of the record.
         /// </returns>
-        public static RecordUpdateStateType insertSubsection(int sectionId, int subsectionId, string lang, string name, out int lastModified, bool doCommit)
+        public static RecordUpdateStateType insertSubsection(int sectionId, int subsectionId, string lang, string name, out int lastModified, bool doCommit = true)
         {
             // The LastModified stamp is taken before any database work and handed back to the
             // caller through the out parameter even when the insert fails. Later updates and
@@ -341,7 +341,7 @@ namespace SafetyAudit
         /// <returns>
         /// the update state of the record.
         /// </returns>
-        public static RecordUpdateStateType deleteSubsection(SubsectionType subsection, bool doCommit)
+        public static RecordUpdateStateType deleteSubsection(SubsectionType subsection, bool doCommit = true)
         {
             // check if there are other translations or if the subsection is in use (when deleting the subsection translation)
             bool deleteSubsection = true;

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
 using System.Text;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
     {

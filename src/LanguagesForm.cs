@@ -7,7 +7,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Linq;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 
 namespace SafetyAudit
 {
@@ -494,7 +494,7 @@ namespace SafetyAudit
 				if (DBHandler.isConnectedToDB())
 				{
 					// The database row goes first. If that fails, no list or file is touched.
-					if (DBHandler.deleteLanguage(item.Value) != SQLiteErrorCode.Ok)
+					if (DBHandler.deleteLanguage(item.Value) != RecordUpdateStateType.Successful)
 					{
 						MessageBox.Show(DBHandler.getLastErrorMessage(), Utils.AppMessage("SafetyAudit"),
 										MessageBoxButtons.OK, MessageBoxIcon.Error);

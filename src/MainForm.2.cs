@@ -302,7 +302,7 @@ namespace SafetyAudit
         /// fallback label text, [1] is the label id and [2] is the value put in place of {0}. When
         /// the array is null the text is cleared.
         /// </summary>
-        private void SetActivationStatusLabel(ToolStripItemDisplayStyle? ds, bool? isLink, bool? visible)
+        private void SetActivationStatusLabel(ToolStripItemDisplayStyle? ds = null, bool? isLink = null, bool? visible = null)
         {
             if (activationStatusLabelParams != null)
             {
@@ -752,7 +752,7 @@ namespace SafetyAudit
         /// </summary>
         private void ReadParameters()
         {
-            string[] paramStrings = DBHandler.readApplicationParameters();
+            List<string> paramStrings = DBHandler.readApplicationParameters();
             foreach (string paramString in paramStrings)
             {
                 string[] paramTmp = paramString.Split(new char[] { '=' });

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using System.Linq;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using Microsoft.Win32;
 
 namespace SafetyAudit
@@ -12,22 +12,6 @@ namespace SafetyAudit
     public partial class MainForm : Form
 #pragma warning restore IDE1006 // Naming Styles
     {
-        private bool fieldsComboAct = false,
-            ratingsComboAct = false,
-            ProgressComboAct = false,
-            deadlinesComboAct = false;
-
-        private DateTimePicker C1CompletionDateTimePicker;
-
-        private ComboBox aFieldsComboBox,
-            aRatingsComboBox,
-            aC1ProgressComboBox,
-            aC1DeadlinesComboBox;
-
-        private List<List<AuditSubsectionType>> aAuditSubsections;
-        private Collection<Collection<DataGridView>> aFieldsDataGrid;
-        private Collection<Collection<int>> currentFieldRow;
-        private Dictionary<int,int> ratingDeadlines;
 
         #region Event handlers
 
@@ -155,9 +139,6 @@ namespace SafetyAudit
         }
 
 
-        private static int currentAuditId;
-        private static bool auditChangesExist;
-        private static bool registerAuditChanges;
 
         /// <summary>
         /// Saves one grid row to the database, and only while registerAuditChanges is set and the
@@ -340,7 +321,7 @@ namespace SafetyAudit
                         // Otherwise the existing record is updated.
                         if (aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["AuditId"].Value == null)
                         {
-                            if ((int)DBHandler.insertAuditField(ref auditField, true) == (int)DBErrorCode.NoError)
+                            if (DBHandler.insertAuditField(ref auditField, true) == RecordUpdateStateType.Successful)
                             {
                                 aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["FieldId"].Value = newFieldId;
                                 aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["FieldId"].Tag = newFieldId;
@@ -369,7 +350,7 @@ namespace SafetyAudit
                         }
                         else
                         {
-                            if ((int)DBHandler.updateAuditField(ref auditField, true, newFieldId) == (int)DBErrorCode.NoError)
+                            if (DBHandler.updateAuditField(ref auditField, true, newFieldId) == RecordUpdateStateType.Successful)
                             {
                                 aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["FieldId"].Value = newFieldId;
                                 aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["FieldId"].Tag = newFieldId;

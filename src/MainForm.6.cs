@@ -492,14 +492,14 @@ namespace SafetyAudit
         /// code while an audit loads does not count as an edit.
         /// </summary>
         public void AuditFieldTextChanged(System.Object sender, System.EventArgs e) {
-            if (this.registerAuditChanges) {
-                this.auditChangesExist = true;
+            if (registerAuditChanges) {
+                auditChangesExist = true;
             }
         }
 
         public void AuditFieldValueChanged(System.Object sender, System.EventArgs e) {
-            if (this.registerAuditChanges) {
-                this.auditChangesExist = true;
+            if (registerAuditChanges) {
+                auditChangesExist = true;
             }
         }
 

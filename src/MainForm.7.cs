@@ -6,7 +6,6 @@ using System.Linq;
 using System.Management;
 using System.Windows.Forms;
 using System.Windows.Input;
-using ExcelInteropTools;
 using WindowsInput;
 using Word = Microsoft.Office.Interop.Word;
 

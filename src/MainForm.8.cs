@@ -1,5 +1,5 @@
 using SafetyAudit.Properties;
-using SafetyAuditTypes;
+using static SafetyAudit.SafetyAuditTypes;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Interop.Word;
 using System;

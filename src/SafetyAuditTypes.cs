@@ -275,7 +275,7 @@ namespace SafetyAudit
             public int LastModified;
 
             public SectionType(int sectionId, string langCode, int version,
-                DateTime versionDate, string name, int lastModified)
+                DateTime versionDate, string name, int lastModified = 0)
             {
                 SectionId = sectionId;
                 LangCode = langCode;
@@ -297,7 +297,7 @@ namespace SafetyAudit
             public int LastModified;
 
             public SubsectionType(int sectionId, int subsectionId, string langCode,
-                int version, DateTime versionDate, string name, int lastModified)
+                int version, DateTime versionDate, string name, int lastModified = 0)
             {
                 SectionId = sectionId;
                 SubsectionId = subsectionId;
@@ -336,7 +336,7 @@ namespace SafetyAudit
             public SSFieldType(int sectionId, int subsectionId, int fieldId, string langCode,
                  int version, DateTime versionDate, string description, string legislation, string citation,
                 string euLegislation, int lastModified, int c1LegislationId, int c1SystemId, bool fieldEnabled,
-                string c1LegislationText, string c1LegislationName)
+                string c1LegislationText, string c1LegislationName = "")
             {
                 SectionId = sectionId;
                 SubsectionId = subsectionId;
@@ -502,7 +502,8 @@ namespace SafetyAudit
             Unsuccessful,
             UpdatedByOtherUser,
             RecordAlreadyExists,
-            CannotDelete
+            CannotDelete,
+            NotApplicable
         }
 
         /// <summary>
@@ -732,7 +733,8 @@ namespace SafetyAudit
         public enum ProductCustomizationType
         {
             None,
-            Custom1
+            Custom1,
+            Standard = None
         }
     }
 }
