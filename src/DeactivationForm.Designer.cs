@@ -114,6 +114,7 @@ namespace SafetyAudit
             this.OKButton.TabIndex = 8;
             this.OKButton.Text = "Deactivation";
             this.OKButton.UseVisualStyleBackColor = true;
+            this.OKButton.Click += new System.EventHandler(this.OKButton_Click);
             // 
             // CancelButton
             // 
