@@ -16,5 +16,12 @@ namespace SafetyAudit
         private void MenuEditNodeHandler(object sender, EventArgs e) { throw new NotImplementedException(); }
         private void MenuDeleteNodeHandler(object sender, EventArgs e) { throw new NotImplementedException(); }
         private TreeNode FindPreviouslySelectedNode(TreeNodeCollection nodes) { throw new NotImplementedException(); }
+        private void OpenFileButton_Click(object sender, EventArgs e) { }
+        private void SettingsButton_Click(object sender, EventArgs e) { }
+        private void HSEProtocolsButton_Click(object sender, EventArgs e) { }
+        private void RatingsButton_Click(object sender, EventArgs e) { }
+        private void AuditFunctionsButton_Click(object sender, EventArgs e) { }
+        private void DeadlinesButton_Click(object sender, EventArgs e) { }
+        private void SelectLanguageButton_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e) { }
     }
 }

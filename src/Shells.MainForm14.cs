@@ -19,5 +19,7 @@ namespace SafetyAudit
         private void deleteAuditSubsection(int sectionIndex, int subsectionIndex) { throw new NotImplementedException(); }
         private void aSectionComboBox_SelectedIndexChanged(object sender, EventArgs e) { throw new NotImplementedException(); }
         private void aSubsectionComboBox_SelectedIndexChanged(object sender, EventArgs e) { throw new NotImplementedException(); }
+        private void AuditInsertButton_Click(object sender, EventArgs e) { }
+        private void NewAuditCancelButton_Click(object sender, EventArgs e) { }
     }
 }
