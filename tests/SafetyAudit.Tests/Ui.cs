@@ -1,0 +1,87 @@
+// Test helper: runs code that opens modal dialogs (message boxes, forms) and answers each dialog
+// as it opens, so that a job can be tried from its handler without a person at the keyboard.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace SafetyAudit.Tests
+{
+    internal static class Ui
+    {
+        /// <summary>
+        /// Runs action; each modal dialog that opens meanwhile is handed to answer (which may fill it in
+        /// and returns the result to close it with; by default Cancel for forms, OK for message boxes).
+        /// Returns the texts of the dialogs, in the order they opened.
+        /// </summary>
+        public static List<string> Run(Action action, Func<Form, DialogResult> answer = null)
+        {
+            var seen = new List<string>();
+            var handled = new HashSet<Form>();
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!f.Modal || !f.Visible || handled.Contains(f))
+                        continue;
+                    handled.Add(f);
+                    bool messageBox = f.GetType().Name == "MessageBoxForm";
+                    seen.Add(f.Text + ": " + (messageBox
+                        ? f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f)
+                        : string.Join(" ", AllControls(f).Select(c => c.Text))));
+                    DialogResult result = answer != null ? answer(f) : (messageBox ? DialogResult.OK : DialogResult.Cancel);
+                    if (messageBox)
+                        f.GetType().GetField("form_result", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(f, result);
+                    f.DialogResult = result;
+                    f.Close();
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            return seen;
+        }
+
+        public static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control d in AllControls(c))
+                    yield return d;
+            }
+        }
+
+        /// <summary>Calls a private method of the program's objects, as its event wiring would.</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            Type t = target as Type ?? target.GetType();
+            MethodInfo m = t.GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            try
+            {
+                return m.Invoke(target is Type ? null : target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            Type t = target as Type ?? target.GetType();
+            return (T)t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .GetValue(target is Type ? null : target);
+        }
+    }
+}
