@@ -46,6 +46,7 @@ namespace SafetyAudit
             DeactivationCodeText.Left = UsageCodeText.Left;
             NameText.Left = UsageCodeText.Left;
             ActivationCodeText.Left = UsageCodeText.Left;
+            MessageText.Width = UsageCodeText.Left + UsageCodeText.Width - MessageText.Left;
 
             // Buttons
             Utils.PlaceUnder(OKButton, ActivationCodeText, 25, true);

@@ -43,7 +43,7 @@ namespace SafetyAudit
         public static string AppLabel(string defaultText, string labelId, Dictionary<string, string> labels)
         {
             string text;
-            if (labels != null && labels.TryGetValue(labelId, out text) && text != "")
+            if (labels.TryGetValue(labelId, out text) && text != "")
             {
                 return text;
             }
