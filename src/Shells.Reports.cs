@@ -12,6 +12,5 @@ namespace SafetyAudit
         private void CARReport(int x, int y) { throw new NotImplementedException(); }
         private void C1AuditReport(int x, int y) { throw new NotImplementedException(); }
         private bool ExcelIsOpen(bool secondCheck) { throw new NotImplementedException(); }
-        private void AuditReport(int x, int y) { throw new NotImplementedException(); }
     }
 }
