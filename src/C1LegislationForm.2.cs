@@ -36,10 +36,10 @@ namespace SafetyAudit
                 // An empty or null cell is treated as "", so a blanked cell and a never-filled
                 // cell look the same to the branches below.
                 string cellValue = "";
-                if (grid[e.ColumnIndex, e.RowIndex].Value != null
-                    && grid[e.ColumnIndex, e.RowIndex].Value.ToString() != "")
+                if (grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue != null
+                    && grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString() != "")
                 {
-                    cellValue = grid[e.ColumnIndex, e.RowIndex].Value.ToString();
+                    cellValue = grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString();
                 }
 
                 // If no LegislationId - set a new one
@@ -53,8 +53,8 @@ namespace SafetyAudit
                     // The id is only written to the row when the edited cell holds text. An empty
                     // edit on a new row leaves LegislationId blank, so the next edit computes a
                     // fresh id.
-                    if (grid[e.ColumnIndex, e.RowIndex].Value != null
-                        && grid[e.ColumnIndex, e.RowIndex].Value.ToString() != "")
+                    if (grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue != null
+                        && grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString() != "")
                     {
                         grid.Rows[e.RowIndex].Cells["LegislationId"].Value = legislationId;
                     }
@@ -93,10 +93,10 @@ namespace SafetyAudit
 
                 // Both cells of the pair are read whatever column was edited, so a Document edit
                 // still sends the current name along.
-                if (grid.Rows[e.RowIndex].Cells[prefix + "Name"].Value != null
-                    && grid.Rows[e.RowIndex].Cells[prefix + "Name"].Value.ToString() != "")
+                if (grid.Rows[e.RowIndex].Cells[prefix + "Name"].EditedFormattedValue != null
+                    && grid.Rows[e.RowIndex].Cells[prefix + "Name"].EditedFormattedValue.ToString() != "")
                 {
-                    name = grid.Rows[e.RowIndex].Cells[prefix + "Name"].Value.ToString();
+                    name = grid.Rows[e.RowIndex].Cells[prefix + "Name"].EditedFormattedValue.ToString();
                 }
 
                 if (grid.Rows[e.RowIndex].Cells[prefix + "Document"].Value != null
@@ -368,10 +368,10 @@ namespace SafetyAudit
 
                 string cellValue = "";
 
-                if (grid[e.ColumnIndex, e.RowIndex].Value != null
-                    && grid[e.ColumnIndex, e.RowIndex].Value.ToString() != "")
+                if (grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue != null
+                    && grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString() != "")
                 {
-                    cellValue = grid[e.ColumnIndex, e.RowIndex].Value.ToString();
+                    cellValue = grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString();
                 }
 
 
@@ -419,8 +419,8 @@ namespace SafetyAudit
 
                     // The ids are written to the row only for a non-empty edit, like LegislationId
                     // in the legislation grid.
-                    if (grid[e.ColumnIndex, e.RowIndex].Value != null
-                        && grid[e.ColumnIndex, e.RowIndex].Value.ToString() != "")
+                    if (grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue != null
+                        && grid[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString() != "")
                     {
 
                         grid.Rows[e.RowIndex].Cells["SectionId"].Value = sectionId;
@@ -478,10 +478,10 @@ namespace SafetyAudit
 
                 // The text columns are read only when a prefix was found. Edits to unprefixed id
                 // columns leave description and path as "".
-                if (prefix != "" && grid.Rows[e.RowIndex].Cells[prefix + "Description"].Value != null
-                    && grid.Rows[e.RowIndex].Cells[prefix + "Description"].Value.ToString() != "")
+                if (prefix != "" && grid.Rows[e.RowIndex].Cells[prefix + "Description"].EditedFormattedValue != null
+                    && grid.Rows[e.RowIndex].Cells[prefix + "Description"].EditedFormattedValue.ToString() != "")
                 {
-                    description = grid.Rows[e.RowIndex].Cells[prefix + "Description"].Value.ToString();
+                    description = grid.Rows[e.RowIndex].Cells[prefix + "Description"].EditedFormattedValue.ToString();
                 }
 
                 if (prefix != "" && grid.Rows[e.RowIndex].Cells[prefix + "Citation"].Value != null
@@ -558,6 +558,9 @@ namespace SafetyAudit
                             // The returned name id is kept in the Tag so that later renames and
                             // blanking can refer to this record.
                             grid[e.ColumnIndex, e.RowIndex].Tag = fieldNameId;
+                            // As for a new legislation row: a user-created, enabled field.
+                            grid.Rows[e.RowIndex].Cells["SystemId"].Value = 0;
+                            grid.Rows[e.RowIndex].Cells["SystemId"].Tag = true;
                             break;
                         case SafetyAuditTypes.RecordUpdateStateType.Unsuccessful:
                             MessageBox.Show(AppMessage("54"), AppMessage("SafetyAudit"),

@@ -171,7 +171,8 @@ namespace SafetyAudit
 										int tmpBookmarkId;
 										int tmpBookmarkStart = 0;
 										string itemCitation = items[i + 1].Replace("%%%", "\r\n");
-										C1LegislationType thisLeg = legs.Where(l => l.LegislationId == legIds[legId] && l.LangCode == langCode).FirstOrDefault();
+										// An id still 0 is unassigned: it must not match the standard product's LegislationId 0 row.
+										C1LegislationType thisLeg = legs.Where(l => legIds[legId] != 0 && l.LegislationId == legIds[legId] && l.LangCode == langCode).FirstOrDefault();
 										if (thisLeg == null)
 										{
 											// An id still 0 here means no stored match was found,
@@ -341,10 +342,22 @@ namespace SafetyAudit
 						// The workbook and the Excel process are closed and their COM references
 						// released, otherwise the Excel instance stays running after the import.
 						workbook.Close(0);
-						Marshal.ReleaseComObject(workbook);
+						try
+						{
+							Marshal.ReleaseComObject(workbook);
+						}
+						catch
+						{
+						}
 						excel.Application.Quit();
 						excel.Quit();
-						Marshal.ReleaseComObject(excel);
+						try
+						{
+							Marshal.ReleaseComObject(excel);
+						}
+						catch
+						{
+						}
 
 						MessageBox.Show(Utils.AppMessage("140"), Utils.AppMessage("SIR"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 					}

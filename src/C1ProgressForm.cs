@@ -267,8 +267,8 @@ namespace SafetyAudit
                 int tid = 0;
                 string newCellValue = "";
 
-                if (dg[e.ColumnIndex, e.RowIndex].Value != null)
-                    newCellValue = dg[e.ColumnIndex, e.RowIndex].Value.ToString();
+                if (dg[e.ColumnIndex, e.RowIndex].EditedFormattedValue != null)
+                    newCellValue = dg[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString();
 
                 //uniqueness check for name
                 if (dg.Columns[e.ColumnIndex].Name != "DisplayOrder" && dg.Columns[e.ColumnIndex].Name != "ColorId" && dg.Columns[e.ColumnIndex].Name != "Factor" &&
@@ -396,7 +396,13 @@ namespace SafetyAudit
                                     break;
                                 }
                                 else
+                                {
+                                    // A row-wide update gives every language record of the type
+                                    // the new LastModified.
+                                    foreach (DataGridViewCell item in dg.Rows[e.RowIndex].Cells)
+                                        item.Tag = id;
                                     break;
+                                }
                             case RecordUpdateStateType.Unsuccessful:
                                 MessageBox.Show(Utils.AppMessage("C1-14"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 dg[e.ColumnIndex, e.RowIndex].Value = origCellValue;
@@ -706,7 +712,7 @@ namespace SafetyAudit
                                 int r = -1;
                                 if (r == -1)
                                 {
-                                    r = C1ProgressDataGrid.NewRowIndex;
+                                    r = C1ProgressDataGrid.Rows.Add();
                                     // The colour is preset to white before any name is written, so
                                     // the insert from the first language cell carries a valid
                                     // colour.
