@@ -1,0 +1,88 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using static SafetyAudit.SafetyAuditTypes;
+
+namespace SafetyAudit
+{
+    public partial class NodeForm : Form
+    {
+        /// <summary>
+        /// Edits the texts of one contract, project or site node (the fields the tree's tooltips
+        /// show). title is the caption, e.g. the text of the menu item that opened the form.
+        /// </summary>
+        public NodeForm(StructureNodeType node1, string title1)
+        {
+            InitializeComponent();
+            node = node1;
+            title = title1;
+        }
+
+        private StructureNodeType node;
+        private string title;
+
+        /// <summary>
+        /// A new record with the edited texts; id, language, parent, level and LastModified are
+        /// those of the node passed in.
+        /// </summary>
+        public StructureNodeType GetNode()
+        {
+            return new StructureNodeType(node.Id, node.LangCode, NameText.Text, CountryText.Text, AddressText.Text,
+                ContractorText.Text, SubcontractorsText.Text, node.ParentId, node.Level, node.LastModified);
+        }
+
+        private void SetFont()
+        {
+            Utils.SetFont(this);
+
+            Label[] labels = { NameLabel, CountryLabel, AddressLabel, ContractorLabel, SubcontractorsLabel };
+            TextBox[] boxes = { NameText, CountryText, AddressText, ContractorText, SubcontractorsText };
+
+            // The boxes start 15 pixels past the widest label.
+            int delta = 0;
+            foreach (Label label in labels)
+                delta = Math.Max(delta, TextRenderer.MeasureText(label.Text, label.Font).Width);
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                if (i > 0) Utils.PlaceUnder(boxes[i], boxes[i - 1], 8);
+                boxes[i].Left = NameLabel.Left + delta + 15;
+                labels[i].Left = NameLabel.Left;
+                labels[i].Top = boxes[i].Top + 3;
+            }
+
+            Utils.PlaceUnder(OKButton, SubcontractorsText, 20);
+            OKButton.Left = NameText.Left;
+            // Cancel's right edge lines up with the boxes' right edge.
+            CancelButton.Top = OKButton.Top;
+            CancelButton.Left = NameText.Left + NameText.Width - CancelButton.Width;
+
+            this.Width = NameText.Left + NameText.Width + 25 + (this.Width - this.ClientSize.Width);
+            this.Height = OKButton.Top + OKButton.Height + 15 + (this.Height - this.ClientSize.Height);
+        }
+
+        private void SetLabels()
+        {
+            this.Text = title;
+            NameLabel.Text = Utils.AppLabel("Name", "81");
+            CountryLabel.Text = Utils.AppLabel("Country", "98");
+            AddressLabel.Text = Utils.AppLabel("Address", "99");
+            ContractorLabel.Text = Utils.AppLabel("Contractor", "59");
+            SubcontractorsLabel.Text = Utils.AppLabel("Subcontractors", "60");
+            OKButton.Text = Utils.AppLabel("OK", "50a");
+            CancelButton.Text = Utils.AppLabel("Cancel", "54");
+        }
+
+        private void NodeForm_Load(object sender, EventArgs e)
+        {
+            NameText.Text = node.Name;
+            CountryText.Text = node.Country;
+            AddressText.Text = node.Address;
+            ContractorText.Text = node.Contractor;
+            SubcontractorsText.Text = node.Subcontractors;
+
+            // Labels first, because SetFont measures them.
+            SetLabels();
+            SetFont();
+        }
+    }
+}
