@@ -34,9 +34,9 @@ namespace SafetyAudit
         private void SetLabels()
         {
             this.Text = Utils.AppLabel("Audit Trail", "35");
-            AuditTrailDataGrid.Columns["ActionDateTime"].HeaderText = Utils.AppLabel("Date/Time", "A01");
-            AuditTrailDataGrid.Columns["Description"].HeaderText = Utils.AppLabel("Action", "A02");
-            ClearButton.Text = Utils.AppLabel("Clear", "A03");
+            AuditTrailDataGrid.Columns["ActionDateTime"].HeaderText = Utils.AppLabel("Date/Time", "261");
+            AuditTrailDataGrid.Columns["Description"].HeaderText = Utils.AppLabel("Action", "262");
+            ClearButton.Text = Utils.AppLabel("Clear", "263");
             CloseButton.Text = Utils.AppLabel("Close", "104");
         }
 
@@ -65,7 +65,7 @@ namespace SafetyAudit
         /// </summary>
         private void ClearButton_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show(Utils.AppMessage("A04"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (MessageBox.Show(Utils.AppMessage("250"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 DBHandler.clearAuditTrail();
                 FillGrid();

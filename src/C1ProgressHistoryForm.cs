@@ -42,7 +42,7 @@ namespace SafetyAudit
         private void SetLabels()
         {
             this.Text = Utils.AppLabel("Progress Change History", "C1-13a");
-            ProgressHistoryDataGrid.Columns["ProgressDate"].HeaderText = Utils.AppLabel("Date/Time", "A01");
+            ProgressHistoryDataGrid.Columns["ProgressDate"].HeaderText = Utils.AppLabel("Date/Time", "261");
             ProgressHistoryDataGrid.Columns["Progress"].HeaderText = Utils.AppLabel("Progress", "C1-13");
             CloseButton.Text = Utils.AppLabel("Close", "104");
         }

@@ -52,9 +52,9 @@ namespace SafetyAudit
         {
             this.Text = Utils.AppLabel("Insert Language...", "169").TrimEnd('.');
             NameLabel.Text = Utils.AppLabel("Name", "81");
-            AbbreviationLabel.Text = Utils.AppLabel("Abbreviation", "L01");
-            FlagFileLabel.Text = Utils.AppLabel("Flag File", "L02");
-            LabelsFileLabel.Text = Utils.AppLabel("Labels File", "L03");
+            AbbreviationLabel.Text = Utils.AppLabel("Abbreviation", "258");
+            FlagFileLabel.Text = Utils.AppLabel("Flag File", "259");
+            LabelsFileLabel.Text = Utils.AppLabel("Labels File", "260");
             OKButton.Text = Utils.AppLabel("OK", "50a");
             CancelButton.Text = Utils.AppLabel("Cancel", "54");
         }

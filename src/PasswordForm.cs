@@ -55,15 +55,15 @@ namespace SafetyAudit
         {
             if (special)
             {
-                this.Text = Utils.AppLabel("Administrator Password", "P02");
-                PasswordLabel.Text = Utils.AppLabel("Administrator Password", "P02");
+                this.Text = Utils.AppLabel("Administrator Password", "254");
+                PasswordLabel.Text = Utils.AppLabel("Administrator Password", "254");
             }
             else
             {
-                this.Text = Utils.AppLabel("Password", "P01");
-                PasswordLabel.Text = Utils.AppLabel("Password", "P01");
+                this.Text = Utils.AppLabel("Password", "253");
+                PasswordLabel.Text = Utils.AppLabel("Password", "253");
             }
-            ConfirmLabel.Text = Utils.AppLabel("Confirm Password", "P03");
+            ConfirmLabel.Text = Utils.AppLabel("Confirm Password", "255");
             OKButton.Text = Utils.AppLabel("OK", "50a");
             CancelButton.Text = Utils.AppLabel("Cancel", "54");
         }

@@ -87,17 +87,17 @@ namespace SafetyAudit
         private void SetLabels()
         {
             this.Text = Utils.AppLabel("Settings", "7");
-            LanguageLabel.Text = Utils.AppLabel("Language", "S01");
-            LegislationLangLabel.Text = Utils.AppLabel("Legislation Language", "S02");
-            OwnerTitleLabel.Text = Utils.AppLabel("Owner Title", "S03");
-            ContractNameLabel.Text = Utils.AppLabel("Contract Name", "S04");
+            LanguageLabel.Text = Utils.AppLabel("Language", "27");
+            LegislationLangLabel.Text = Utils.AppLabel("Legislation Language", "250");
+            OwnerTitleLabel.Text = Utils.AppLabel("Owner Title", "251");
+            ContractNameLabel.Text = Utils.AppLabel("Contract Name", "252");
             RecommendationsCheckBox.Text = Utils.AppLabel("Recommendations", "100b");
-            AdminPasswordLabel.Text = Utils.AppLabel("Administrator Password", "P02");
-            AdminPasswordConfirmLabel.Text = Utils.AppLabel("Confirm Password", "P03");
-            PasswordLabel.Text = Utils.AppLabel("Password", "P01");
-            PasswordConfirmLabel.Text = Utils.AppLabel("Confirm Password", "P03");
-            LogoLabel.Text = Utils.AppLabel("Logo", "S05");
-            LogoButton.Text = Utils.AppLabel("Browse...", "S06");
+            AdminPasswordLabel.Text = Utils.AppLabel("Administrator Password", "254");
+            AdminPasswordConfirmLabel.Text = Utils.AppLabel("Confirm Password", "255");
+            PasswordLabel.Text = Utils.AppLabel("Password", "253");
+            PasswordConfirmLabel.Text = Utils.AppLabel("Confirm Password", "255");
+            LogoLabel.Text = Utils.AppLabel("Logo", "256");
+            LogoButton.Text = Utils.AppLabel("Browse...", "257");
             LogoRemoveButton.Text = Utils.AppLabel("Delete", "136");
             OKButton.Text = Utils.AppLabel("OK", "50a");
             CancelButton.Text = Utils.AppLabel("Cancel", "54");
