@@ -9,17 +9,15 @@ namespace SafetyAudit
     {
         /// <summary>
         /// Edits the texts of one contract, project or site node (the fields the tree's tooltips
-        /// show). title is the caption, e.g. the text of the menu item that opened the form.
+        /// show). A node not yet in the file (LastModified 0) is being inserted.
         /// </summary>
-        public NodeForm(StructureNodeType node1, string title1)
+        public NodeForm(StructureNodeType node1)
         {
             InitializeComponent();
             node = node1;
-            title = title1;
         }
 
         private StructureNodeType node;
-        private string title;
 
         /// <summary>
         /// A new record with the edited texts; id, language, parent, level and LastModified are
@@ -62,7 +60,12 @@ namespace SafetyAudit
 
         private void SetLabels()
         {
-            this.Text = title;
+            if (node.LastModified != 0)
+                this.Text = Utils.AppLabel("Edit", "135");
+            else if (node.Level == StructureLevelType.Project)
+                this.Text = Utils.AppLabel("Insert Project", "130");
+            else
+                this.Text = Utils.AppLabel("Insert Site", "131");
             NameLabel.Text = Utils.AppLabel("Name", "81");
             CountryLabel.Text = Utils.AppLabel("Country", "98");
             AddressLabel.Text = Utils.AppLabel("Address", "99");
