@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace SafetyAudit.Tests
         {
             using (SettingsForm form = new SettingsForm(true, "stored admin", "stored user"))
             {
-                form.Show();
+                Ui.Call(form, "SettingsForm_Load", form, EventArgs.Empty);
                 Button ok = (Button)form.Controls.Find("OKButton", true)[0];
                 Assert.True(ok.Enabled);
                 form.Controls.Find("PasswordText", true)[0].Text = "new";
@@ -20,7 +21,6 @@ namespace SafetyAudit.Tests
                 Assert.True(ok.Enabled);
                 form.Controls.Find("AdminPasswordConfirmText", true)[0].Text = "other";
                 Assert.False(ok.Enabled);
-                form.Close();
             }
         }
 
@@ -29,18 +29,17 @@ namespace SafetyAudit.Tests
         [Fact]
         public void UserInputForm_cancel_gives_back_the_original_comment()
         {
-            UserInputForm form = new UserInputForm("old", "1.1 Field", 10, 10, false);
-            form.Show();
-            form.CommentsText.Text = "new";
-            form.Close();
-            Assert.Equal("old", form.CommentsText.Text);
-
-            form = new UserInputForm("old", "1.1 Field", 10, 10, false);
-            form.Show();
-            form.CommentsText.Text = "new";
-            form.DialogResult = DialogResult.OK;
-            form.Close();
-            Assert.Equal("new", form.CommentsText.Text);
+            foreach (DialogResult result in new[] { DialogResult.Cancel, DialogResult.OK })
+            {
+                using (UserInputForm form = new UserInputForm("old", "1.1 Field", 10, 10, false))
+                {
+                    Ui.Call(form, "UserInputForm_Load", form, EventArgs.Empty);
+                    form.CommentsText.Text = "new";
+                    form.DialogResult = result;
+                    Ui.Call(form, "UserInputForm_FormClosing", form, new FormClosingEventArgs(CloseReason.UserClosing, false));
+                    Assert.Equal(result == DialogResult.OK ? "new" : "old", form.CommentsText.Text);
+                }
+            }
         }
     }
 }
