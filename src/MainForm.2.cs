@@ -602,6 +602,7 @@ namespace SafetyAudit
             if (Globals.productCustomization == SafetyAuditTypes.ProductCustomizationType.Custom1)
             {
                 C1ProgressButton.Visible = true;
+                C1LegislationButton.Visible = true;
                 aFieldC1ProgressLabel.Visible = true;
                 aFieldC1ComplianceLabel.Visible = true;
                 aFieldC1ResponsibleLabel.Visible = true;

@@ -808,6 +808,7 @@ namespace SafetyAudit
             {
                 Utils.SetText(C1LegislationButton, "C1-22", "C1-23");
                 Utils.SetText(C1ProgressButton, "C1-11", "C1-12");
+                Utils.SetText(C1AuditReportToolStripMenuItem, "C1-110");
             }
         }
     }
