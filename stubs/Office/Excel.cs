@@ -1,7 +1,8 @@
 // Stands in for Microsoft Excel (Microsoft.Office.Interop.Excel): there is no COM on this platform, so
 // Excel cannot be started. This plain library has only the types and members the code calls, for the
-// legislation import (.xlsm) and for the data sheet of Word's charts. A workbook is read and held by
-// ClosedXML; members that Excel types as object are dynamic here too, as they are to the caller.
+// legislation import (.xlsm), the data sheet of Word's charts and the internal audit report (a new
+// workbook saved as .xlsx, or as PDF through LibreOffice like Word's). A workbook is read, written and
+// held by ClosedXML; members that Excel types as object are dynamic here too, as they are to the caller.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +10,8 @@ using ClosedXML.Excel;
 
 namespace Microsoft.Office.Interop.Excel
 {
+    public enum XlFixedFormatType { xlTypePDF = 0 }
+
     /// <summary>
     /// A class cannot have a member with its own name, so Application.Application comes from here.
     /// </summary>
@@ -64,6 +67,16 @@ namespace Microsoft.Office.Interop.Excel
         {
             return new Workbook(application, new XLWorkbook(Filename), null);
         }
+
+        /// <summary>
+        /// A new workbook with one empty sheet, as Excel's default.
+        /// </summary>
+        public Workbook Add(object Template = null)
+        {
+            var book = new XLWorkbook();
+            book.AddWorksheet("Sheet1");
+            return new Workbook(application, book, null);
+        }
     }
 
     public class Workbook
@@ -83,6 +96,16 @@ namespace Microsoft.Office.Interop.Excel
         public Sheets Worksheets { get { return new Sheets(Book); } }
         // Word's chart code spells it this way; Excel's late binding ignored case.
         public Sheets WorkSheets { get { return Worksheets; } }
+
+        public void SaveAs(object Filename)
+        {
+            Book.SaveAs((string)Filename);
+        }
+
+        public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename)
+        {
+            Word.LibreOffice.ToPdf((string)Filename, ".xlsx", path => Book.SaveAs(path));
+        }
 
         public void Close(object SaveChanges = null)
         {

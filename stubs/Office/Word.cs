@@ -1,7 +1,8 @@
 // Stands in for Microsoft Word (Microsoft.Office.Interop.Word): there is no COM on this platform, so
 // Word cannot be started. This plain library has only the types and members the report code calls.
-// Documents.Add reads the template (.dotx) with DocumentFormat.OpenXml, and each call edits that
-// document's XML: table cells, added rows, deleted columns, find-and-replace in the body, headers and
+// Documents.Add reads the template (.dotx) with DocumentFormat.OpenXml, or starts a blank document
+// without one, and each call edits that document's XML: new tables, table cells, added rows, deleted
+// columns, find-and-replace in the body, headers and
 // footers, sections copied after a page break, pasted pictures. A chart's data come out as a table in
 // place of the chart. SaveAs2 writes a real .docx; ExportAsFixedFormat hands a .docx to LibreOffice
 // (soffice --headless --convert-to pdf) and throws where LibreOffice is not installed.
@@ -69,7 +70,7 @@ namespace Microsoft.Office.Interop.Word
 
         public Document Add(ref object Template, ref object NewTemplate, ref object DocumentType, ref object Visible)
         {
-            var document = new Document(this, (string)Template);
+            var document = new Document(this, Template as string);
             Open.Add(document);
             return document;
         }
@@ -103,6 +104,14 @@ namespace Microsoft.Office.Interop.Word
         internal Document(Documents documents, string template)
         {
             this.documents = documents;
+            if (template == null)
+            {
+                // Without a template (Type.Missing), Word starts a blank document.
+                Package = WordprocessingDocument.Create(stream, WordprocessingDocumentType.Document);
+                Package.AddMainDocumentPart().Document = new W.Document(new W.Body(new W.Paragraph(), new W.SectionProperties()));
+                Body = Package.MainDocumentPart.Document.Body;
+                return;
+            }
             // A missing template throws here, as it does in Word.
             var bytes = File.ReadAllBytes(template);
             stream.Write(bytes, 0, bytes.Length);
@@ -113,7 +122,7 @@ namespace Microsoft.Office.Interop.Word
 
         public Range Content { get { return new Range(this, Body, 0, null); } }
         public Words Words { get { return new Words { Last = new Range(this, Body, Content.End - 1, null) }; } }
-        public WordList<Table> Tables { get { return new WordList<Table>(Body.Elements<W.Table>().Select(t => new Table(this, t))); } }
+        public Tables Tables { get { return new Tables(this); } }
         public WordList<InlineShape> InlineShapes { get { return Content.InlineShapes; } }
         public PageSetup PageSetup { get { return new PageSetup(SectionProperties()); } }
 
@@ -159,28 +168,11 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>
-        /// Word writes the PDF itself; here the document is saved as a .docx in a temporary folder and
-        /// LibreOffice converts it. Without LibreOffice, Process.Start throws and the export fails.
+        /// Word writes the PDF itself; here LibreOffice converts a saved copy (see LibreOffice.ToPdf).
         /// </summary>
         public void ExportAsFixedFormat(string OutputFileName, WdExportFormat ExportFormat, bool OpenAfterExport, WdExportOptimizeFor OptimizeFor, WdExportRange Range, int From, int To, WdExportItem Item, bool IncludeDocProps, bool KeepIRM, WdExportCreateBookmarks CreateBookmarks, bool DocStructureTags, bool BitmapMissingFonts, bool UseISO19005_1, ref object FixedFormatExtClassPtr)
         {
-            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            try
-            {
-                var docx = Path.Combine(folder, Path.GetFileNameWithoutExtension(OutputFileName) + ".docx");
-                SaveAs2(docx);
-                var process = Process.Start(new ProcessStartInfo("soffice", "--headless --convert-to pdf --outdir \"" + folder + "\" \"" + docx + "\"") { UseShellExecute = false });
-                process.WaitForExit();
-                var pdf = Path.ChangeExtension(docx, ".pdf");
-                if (!File.Exists(pdf))
-                    throw new IOException("LibreOffice made no PDF of " + docx);
-                File.Copy(pdf, OutputFileName, true);
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
+            LibreOffice.ToPdf(OutputFileName, ".docx", path => SaveAs2(path));
         }
 
         public void Close(object SaveChanges, object OriginalFormat, object RouteDocument)
@@ -192,6 +184,34 @@ namespace Microsoft.Office.Interop.Word
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
             Close(SaveChanges, OriginalFormat, RouteDocument);
+        }
+    }
+
+    /// <summary>
+    /// Office writes PDF itself; here the document is saved in a temporary folder and LibreOffice
+    /// converts it (soffice --headless). Without LibreOffice, Process.Start throws and the export fails.
+    /// </summary>
+    internal static class LibreOffice
+    {
+        internal static void ToPdf(string OutputFileName, string extension, Action<string> save)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var copy = Path.Combine(folder, Path.GetFileNameWithoutExtension(OutputFileName) + extension);
+                save(copy);
+                var process = Process.Start(new ProcessStartInfo("soffice", "--headless --convert-to pdf --outdir \"" + folder + "\" \"" + copy + "\"") { UseShellExecute = false });
+                process.WaitForExit();
+                var pdf = Path.ChangeExtension(copy, ".pdf");
+                if (!File.Exists(pdf))
+                    throw new IOException("LibreOffice made no PDF of " + copy);
+                File.Copy(pdf, OutputFileName, true);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 
@@ -288,7 +308,7 @@ namespace Microsoft.Office.Interop.Word
             return paragraph;
         }
 
-        void InsertBefore(OpenXmlElement at, IEnumerable<OpenXmlElement> elements)
+        internal void InsertBefore(OpenXmlElement at, IEnumerable<OpenXmlElement> elements)
         {
             foreach (var e in elements)
             {
@@ -464,6 +484,37 @@ namespace Microsoft.Office.Interop.Word
             if (bold != null)
                 properties.Bold = new W.Bold { Val = bold != 0 };
             return new W.Run(properties, new W.Text(text) { Space = SpaceProcessingModeValues.Preserve });
+        }
+    }
+
+    public class Tables : WordList<Table>
+    {
+        readonly Document doc;
+
+        internal Tables(Document doc) : base(doc.Body.Elements<W.Table>().Select(t => new Table(doc, t)))
+        {
+            this.doc = doc;
+        }
+
+        /// <summary>
+        /// A table of empty cells with single borders, its columns sharing the text width, put
+        /// where the range starts (the range's own text moves after it).
+        /// </summary>
+        public Table Add(Range Range, int NumRows, int NumColumns, ref object DefaultTableBehavior, ref object AutoFitBehavior)
+        {
+            var table = new W.Table(SingleBorders(), new W.TableGrid(Enumerable.Range(0, NumColumns).Select(c => new W.GridColumn { Width = (9000 / NumColumns).ToString() })));
+            for (var r = 0; r < NumRows; r++)
+                table.Append(new W.TableRow(Enumerable.Range(0, NumColumns).Select(c => new W.TableCell(new W.Paragraph()))));
+            Range.InsertBefore(Range.Span().FirstOrDefault(), new[] { table });
+            return new Table(doc, table);
+        }
+
+        internal static W.TableProperties SingleBorders()
+        {
+            return new W.TableProperties(new W.TableBorders(
+                new W.TopBorder { Val = W.BorderValues.Single, Size = 4 }, new W.LeftBorder { Val = W.BorderValues.Single, Size = 4 },
+                new W.BottomBorder { Val = W.BorderValues.Single, Size = 4 }, new W.RightBorder { Val = W.BorderValues.Single, Size = 4 },
+                new W.InsideHorizontalBorder { Val = W.BorderValues.Single, Size = 4 }, new W.InsideVerticalBorder { Val = W.BorderValues.Single, Size = 4 }));
         }
     }
 
@@ -739,10 +790,7 @@ namespace Microsoft.Office.Interop.Word
 
         internal void WriteTable(IXLWorksheet sheet)
         {
-            var table = new W.Table(new W.TableProperties(new W.TableBorders(
-                new W.TopBorder { Val = W.BorderValues.Single, Size = 4 }, new W.LeftBorder { Val = W.BorderValues.Single, Size = 4 },
-                new W.BottomBorder { Val = W.BorderValues.Single, Size = 4 }, new W.RightBorder { Val = W.BorderValues.Single, Size = 4 },
-                new W.InsideHorizontalBorder { Val = W.BorderValues.Single, Size = 4 }, new W.InsideVerticalBorder { Val = W.BorderValues.Single, Size = 4 })));
+            var table = new W.Table(Tables.SingleBorders());
             table.Append(new W.TableGrid(Enumerable.Range(0, lastColumn).Select(c => new W.GridColumn { Width = (9000 / Math.Max(1, lastColumn)).ToString() })));
             for (var r = 1; r <= lastRow; r++)
             {
