@@ -32,12 +32,15 @@ namespace SafetyAudit.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
             SetGlobal("productCustomization", custom1 ? ProductCustomizationType.Custom1 : ProductCustomizationType.None);
+            // A Custom1 file keeps the texts of its audit fields by the field's row (parameter FieldsMultiple).
+            SetGlobal("FieldsMultiple", custom1);
             SetGlobal("PublicAppDocumentsDir", Path.Combine(ExeDir, "Resources"));
             Collection<LanguageType> langs;
             System.Collections.Generic.Dictionary<string, string> labels;
             Collection<string> messages;
             Utils.ReadLangFile("ENG", out langs, out labels, out messages);
             SetGlobal("AllLangs", langs);
+            SetGlobal("AllFileLangs", langs);
             SetGlobal("ApplicationLabels", labels);
             string file = Path.Combine(dir, "audits.mfsa");
             File.Copy(Path.Combine(ExeDir, "Resources", "SATemplateDB.mfsa"), file);
@@ -105,7 +108,13 @@ namespace SafetyAudit.Tests
             MainForm form = Form(audit);
             string docx = ReportName(audit, ".docx");
 
-            Ui.Run(() => Ui.Call(form, "AuditReport", 10, 10), f => f is AuditReportOptionsForm ? DialogResult.OK : DialogResult.OK);
+            // Every part of the report, as a .docx
+            Ui.Run(() => Ui.Call(form, "AuditReport", 10, 10), f =>
+            {
+                foreach (var option in f.GetType().GetFields().Where(o => o.FieldType == typeof(bool)))
+                    option.SetValue(f, option.Name != "pdfOutput");
+                return DialogResult.OK;
+            });
 
             string text = DocumentText(docx);
             File.Delete(docx);
@@ -156,6 +165,7 @@ namespace SafetyAudit.Tests
             finally
             {
                 SetGlobal("productCustomization", ProductCustomizationType.None);
+                SetGlobal("FieldsMultiple", false);
             }
 
             using (XLWorkbook book = new XLWorkbook(Path.Combine(dir, "internal.xlsx")))
