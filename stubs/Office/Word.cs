@@ -2,9 +2,8 @@
 // Word cannot be started. This plain library has only the types and members the report code calls.
 // Documents.Add reads the template (.dotx) with DocumentFormat.OpenXml, or starts a blank document
 // without one, and each call edits that document's XML: new tables, table cells, added rows, deleted
-// columns, find-and-replace in the body, headers and
-// footers, sections copied after a page break, pasted pictures. A chart's data come out as a table in
-// place of the chart. SaveAs2 writes a real .docx; ExportAsFixedFormat hands a .docx to LibreOffice
+// columns, find-and-replace in the body, headers and footers, sections copied after a page break,
+// pasted pictures. A chart's data come out as a table in place of the chart. SaveAs2 writes a real .docx; ExportAsFixedFormat hands a .docx to LibreOffice
 // (soffice --headless --convert-to pdf) and throws where LibreOffice is not installed.
 using System;
 using System.Collections;

@@ -5,6 +5,8 @@ using System.Collections.ObjectModel;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using Xunit;
@@ -23,11 +25,14 @@ namespace SafetyAudit.Tests
         }
 
         /// <summary>
-        /// A new audit file from the template with project "Project P", site "Site S" and one audit
-        /// of three fields: "Exit doors" rated Serious (a CAR rating with deadline "30"), "Exit
-        /// signs" rated Minor, "Extinguishers" rated Serious. Returns the audit's tree node.
+        /// The main window, built by its designer part (the rest of the constructor waits for the
+        /// language and font code), on a new audit file made from the template as New File makes it,
+        /// with project "Project P", site "Site S…" (unique: the Word reports go to the Documents
+        /// folder) and one audit of three fields: "Exit doors" rated Serious (a CAR rating with
+        /// deadline "30"), "Exit signs" rated Minor, "Extinguishers" rated Serious. The company
+        /// tree is built and the audit's node selected.
         /// </summary>
-        static TreeNode NewAuditFile(bool custom1)
+        static MainForm MainWindowWithAudit(bool custom1)
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
@@ -58,7 +63,7 @@ namespace SafetyAudit.Tests
                 DBHandler.insertSSField(new SSFieldType(1, 1, i + 1, "ENG", 0, DateTime.Today, names[i], "", "", "", 0, 0, 0, true, ""), out lm);
             int contract = DBHandler.getMaxNodeId();
             DBHandler.insertCompanyNode(new StructureNodeType(contract + 1, "ENG", "Project P", "", "", "", "", contract, StructureLevelType.Project, 0), out lm);
-            DBHandler.insertCompanyNode(new StructureNodeType(contract + 2, "ENG", "Site S", "", "", "", "", contract + 1, StructureLevelType.Site, 0), out lm);
+            DBHandler.insertCompanyNode(new StructureNodeType(contract + 2, "ENG", "Site S " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "", "", "", contract + 1, StructureLevelType.Site, 0), out lm);
             AuditType audit = new AuditType(0, contract + 2, "ENG", 1, new DateTime(2024, 3, 1), new DateTime(2024, 3, 5), LegislationUsedType.National, "Auditee A", "", "", 0);
             Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAudit(ref audit, true));
             DBHandler.insertAuditSection(audit.Id, 1, ref lm, true);
@@ -72,22 +77,26 @@ namespace SafetyAudit.Tests
                 Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAuditField(ref field, true));
             }
 
-            TreeNode node = new TreeNode(audit.AuditNum + " [" + audit.StartDate.ToShortDateString() + " - " + audit.EndDate.ToShortDateString() + "]") { Tag = new[] { audit.Id.ToString(), audit.LastModified.ToString() } };
-            // The site's text is made unique: the Word reports are written to the Documents folder.
-            TreeNode site = new TreeNode("Site S " + Guid.NewGuid().ToString("N").Substring(0, 6), new[] { node }) { Tag = new[] { (contract + 2).ToString(), "0" } };
-            new TreeNode("Contract C").Nodes.Add(new TreeNode("Project P", new[] { site }) { Tag = new[] { (contract + 1).ToString(), "0" } });
-            return node;
+            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(form, null);
+            Ui.Call(form, "InitializeComponent");
+            // Field initializers of MainForm.cs, and the audit's (empty) field grids
+            SetField(form, "str", Activator.CreateInstance(typeof(MainForm).Assembly.GetType("SafetyAudit.CompanyStructure"), true));
+            SetField(form, "aFieldsDataGrid", new Collection<Collection<DataGridView>>());
+            MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(ExeDir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
+            Ui.Call(form, "BuildCompanyTree", true);
+            SetField(form, "selectedNode", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Nodes[0].Nodes[0].Nodes[0]);
+            return form;
         }
 
-        static MainForm Form(TreeNode audit)
+        static void SetField(object target, string name, object value)
         {
-            MainForm form = (MainForm)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainForm));
-            GC.SuppressFinalize(form);
-            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            typeof(MainForm).GetField("aFieldsDataGrid", flags).SetValue(form, new Collection<Collection<DataGridView>>());
-            typeof(MainForm).GetField("selectedNode", flags).SetValue(form, audit);
-            MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(ExeDir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
-            return form;
+            target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        static TreeNode SelectedNode(MainForm form)
+        {
+            return Ui.Field<TreeNode>(form, "selectedNode");
         }
 
         static string DocumentText(string docx)
@@ -96,40 +105,41 @@ namespace SafetyAudit.Tests
                 return string.Join(" | ", document.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.Paragraph>().Select(p => p.InnerText));
         }
 
-        static string ReportName(TreeNode audit, string suffix)
+        static string ReportName(MainForm form, string suffix)
         {
+            TreeNode audit = SelectedNode(form);
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), audit.Parent.Text + " - " + audit.Text.Replace('/', '.').Replace(':', ' ') + suffix);
         }
 
+        // J34: the Print button writes the audit report of the selected audit.
         [Fact]
         public void AuditReport_DocxHoldsTheAuditsData()
         {
-            TreeNode audit = NewAuditFile(false);
-            MainForm form = Form(audit);
-            string docx = ReportName(audit, ".docx");
+            MainForm form = MainWindowWithAudit(false);
+            string docx = ReportName(form, ".docx");
 
             // Every part of the report, as a .docx
-            Ui.Run(() => Ui.Call(form, "AuditReport", 10, 10), f =>
+            Ui.Run(() => Ui.Call(form, "PrintButton_ButtonClick", form, EventArgs.Empty), f =>
             {
-                foreach (var option in f.GetType().GetFields().Where(o => o.FieldType == typeof(bool)))
+                foreach (FieldInfo option in f.GetType().GetFields().Where(o => o.FieldType == typeof(bool)))
                     option.SetValue(f, option.Name != "pdfOutput");
                 return DialogResult.OK;
             });
 
             string text = DocumentText(docx);
             File.Delete(docx);
-            foreach (string s in new[] { "Project P", "Site S", "Fire safety", "Exits", "Exit doors", "Finding 2", "Extinguishers" })
+            foreach (string s in new[] { "Project P", SelectedNode(form).Parent.Text, "Fire safety", "Exits", "Exit doors", "Finding 2", "Extinguishers", "Recommendation 3", "Serious finding (Serious)" })
                 Assert.Contains(s, text);
         }
 
+        // J35: the CAR report (print menu) lists only the fields whose rating is marked CAR.
         [Fact]
         public void CARReport_HoldsOnlyCARRatedFields()
         {
-            TreeNode audit = NewAuditFile(false);
-            MainForm form = Form(audit);
-            string docx = ReportName(audit, " - CAR.docx");
+            MainForm form = MainWindowWithAudit(false);
+            string docx = ReportName(form, " - CAR.docx");
 
-            Ui.Run(() => Ui.Call(form, "CARReport", 10, 10), f =>
+            Ui.Run(() => Ui.Call(form, "CARToolStripMenuItem_Click", form, EventArgs.Empty), f =>
             {
                 ((CAROptionsForm)f).includeRecommendations = true;
                 ((CAROptionsForm)f).pdfOutput = false;
@@ -142,19 +152,21 @@ namespace SafetyAudit.Tests
                 Assert.Contains(s, text);
             Assert.DoesNotContain("Exit signs", text);
             Assert.DoesNotContain("Finding 2", text);
+            Assert.Equal("T", MainForm.configManager.AppSettings.Settings["OptionIncludeRecommendations"].Value);
         }
 
+        // J36 (Custom1): the audit's context menu writes the internal audit report, with completion
+        // dates recomputed from the rating's deadline (30 days).
         [Fact]
         public void C1AuditReport_WritesTheWorkbook()
         {
-            TreeNode audit = NewAuditFile(true);
-            MainForm form = Form(audit);
+            MainForm form = MainWindowWithAudit(true);
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
 
             try
             {
-                Ui.Run(() => Ui.Call(form, "C1AuditReport", 10, 10), f =>
+                Ui.Run(() => SelectedNode(form).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Internal Audit Report...").PerformClick(), f =>
                 {
                     f.Controls.Find("ReportFolderTextBox", true)[0].Text = dir;
                     f.Controls.Find("FileNameTextBox", true)[0].Text = "internal.xlsx";
@@ -171,7 +183,7 @@ namespace SafetyAudit.Tests
             using (XLWorkbook book = new XLWorkbook(Path.Combine(dir, "internal.xlsx")))
             {
                 IXLWorksheet sheet = book.Worksheet(1);
-                Assert.Equal("Site S", sheet.Cell(2, 2).GetText().Substring(0, 6));
+                Assert.Equal(SelectedNode(form).Parent.Text, sheet.Cell(2, 2).GetText());
                 Assert.Equal(new[] { "Exit doors", "Exit signs", "Extinguishers" }, Enumerable.Range(7, 3).Select(r => sheet.Cell(r, 3).GetText()));
                 Assert.Equal("Finding 2", sheet.Cell(8, 5).GetText());
                 Assert.Equal(DateTime.Today.AddDays(30).ToShortDateString(), sheet.Cell(7, 10).GetText());
