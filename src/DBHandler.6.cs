@@ -12,7 +12,7 @@ namespace SafetyAudit
     {
         /// <summary>
         /// Updates the audit row and its language details in one transaction. Returns Successful,
-        /// RecordAlreadyExists or Unsuccessful, and any failure rolls back the whole transaction.
+        /// UpdatedByOtherUser, RecordAlreadyExists or Unsuccessful, and any failure rolls back the whole transaction.
         /// </summary>
         public static RecordUpdateStateType updateAudit(AuditType audit, out int lastModified, bool doCommit)
         {
@@ -45,7 +45,7 @@ namespace SafetyAudit
                 // The WHERE clause matches LastModified too, so the row is only changed if it
                 // still carries the stamp that was read. The new stamp is returned through
                 // lastModified so the caller can keep it for its next update.
-                sqlCommand("UPDATE " + tableName +
+                if (sqlCommand("UPDATE " + tableName +
                            "   SET NodeId = " + audit.NodeId.ToString() +
                            ",  AuditNum = " + audit.AuditNum.ToString() +
                            ",  StartDate = " + startDateText +
@@ -53,7 +53,12 @@ namespace SafetyAudit
                            ",  LegislationUsed = " + ((int)audit.LegislationUsed).ToString() +
                            ",  LastModified = " + lastModified.ToString() +
                            " WHERE Id = " + audit.Id.ToString() +
-                           "   AND LastModified = " + audit.LastModified.ToString(), conn).ExecuteNonQuery();
+                           "   AND LastModified = " + audit.LastModified.ToString(), conn).ExecuteNonQuery() == 0)
+                {
+                    if (transaction.Connection != null)
+                        transaction.Rollback();
+                    return RecordUpdateStateType.UpdatedByOtherUser;
+                }
             }
             catch (Exception ex)
             {

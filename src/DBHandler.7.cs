@@ -602,7 +602,7 @@ namespace SafetyAudit
                         AuditType recAudit = getAudit(auditSub.AuditId, "ENG");
                         StructureNodeType recNode = getCompanyNodeByNodeId(recAudit.NodeId, recAudit.LangCode);
                         Collection<SectionType> recNewSecType = readSections("ENG", "SectionId=" + auditSub.SectionId.ToString());
-                        Collection<SubsectionType> recNewSubType = readSubsections(auditSub.SectionId, "ENG", "SubsectionId=" + auditSub.SubsectionId.ToString());
+                        Collection<SubsectionType> recNewSubType = readSubsections(auditSub.SectionId, "ENG", "SubsectionId=" + newSubsectionId.ToString());
                         insertAuditTrail("Update Subsection to " + recNewSubType[0].Name + " in Audit Number " + recAudit.AuditNum.ToString() +
                                             " (Node: " + recNode.Name.Replace("\"", "\"\"") + ", Section " + recNewSecType[0].Name.Replace("\"", "\"\"") + ")");
 

@@ -214,7 +214,7 @@ namespace SafetyAudit
             auditSubsectionTextBox.BackColor = Color.White;
             auditSubsectionTextBox.Font = new Font("Microsoft Sans Serif", Globals.CurrentFontSize,
                 FontStyle.Regular, GraphicsUnit.Point, ((byte)(161)));
-            auditSubsectionTextBox.Tag = sectionInd.ToString() + "|" + subsectionInd.ToString() + "|0";
+            auditSubsectionTextBox.Tag = sectionInd.ToString() + "|" + subsectionInd.ToString();
             if (enabled) {
                 auditSubsectionTextBox.Click += new EventHandler(aSubsectionTextBox_Click);
                 auditSubsectionTextBox.Enter += new EventHandler(aSubsectionTextBox_Enter);

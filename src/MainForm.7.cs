@@ -424,7 +424,7 @@ namespace SafetyAudit
             {
                 key = Key.None;
             }
-            VirtualKeyCode vkCode = (VirtualKeyCode)KeyInterop.VirtualKeyFromKey(key);
+            VirtualKeyCode vkCode = (VirtualKeyCode)(int)(Keys)Enum.Parse(typeof(Keys), key.ToString());
             // The key press is replayed after the combo box is shown, presumably so the typed
             // character lands in the combo. Only key down is simulated, with no key up.
             InputSimulator.SimulateKeyDown(vkCode);
@@ -627,7 +627,7 @@ namespace SafetyAudit
                 CreateAuditSectionRecord(currentAuditId, aAuditSections.Count, null, true);
                 QuestionnaireTabPage.ResumeLayout(false);
                 aSectionTextBox[auditPanel.Count - 1].Focus();
-                aSectionComboBox.Visible = true;
+                FillSectionsComboBox(auditPanel.Count - 1, currentAuditId, -1);
                 aSectionComboBox.Tag = (auditPanel.Count - 1).ToString();
                 aSectionComboBox.Focus();
                 registerAuditChanges = true;
@@ -648,10 +648,10 @@ namespace SafetyAudit
                 AdjustRowHeight(sectionIndex, auditPanel[sectionIndex].Count - 1);
                 QuestionnaireTabPage.ResumeLayout(false);
                 aSubsectionTextBox[sectionIndex][auditPanel[sectionIndex].Count - 1].Focus();
-                aSubsectionComboBox.Visible = true;
+                FillSubsectionsComboBox(sectionIndex, auditPanel[sectionIndex].Count - 1, currentAuditId, aAuditSections[sectionIndex].SectionId, -1);
                 // The combo tag uses the same "section|subsection" form as the text box tag, which
                 // aSubsectionTextBox_Click compares against.
-                aSubsectionComboBox.Tag = sectionIndex + "|" + (aAuditSubsections[sectionIndex].Count - 1).ToString();
+                aSubsectionComboBox.Tag = sectionIndex + "|" + (auditPanel[sectionIndex].Count - 1).ToString();
                 aSubsectionComboBox.Focus();
                 registerAuditChanges = true;
             }
