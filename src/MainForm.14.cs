@@ -188,6 +188,7 @@ namespace SafetyAudit
             }
             if (aSectionsList.Count > 0)
             {
+                auditSectionPanel[sectionIndex].Controls.Add(aSectionComboBox);
                 aSectionComboBox.DataSource = new BindingSource(aSectionsList, null);
                 aSectionComboBox.DisplayMember = "Key";
                 aSectionComboBox.ValueMember = "Value";
@@ -198,7 +199,6 @@ namespace SafetyAudit
                     aSectionComboBox.SelectedValue = sectionId;
                 }
                 aSectionComboBox.Tag = sectionIndex.ToString();
-                auditSectionPanel[sectionIndex].Controls.Add(aSectionComboBox);
                 aSectionComboBox.Left = aSectionTextBox[sectionIndex].Left;
                 aSectionComboBox.Top = aSectionTextBox[sectionIndex].Top;
                 aSectionComboBox.Width = aSectionTextBox[sectionIndex].Width;
@@ -234,6 +234,7 @@ namespace SafetyAudit
             }
             if (aSubsectionsList.Count > 0)
             {
+                auditPanel[sectionIndex][subsectionIndex][0].Controls.Add(aSubsectionComboBox);
                 aSubsectionComboBox.DataSource = new BindingSource(aSubsectionsList, null);
                 aSubsectionComboBox.DisplayMember = "Key";
                 aSubsectionComboBox.ValueMember = "Value";
@@ -243,7 +244,6 @@ namespace SafetyAudit
                     aSubsectionComboBox.SelectedValue = subsectionId;
                 }
                 aSubsectionComboBox.Tag = sectionIndex.ToString() + "|" + subsectionIndex.ToString();
-                auditPanel[sectionIndex][subsectionIndex][0].Controls.Add(aSubsectionComboBox);
                 aSubsectionComboBox.Left = aSubsectionTextBox[sectionIndex][subsectionIndex].Left;
                 aSubsectionComboBox.Top = aSubsectionTextBox[sectionIndex][subsectionIndex].Top;
                 aSubsectionComboBox.Width = aSubsectionTextBox[sectionIndex][subsectionIndex].Width;
