@@ -98,15 +98,15 @@ namespace SafetyAudit
                             { ExeConfigFilename = Path.Combine( Globals.AppDocumentsDir, "SafetyAudit.exe.config" ) }, System.Configuration.ConfigurationUserLevel.None );
 
             // Language Selection based on SafetyAudit.config
-			if( System.Configuration.ConfigurationManager.AppSettings["Lang"] != "" )
+			if( configManager.AppSettings.Settings["Lang"].Value != "" )
             {
-                Globals.CurrentLanguage = System.Configuration.ConfigurationManager.AppSettings["Lang"];
+                Globals.CurrentLanguage = configManager.AppSettings.Settings["Lang"].Value;
             }
 
             // A FontSize that is missing or not a whole number falls back to 9. For example, "11"
             // gives 11, while "" or "11.5" gives 9. No range check is applied to the parsed value.
             int lFs = 0;
-            if (Int32.TryParse(System.Configuration.ConfigurationManager.AppSettings["FontSize"], out lFs))
+            if (Int32.TryParse(configManager.AppSettings.Settings["FontSize"].Value, out lFs))
             {
                 Globals.CurrentFontSize = lFs;
             }
@@ -190,8 +190,10 @@ namespace SafetyAudit
             aRatingsComboBox.DropDownClosed += new EventHandler( aRatingsComboBox_DropDownClosed );
             // End Definition of ComboBox in the tabcontrol of the Questionnaire Page
 
+            // The file is opened once the window is shown, after MainForm_Load has read the
+            // options and the licence's product customization.
             if (selectedFile.Length > 0)
-                OpenFile(selectedFile);
+                Shown += (s, e) => OpenFile(selectedFile);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace SafetyAudit
     static class Program
     {
         [STAThread]
-        static void Main()
+        static void Main(string[] commandLine)
         {
             // Visual styles and text rendering must be set before any form is created.
             Application.EnableVisualStyles();
@@ -24,6 +24,11 @@ namespace SafetyAudit
                     // Only the first activation item is passed on; any further items are ignored.
                     args = System.AppDomain.CurrentDomain.SetupInformation.ActivationArguments.ActivationData[0];
                 }
+            // An ordinary start passes the file to open as the first command-line argument.
+            else if (commandLine.Length > 0)
+            {
+                args = commandLine[0];
+            }
             Application.Run(new MainForm(args));
         }
     }
