@@ -146,7 +146,6 @@ namespace SafetyAudit
                 return;
 
             SafetyAuditTypes.SettingsType settings = settingsForm.GetSettings();
-            settings.LastModified = Globals.Settings.LastModified;
             int lastModified;
             SafetyAuditTypes.RecordUpdateStateType result = DBHandler.updateSettings(settings, out lastModified);
             if (result == SafetyAuditTypes.RecordUpdateStateType.Successful && settings.AdminPasswd != DBHandler.getPassword(true))

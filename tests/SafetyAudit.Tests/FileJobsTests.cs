@@ -1,0 +1,252 @@
+// Open file, settings, language switch, font size, master-data buttons and company tree nodes of
+// the main window, on an audit file made behind the licence check with DBHandler.CreateDB.
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SafetyAudit.Tests
+{
+    public class FileJobsTests
+    {
+        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
+        static readonly string Out = Path.GetDirectoryName(typeof(FileJobsTests).Assembly.Location);
+
+        static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
+            File.Copy(Path.Combine(Out, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
+            File.Copy(Path.Combine(Out, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
+            return dir;
+        }
+
+        // The main window with its per-user and public folders in dir. The constructor stops where it
+        // lists the language folder next to the running executable (here the test runner), so its
+        // remaining steps are taken here as it takes them; then the window is shown (its Load runs
+        // the activation check, whose dialog is cancelled).
+        static MainForm Start(string dir)
+        {
+            Globals.GetField("AppDocumentsDir").SetValue(null, dir);
+            Globals.GetField("PublicAppDocumentsDir").SetValue(null, dir);
+            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
+            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            try
+            {
+                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
+            }
+            catch (TargetInvocationException)
+            {
+                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
+                    { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
+                Globals.GetField("CurrentLanguage").SetValue(null, MainForm.configManager.AppSettings.Settings["Lang"].Value);
+                Globals.GetField("CurrentFontSize").SetValue(null, float.Parse(MainForm.configManager.AppSettings.Settings["FontSize"].Value));
+                Ui.Call(form, "ChangeLanguage", true);
+                Ui.Call(form, "SetFont");
+            }
+            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            return form;
+        }
+
+        // An audit file with the contract "Contract A", user password "secret", admin password "admin".
+        static string MakeAuditFile(string dir)
+        {
+            string file = Path.Combine(dir, "test.mfsa");
+            File.Copy(Path.Combine(Out, "Resources", "SATemplateDB.mfsa"), file);
+            Assert.True(DBHandler.CreateDB(file, "ENG", new SafetyAuditTypes.SettingsType("ENG", "ENG", "Owner", "Contract A",
+                Utils.Enc("admin"), Utils.Enc("secret"), true, null, 0)));
+            DBHandler.disconnectFromDB();
+            return file;
+        }
+
+        static List<string> Open(MainForm form, string file, string password)
+        {
+            return Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = password;
+                return DialogResult.OK;
+            });
+        }
+
+        static void Close(MainForm form)
+        {
+            Ui.Call(form, "CloseFile");
+            form.Close();
+        }
+
+        [Fact]
+        public void OpenFile_WithUserOrAdminPassword()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            string file = MakeAuditFile(dir);
+
+            Assert.Empty(Open(form, file, "secret"));
+            Assert.True(DBHandler.isConnectedToDB());
+            Assert.False(Ui.Field<bool>(Globals, "IsSpecialUser"));
+            Assert.Equal("Contract A", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Text);
+            Assert.EndsWith("(" + file + ")", form.Text);
+
+            Assert.Empty(Open(form, file, "admin"));
+            Assert.True(Ui.Field<bool>(Globals, "IsSpecialUser"));
+            Assert.Equal(dir, MainForm.configManager.AppSettings.Settings["LastOpenDir"].Value);
+            Close(form);
+        }
+
+        [Fact]
+        public void OpenFile_WrongPasswordOrNoAuditFile_LeavesNoFileOpen()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            string file = MakeAuditFile(dir);
+
+            Assert.Equal(new[] { "Safety Audit: The password is not valid." }, Open(form, file, "guess"));
+            Assert.False(DBHandler.isConnectedToDB());
+
+            string text = Path.Combine(dir, "notes.mfsa");
+            File.WriteAllText(text, "These are notes, not an audit file.");
+            Assert.Equal(new[] { "Safety Audit: The file " + text + " is not an audit file." }, Open(form, text, "secret"));
+            Assert.False(DBHandler.isConnectedToDB());
+            Assert.Empty(Ui.Field<TreeView>(form, "CompanyTree").Nodes);
+            form.Close();
+        }
+
+        [Fact]
+        public void Settings_SurviveReopen()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            string file = MakeAuditFile(dir);
+            Open(form, file, "secret");
+
+            Ui.Run(() => Ui.Call(form, "SettingsButton_Click", null, EventArgs.Empty), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = "admin";
+                if (f is SettingsForm)
+                {
+                    f.Controls.Find("OwnerTitleText", true)[0].Text = "New Owner";
+                    f.Controls.Find("PasswordText", true)[0].Text = "newsecret";
+                    f.Controls.Find("PasswordConfirmText", true)[0].Text = "newsecret";
+                }
+                return DialogResult.OK;
+            });
+            Ui.Call(form, "CloseFile");
+
+            Assert.Empty(Open(form, file, "newsecret"));
+            Assert.Equal("New Owner", Ui.Field<SafetyAuditTypes.SettingsType>(Globals, "Settings").OwnerTitle);
+            Close(form);
+        }
+
+        [Fact]
+        public void CompanyTree_InsertEditDeleteNodes()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            string file = MakeAuditFile(dir);
+            Open(form, file, "secret");
+            TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
+            Func<TreeNode, string> id = node => Utils.GetTreeNodeId(node).ToString();
+            Action<string, TreeNode, string, string> menu = (handler, target, name, country) =>
+                Ui.Run(() => Ui.Call(form, handler, new ToolStripMenuItem("", null, null, id(target)), EventArgs.Empty), f =>
+                {
+                    if (f is NodeForm)
+                    {
+                        f.Controls.Find("NameText", true)[0].Text = name;
+                        f.Controls.Find("CountryText", true)[0].Text = country;
+                    }
+                    return f is NodeForm ? DialogResult.OK : DialogResult.Yes;
+                });
+
+            menu("MenuInsertNodeHandler", tree.Nodes[0], "Project 1", "");
+            menu("MenuInsertNodeHandler", tree.Nodes[0].Nodes[0], "Site 1", "");
+            menu("MenuInsertNodeHandler", tree.Nodes[0].Nodes[0], "Site 2", "");
+            menu("MenuEditNodeHandler", tree.Nodes[0].Nodes[0], "Project One", "Greece");
+            menu("MenuDeleteNodeHandler", tree.Nodes[0].Nodes[0].Nodes[0], "", "");
+
+            Ui.Call(form, "CloseFile");
+            Open(form, file, "secret");
+            TreeNode project = tree.Nodes[0].Nodes[0];
+            Assert.Equal("Project One", project.Text);
+            Assert.Contains("Greece", project.ToolTipText);
+            Assert.Equal(new[] { "Site 2" }, project.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Close(form);
+        }
+
+        [Fact]
+        public void LanguageSwitch_IsKeptForTheNextStart()
+        {
+            string dir = TempDir();
+            string eng = File.ReadAllText(Path.Combine(dir, "Lang", "ENG.lng")).Replace("ENG=English,ENG.png", "ENG=English,ENG.png\nTST=Test,ENG.png");
+            File.WriteAllText(Path.Combine(dir, "Lang", "ENG.lng"), eng);
+            File.WriteAllText(Path.Combine(dir, "Lang", "TST.lng"), eng.Replace("\n1=Open\n", "\n1=Oeffnen\n"));
+            MainForm form = Start(dir);
+            try
+            {
+                ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "SelectLanguageButton");
+                ToolStripItem test = button.DropDownItems.Cast<ToolStripItem>().First(i => (string)i.Tag == "TST");
+                Ui.Call(form, "SelectLanguageButton_DropDownItemClicked", button, new ToolStripItemClickedEventArgs(test));
+                Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
+                form.Close();
+
+                form = Start(dir);
+                Assert.Equal("TST", Ui.Field<string>(Globals, "CurrentLanguage"));
+                Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
+            }
+            finally
+            {
+                Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
+                Ui.Call(form, "ChangeLanguage", true);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void FontSize_IsAppliedAndKept()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            try
+            {
+                ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "FontSizeButton");
+                ToolStripItem twelve = button.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == "12");
+                Ui.Call(form, "FontSizeButton_DropDownItemClicked", button, new ToolStripItemClickedEventArgs(twelve));
+
+                Assert.Equal(12f, Ui.Field<TreeView>(form, "CompanyTree").Font.Size);
+                Assert.True(((ToolStripMenuItem)twelve).Checked);
+                Assert.Equal("12", MainForm.configManager.AppSettings.Settings["FontSize"].Value);
+            }
+            finally
+            {
+                Globals.GetField("CurrentFontSize").SetValue(null, 9f);
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void MasterDataButtons_OpenTheirFormsOrGiveMessage1()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            string file = MakeAuditFile(dir);
+
+            Assert.Equal(new[] { "SafetyAudit v1.0: " + Utils.AppMessage("1") },
+                Ui.Run(() => Ui.Call(form, "RatingsButton_Click", null, EventArgs.Empty)));
+
+            Open(form, file, "secret");
+            var forms = new List<string>();
+            foreach (string handler in new[] { "HSEProtocolsButton_Click", "RatingsButton_Click", "DeadlinesButton_Click", "AuditFunctionsButton_Click" })
+            {
+                Ui.Run(() => Ui.Call(form, handler, null, EventArgs.Empty), f => { forms.Add(f.GetType().Name); return DialogResult.Cancel; });
+            }
+            Assert.Equal(new[] { "HSEProtocols2Form", "RatingsForm", "DeadlinesForm", "AuditFunctionsForm" }, forms);
+            Close(form);
+        }
+    }
+}
