@@ -64,6 +64,7 @@ namespace SafetyAudit.Tests
             return file;
         }
 
+        // The messages shown while the file is opened with the password.
         static List<string> Open(MainForm form, string file, string password)
         {
             return Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
@@ -71,13 +72,14 @@ namespace SafetyAudit.Tests
                 if (f is PasswordForm)
                     f.Controls.Find("PasswordText", true)[0].Text = password;
                 return DialogResult.OK;
-            });
+            }).Where(d => !d.StartsWith("Password:")).ToList();
         }
 
+        // Closes the file and the window (its question whether to exit is answered Yes).
         static void Close(MainForm form)
         {
             Ui.Call(form, "CloseFile");
-            form.Close();
+            Ui.Run(() => form.Close(), f => DialogResult.Yes);
         }
 
         [Fact]
@@ -114,7 +116,7 @@ namespace SafetyAudit.Tests
             Assert.Equal(new[] { "Safety Audit: The file " + text + " is not an audit file." }, Open(form, text, "secret"));
             Assert.False(DBHandler.isConnectedToDB());
             Assert.Empty(Ui.Field<TreeView>(form, "CompanyTree").Nodes);
-            form.Close();
+            Close(form);
         }
 
         [Fact]
@@ -193,7 +195,7 @@ namespace SafetyAudit.Tests
                 ToolStripItem test = button.DropDownItems.Cast<ToolStripItem>().First(i => (string)i.Tag == "TST");
                 Ui.Call(form, "SelectLanguageButton_DropDownItemClicked", button, new ToolStripItemClickedEventArgs(test));
                 Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
-                form.Close();
+                Close(form);
 
                 form = Start(dir);
                 Assert.Equal("TST", Ui.Field<string>(Globals, "CurrentLanguage"));
@@ -203,7 +205,7 @@ namespace SafetyAudit.Tests
             {
                 Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
                 Ui.Call(form, "ChangeLanguage", true);
-                form.Close();
+                Close(form);
             }
         }
 
@@ -225,7 +227,7 @@ namespace SafetyAudit.Tests
             finally
             {
                 Globals.GetField("CurrentFontSize").SetValue(null, 9f);
-                form.Close();
+                Close(form);
             }
         }
 
@@ -236,7 +238,8 @@ namespace SafetyAudit.Tests
             MainForm form = Start(dir);
             string file = MakeAuditFile(dir);
 
-            Assert.Equal(new[] { "SafetyAudit v1.0: " + Utils.AppMessage("1") },
+            // Without a file the form itself gives message 1 and closes.
+            Assert.Contains("SafetyAudit v1.0: " + Utils.AppMessage("1"),
                 Ui.Run(() => Ui.Call(form, "RatingsButton_Click", null, EventArgs.Empty)));
 
             Open(form, file, "secret");
