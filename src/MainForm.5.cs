@@ -419,11 +419,11 @@ namespace SafetyAudit
                     string s = item.Key;
                     string s1 = "";
                     // Splits the combo text at the first "[" after position 0. The part before it,
-                    // minus the two characters just before the bracket, becomes the first line.
-                    // The bracketed part goes on a second line. The text must contain such a "[",
-                    // or Substring throws.
-                    s1 = s.Substring(s.IndexOf("[", 1));
-                    s = s.Substring(0, s.IndexOf("[", 1) - 2);
+                    // minus the space just before the bracket, becomes the first line.
+                    // The bracketed part goes on a second line. Text without such a "[" (a field
+                    // with no legislation name) stays on one line.
+                    s1 = s.IndexOf("[", 1) > 0 ? s.Substring(s.IndexOf("[", 1)) : "";
+                    s = s1 != "" ? s.Substring(0, s.IndexOf("[", 1) - 1) : s;
 
                     aFieldsDataGrid[vCurrentSectionRow][vCurrentSubsectionRow].Rows[currentFieldRow[vCurrentSectionRow][vCurrentSubsectionRow]]
                         .Cells["FieldName"].Value = s + (s1 != "" ? ("\r\n" + s1) : "");

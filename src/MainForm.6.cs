@@ -76,6 +76,8 @@ namespace SafetyAudit
             if (enabled) {
                 auditSectionTextBox.Click += new EventHandler(aSectionTextBox_Click);
                 auditSectionTextBox.Enter += new EventHandler(aSectionTextBox_Enter);
+                // Mono's TextBox keeps its own edit menu, which would be shown instead of the strip.
+                auditSectionTextBox.ContextMenu = null;
                 auditSectionTextBox.ContextMenuStrip = new ContextMenuStrip();
                 auditSectionTextBox.ContextMenuStrip.Items.Add(new System.Windows.Forms.ToolStripMenuItem(
                         Utils.AppLabel("Delete", "136"), null, MenuDeleteASectionHandler, sectionInd.ToString()));
@@ -218,6 +220,7 @@ namespace SafetyAudit
             if (enabled) {
                 auditSubsectionTextBox.Click += new EventHandler(aSubsectionTextBox_Click);
                 auditSubsectionTextBox.Enter += new EventHandler(aSubsectionTextBox_Enter);
+                auditSubsectionTextBox.ContextMenu = null;
                 auditSubsectionTextBox.ContextMenuStrip = new ContextMenuStrip();
                 auditSubsectionTextBox.ContextMenuStrip.Items.Add(new System.Windows.Forms.ToolStripMenuItem(
                         Utils.AppLabel("Delete", "136"), null, MenuDeleteASubsectionHandler,
