@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
@@ -16,24 +17,47 @@ namespace SafetyAudit.Tests
     public class AuditEditingTests
     {
         static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
-        int siteId;
+        int siteId, auditId;
+        string file;
+        bool auditWithField;
 
         /// <summary>
-        /// A new audit file with a site, an audit function, and the sections Fire safety (subsections
-        /// Exits, Extinguishers, the field Exit signs) and Electrical.
+        /// The main window with its folders in a new folder, then the audit file made there and
+        /// opened with its password. The constructor stops where it lists the language folder next
+        /// to the running executable (here the test runner), so its remaining steps are taken here
+        /// as it takes them; showing the window runs its Load (the activation dialog is cancelled).
         /// </summary>
-        string MakeFile()
+        MainForm Open()
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            string file = Path.Combine(dir, "test.mfsa");
-            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "Resources", "SATemplateDB.mfsa"), file);
+            string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
+            File.Copy(Path.Combine(exeDir, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
+            File.Copy(Path.Combine(exeDir, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
+            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
+                Globals.GetField(name).SetValue(null, dir);
+            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
             Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.None);
-            Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
-            var langs = (Collection<LanguageType>)Globals.GetField("AllLangs").GetValue(null);
-            langs.Clear();
-            langs.Add(new LanguageType("ENG", "ENG", "English", 1, "ENG.png", 0));
-            Assert.True(DBHandler.CreateDB(file, "ENG", new SettingsType("ENG", "ENG", "Owner", "Contract", "admin", "user", true, null, 0)));
+            var form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            try
+            {
+                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
+            }
+            catch (TargetInvocationException)
+            {
+                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
+                    new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
+                Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
+                Ui.Call(form, "ChangeLanguage", true);
+                Ui.Call(form, "SetFont");
+            }
+            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+
+            // The file: a site, an audit function, and the sections Fire safety (subsections Exits,
+            // Extinguishers, the field Exit signs) and Electrical.
+            file = Path.Combine(dir, "test.mfsa");
+            File.Copy(Path.Combine(exeDir, "Resources", "SATemplateDB.mfsa"), file);
+            Assert.True(DBHandler.CreateDB(file, "ENG", new SettingsType("ENG", "ENG", "Owner", "Contract", Utils.Enc("admin"), Utils.Enc("user"), true, null, 0)));
             int lm;
             int contractId = DBHandler.getMaxNodeId();
             DBHandler.insertCompanyNode(new StructureNodeType(contractId + 1, "ENG", "Project", "", "", "", "", contractId, StructureLevelType.Project, 0), out lm);
@@ -45,44 +69,36 @@ namespace SafetyAudit.Tests
             DBHandler.insertSubsection(1, 1, "ENG", "Exits", out lm);
             DBHandler.insertSubsection(1, 2, "ENG", "Extinguishers", out lm);
             DBHandler.insertSSField(new SSFieldType(1, 1, 1, "ENG", 0, DateTime.Today, "Exit signs", "", "", "", 0, 0, 0, true, ""), out lm);
-            return file;
-        }
+            if (auditWithField)
+            {
+                var audit = new AuditType(0, siteId, "ENG", 1, DateTime.Today, DateTime.Today, LegislationUsedType.National, "", "", "", 0);
+                DBHandler.insertAudit(ref audit, true);
+                auditId = audit.Id;
+                DBHandler.insertAuditSection(auditId, 1, ref lm, true);
+                DBHandler.insertAuditSubsection(auditId, 1, 1, ref lm, true);
+                var field = new AuditFieldType(0, auditId, 1, 1, 1, 0, "", 0, "", 0, "ENG", "Blocked", "", "", "", 0, 0, "");
+                DBHandler.insertAuditField(ref field, true);
+            }
+            DBHandler.disconnectFromDB();
 
-        /// <summary>
-        /// The main window on the open file: its designer controls, the combo boxes the constructor
-        /// makes and MainForm_Load, then the company tree as opening a file builds it. The rest of
-        /// the constructor copies files next to the executable, which under the runner is the runner.
-        /// </summary>
-        static MainForm Open(string file)
-        {
-            string dir = Path.GetDirectoryName(file);
-            foreach (string name in new[] { "ActivationFile", "OldActivationFile", "DeactivationFile" })
-                Globals.GetField(name).SetValue(null, Path.Combine(dir, name));
-            Globals.GetField("AppDocumentsDir").SetValue(null, dir);
-            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
-            MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
-
-            var form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
-            typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(form, null);
-            Ui.Call(form, "InitializeComponent");
-            foreach (string name in new[] { "aSectionComboBox", "aSubsectionComboBox", "aFieldsComboBox", "aRatingsComboBox" })
-                Set(form, name, new ComboBox());
-            Set(form, "AddSubsectionButton", new Collection<Button>());
-            Set(form, "ratingDeadlines", new Dictionary<int, int>());
-            Set(form, "str", Activator.CreateInstance(typeof(Utils).Assembly.GetType("SafetyAudit.CompanyStructure")));
-            Ui.Run(() => Ui.Call(form, "MainForm_Load", form, EventArgs.Empty));
-
-            Globals.GetField("Settings").SetValue(null, DBHandler.readSettings("ENG"));
-            Globals.GetField("AllFileLangs").SetValue(null, DBHandler.readLanguages("ENG"));
-            Ui.Call(form, "BuildCompanyTree", false);
-            Assert.NotEqual(IntPtr.Zero, Ui.Field<TreeView>(form, "CompanyTree").Handle);
+            OpenFile(form);
             return form;
         }
 
-        static void Set(object target, string name, object value)
+        void OpenFile(MainForm form)
         {
-            typeof(MainForm).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+            Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = "user";
+                return DialogResult.OK;
+            });
+        }
+
+        // Closes the window as the user does (the question whether to exit is answered Yes).
+        static void Close(MainForm form)
+        {
+            Ui.Run(() => form.Close(), f => DialogResult.Yes);
         }
 
         static TreeNode Node(MainForm form, int level)
@@ -93,42 +109,28 @@ namespace SafetyAudit.Tests
             return node;
         }
 
-        int InsertAudit()
-        {
-            var audit = new AuditType(0, siteId, "ENG", 1, DateTime.Today, DateTime.Today, LegislationUsedType.National, "", "", "", 0);
-            Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAudit(ref audit, true));
-            return audit.Id;
-        }
-
-        static MainForm OpenAudit(string file)
-        {
-            MainForm form = Open(file);
-            Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = Node(form, 3);
-            return form;
-        }
-
         // J13: "Insert Audit" on a site, fill in the general data, Insert: the audit is stored and
         // its new node is selected and shown.
         [Fact]
         public void InsertAudit_StoresItAndSelectsItsNode()
         {
-            MainForm form = Open(MakeFile());
+            MainForm form = Open();
             TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
             tree.SelectedNode = Node(form, 2);
             Ui.Call(form, "MenuInsertAuditHandler", null, EventArgs.Empty);
             Ui.Field<TextBox>(form, "AuditeeTextBox").Text = "Site manager";
             Ui.Field<ComboBox>(form, "LegislationComboBox").SelectedItem = LegislationUsedType.European;
-            Ui.Call(form, "AuditInsertButton_Click", null, EventArgs.Empty);
+            Ui.Field<Button>(form, "AuditInsertButton").PerformClick();
 
-            AuditType stored = DBHandler.readAudits("ENG", " NodeId=" + siteId + " ").Single();
-            stored = DBHandler.getAudit(stored.Id, "ENG");
+            AuditType stored = DBHandler.getAudit(Utils.GetTreeNodeId(tree.SelectedNode), "ENG");
+            Assert.Equal(3, tree.SelectedNode.Level);
+            Assert.Equal(siteId, stored.NodeId);
             Assert.Equal(1, stored.AuditNum);
             Assert.Equal("Site manager", stored.Auditee);
             Assert.Equal(LegislationUsedType.European, stored.LegislationUsed);
-            Assert.Equal(3, tree.SelectedNode.Level);
-            Assert.Equal(stored.Id, Utils.GetTreeNodeId(tree.SelectedNode));
-            Assert.Equal(stored.Id, Ui.Field<int>(typeof(MainForm), "currentAuditId"));
+            Assert.Equal("1", Ui.Field<Label>(form, "AuditNumberText").Text);
             Assert.False(Ui.Field<Button>(form, "AuditInsertButton").Visible);
+            Close(form);
         }
 
         // J15: a change of the general data is saved when the user leaves the audit, and is there
@@ -136,16 +138,18 @@ namespace SafetyAudit.Tests
         [Fact]
         public void GeneralData_SavedOnLeavingTheAudit_SurvivesReopen()
         {
-            string file = MakeFile();
-            int auditId = InsertAudit();
-            MainForm form = OpenAudit(file);
-            Assert.Equal("1", Ui.Field<Label>(form, "AuditNumberText").Text);
+            auditWithField = true;
+            MainForm form = Open();
+            TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
+            tree.SelectedNode = Node(form, 3);
             Ui.Field<TextBox>(form, "WeatherConditionsTextBox").Text = "Rain";
-            Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = Node(form, 2);
+            tree.SelectedNode = Node(form, 2);
 
-            DBHandler.disconnectFromDB();
-            Assert.True(DBHandler.connectToDB(file));
-            Assert.Equal("Rain", DBHandler.getAudit(auditId, "ENG").WeatherConditions);
+            Ui.Call(form, "CloseFile");
+            OpenFile(form);
+            tree.SelectedNode = Node(form, 3);
+            Assert.Equal("Rain", Ui.Field<TextBox>(form, "WeatherConditionsTextBox").Text);
+            Close(form);
         }
 
         // J17: a section and a subsection are picked for the audit's blank rows, then deleted
@@ -153,9 +157,12 @@ namespace SafetyAudit.Tests
         [Fact]
         public void SectionAndSubsection_AddedByPicker_DeletedByMenu()
         {
-            string file = MakeFile();
-            int auditId = InsertAudit();
-            MainForm form = OpenAudit(file);
+            MainForm form = Open();
+            Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = Node(form, 2);
+            Ui.Call(form, "MenuInsertAuditHandler", null, EventArgs.Empty);
+            Ui.Call(form, "AuditInsertButton_Click", null, EventArgs.Empty);
+            int id = Ui.Field<int>(typeof(MainForm), "currentAuditId");
+
             ComboBox sections = Ui.Field<ComboBox>(form, "aSectionComboBox");
             Ui.Call(form, "aSectionTextBox_Click", Ui.Field<Collection<TextBox>>(form, "aSectionTextBox")[0], EventArgs.Empty);
             Assert.Equal(new[] { "Electrical", "Fire safety" }, sections.Items.Cast<KeyValuePair<string, int>>().Select(i => i.Key));
@@ -167,36 +174,34 @@ namespace SafetyAudit.Tests
             Ui.Call(form, "aSubsectionTextBox_Click", Ui.Field<Collection<Collection<TextBox>>>(form, "aSubsectionTextBox")[0][0], EventArgs.Empty);
             subsections.SelectedIndex = subsections.FindStringExact("Exits");
             Ui.Call(form, "aSubsectionComboBox_SelectedIndexChanged", subsections, EventArgs.Empty);
-            Assert.Equal("Exits", DBHandler.readAuditSubsections(auditId, 1, "ENG").Single().SubsectionName);
+            Assert.Equal("Exits", DBHandler.readAuditSubsections(id, 1, "ENG").Single().SubsectionName);
             Assert.Equal("Exits", Ui.Field<Collection<Collection<TextBox>>>(form, "aSubsectionTextBox")[0][0].Text);
 
             var dialogs = Ui.Run(() => Ui.Call(form, "MenuDeleteASubsectionHandler", new ToolStripMenuItem("", null, null, "0|0"), EventArgs.Empty), f => DialogResult.Yes);
-            Assert.Single(dialogs);
-            Assert.Empty(DBHandler.readAuditSubsections(auditId, 1, "ENG"));
+            Assert.Equal(new[] { "Safety Audit: Delete the selected subsection with its fields?" }, dialogs);
+            Assert.Empty(DBHandler.readAuditSubsections(id, 1, "ENG"));
             Ui.Run(() => Ui.Call(form, "MenuDeleteASectionHandler", new ToolStripMenuItem("", null, null, "0"), EventArgs.Empty), f => DialogResult.Yes);
-            Assert.Empty(DBHandler.readAuditSections(auditId, "ENG"));
+            Assert.Empty(DBHandler.readAuditSections(id, "ENG"));
+            Assert.Equal("", Ui.Field<Collection<TextBox>>(form, "aSectionTextBox")[0].Text);
+            Close(form);
         }
 
         // J18: "Delete" on a stored field row asks, removes the field from the audit and drops the row.
         [Fact]
         public void FieldRow_DeletedAfterConfirmation()
         {
-            string file = MakeFile();
-            int auditId = InsertAudit();
-            int lm = 0;
-            DBHandler.insertAuditSection(auditId, 1, ref lm, true);
-            DBHandler.insertAuditSubsection(auditId, 1, 1, ref lm, true);
-            var field = new AuditFieldType(0, auditId, 1, 1, 1, 0, "", 0, "", 0, "ENG", "Blocked", "", "", "", 0, 0, "");
-            Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAuditField(ref field, true));
-            MainForm form = OpenAudit(file);
+            auditWithField = true;
+            MainForm form = Open();
+            Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = Node(form, 3);
             DataGridView grid = Ui.Field<Collection<Collection<DataGridView>>>(form, "aFieldsDataGrid")[0][0];
             Assert.Equal("Blocked", grid.Rows[0].Cells["Findings"].Value);
             grid.CurrentCell = grid.Rows[0].Cells["Findings"];
 
             var dialogs = Ui.Run(() => Ui.Call(form, "MenuDeleteAFieldHandler", new ToolStripMenuItem("", null, null, "0|0"), EventArgs.Empty), f => DialogResult.Yes);
-            Assert.Single(dialogs);
+            Assert.StartsWith("Safety Audit: Remove the field \"Exit signs", dialogs.Single());
             Assert.Empty(DBHandler.readAuditFields(auditId, 1, 1, "ENG"));
             Assert.Equal(1, grid.Rows.Count);
+            Close(form);
         }
     }
 }
