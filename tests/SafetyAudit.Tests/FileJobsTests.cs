@@ -26,31 +26,33 @@ namespace SafetyAudit.Tests
             return dir;
         }
 
-        // The main window with its per-user and public folders in dir. The constructor stops where it
-        // lists the language folder next to the running executable (here the test runner), so its
-        // remaining steps are taken here as it takes them; then the window is shown (its Load runs
-        // the activation check, whose dialog is cancelled).
-        static MainForm Start(string dir)
+        // The main window, started as the program starts it, with its per-user and public folders in
+        // dir; showing it runs its Load and so the activation check, whose dialog is cancelled.
+        static MainForm Start(string dir, List<string> dialogs = null)
         {
             Globals.GetField("AppDocumentsDir").SetValue(null, dir);
             Globals.GetField("PublicAppDocumentsDir").SetValue(null, dir);
             Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
-            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
-            try
-            {
-                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
-            }
-            catch (TargetInvocationException)
-            {
-                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap
-                    { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
-                Globals.GetField("CurrentLanguage").SetValue(null, MainForm.configManager.AppSettings.Settings["Lang"].Value);
-                Globals.GetField("CurrentFontSize").SetValue(null, float.Parse(MainForm.configManager.AppSettings.Settings["FontSize"].Value));
-                Ui.Call(form, "ChangeLanguage", true);
-                Ui.Call(form, "SetFont");
-            }
-            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            MainForm form = new MainForm("");
+            List<string> shown = Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            dialogs?.AddRange(shown);
             return form;
+        }
+
+        [Fact]
+        public void Start_ShowsTheLabelledWindowBehindTheActivationCheck()
+        {
+            var dialogs = new List<string>();
+            MainForm form = Start(TempDir(), dialogs);
+
+            Assert.Single(dialogs);
+            Assert.StartsWith("Application Activation", dialogs[0]);
+            Assert.Equal("SafetyAudit v1.0", form.Text);
+            Assert.Equal("Open", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
+            ToolStripStatusLabel status = Ui.Field<ToolStripStatusLabel>(form, "ActivationStatusLabel");
+            Assert.StartsWith("Status: Not activated yet", status.Text);
+            Assert.True(status.IsLink);
+            Close(form);
         }
 
         // An audit file with the contract "Contract A", user password "secret", admin password "admin".
