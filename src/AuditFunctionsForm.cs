@@ -41,6 +41,7 @@ namespace SafetyAudit
         public AuditFunctionsForm()
         {
             InitializeComponent();
+            MonoGrid.Attach(AuditFunctionsDataGrid, DataGridView_CellValueChanged);
         }
 
         private void FillGrid()
@@ -922,6 +923,7 @@ namespace SafetyAudit
                                         // level, and those two are only saved once a FunctionId
                                         // exists.
                                         AuditFunctionsDataGrid.CurrentCell = AuditFunctionsDataGrid.Rows[row].Cells[col];
+                                        origCellValue = "";
                                         if (AuditFunctionsDataGrid.Columns[col].Name != "ApprovalHierarchy")
                                         {
                                             if (fields[col] != "")

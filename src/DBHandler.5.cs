@@ -347,7 +347,7 @@ namespace SafetyAudit
                                ", FieldId" +
                                ", LangCode" +
                                ", Version + 1" +
-                               ", \"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"" +
+                               ", \"" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\"" +
                                ", Description" +
                                ", Legislation" +
                                ", Citation" +

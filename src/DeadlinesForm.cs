@@ -41,6 +41,7 @@ namespace SafetyAudit
         public DeadlinesForm()
             {
             InitializeComponent();
+            MonoGrid.Attach(DeadlinesDataGrid, DataGridView_CellValueChanged);
             }
 
         // ----------------------------------
@@ -742,6 +743,7 @@ namespace SafetyAudit
                                     for (int i = 0; i < details.Length - 2; i++)
                                         {
                                         DeadlinesDataGrid.CurrentCell = DeadlinesDataGrid.Rows[rr].Cells[i];
+                                        origCellValue = "";
                                         DeadlinesDataGrid.Rows[rr].Cells[i].Value = details[i];
                                         DeadlinesDataGrid.NotifyCurrentCellDirty(true);
                                         DeadlinesDataGrid.EndEdit();

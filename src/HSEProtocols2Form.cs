@@ -37,6 +37,9 @@ namespace SafetyAudit {
         /// </summary>
         public HSEProtocols2Form() {
             InitializeComponent();
+            MonoGrid.Attach(SectionsDataGrid, SectionsDataGrid_CellValueChanged);
+            MonoGrid.Attach(SubsectionsDataGrid, SubsectionsDataGrid_CellValueChanged);
+            MonoGrid.Attach(FieldsDataGrid, FieldsDataGrid_CellValueChanged);
         }
 
         /// <summary>
@@ -1306,6 +1309,12 @@ namespace SafetyAudit {
                         // changes, carrying the names buffered so far under the previous id. The
                         // last record is added to the buffer first and written under its own id.
                         if (hse.Equals(lHse)) {
+                            // The last record starts a new section: the previous one is written first.
+                            if (hse.SectionId != wSId) {
+                                wrOut.Add((wSId > 99 ? wSId.ToString() : wSId.ToString().PadLeft(2, '0')) + "\t" + wsEng + "\t" + wsResult);
+                                wsEng = "";
+                                wsResult = "";
+                            }
                             dataLine = hse.SectionId > 99 ? hse.SectionId.ToString() : hse.SectionId.ToString().PadLeft(2, '0');
                             if (hse.LangCode == "ENG") {
                                 wsEng = hse.Name;
@@ -1349,6 +1358,11 @@ namespace SafetyAudit {
                         wsSId = "";
                         wsPId = "";
                         if (hsp.Equals(lHsp)) {
+                            if (hsp.SectionId != wSId || hsp.SubsectionId != wpId) {
+                                wrOut.Add((wSId > 99 ? wSId.ToString() : wSId.ToString().PadLeft(2, '0')) + "\t" + (wpId > 99 ? wpId.ToString() : wpId.ToString().PadLeft(2, '0')) + "\t" + wsEng + "\t" + wsResult);
+                                wsEng = "";
+                                wsResult = "";
+                            }
                             wsSId = hsp.SectionId > 99 ? hsp.SectionId.ToString() : hsp.SectionId.ToString().PadLeft(2, '0');
                             wsPId = hsp.SubsectionId > 99 ? hsp.SubsectionId.ToString() : hsp.SubsectionId.ToString().PadLeft(2, '0');
                             if (hsp.LangCode == "ENG") {
@@ -1401,6 +1415,16 @@ namespace SafetyAudit {
                         wsPId = "";
                         wsFId = "";
                         if (hsf.Equals(lHsf)) {
+                            if (hsf.SectionId != wSId || hsf.SubsectionId != wpId || hsf.FieldId != wfId) {
+                                wrOut.Add((wSId > 99 ? wSId.ToString() : wSId.ToString().PadLeft(2, '0')) + "\t" + (wpId > 99 ? wpId.ToString() : wpId.ToString().PadLeft(2, '0')) + "\t" + (wfId > 99 ? wfId.ToString() : wfId.ToString().PadLeft(2, '0')) + "\t" + wsEng + "\t" + wsEngLeg + "\t" + wsEngCit + "\t" + wsResult + "\t" + wsResLeg + "\t" + wsResCit + "\t" + wsEULeg);
+                                wsEng = "";
+                                wsEngLeg = "";
+                                wsEngCit = "";
+                                wsResult = "";
+                                wsResLeg = "";
+                                wsResCit = "";
+                                wsEULeg = hsf.EULegislation;
+                            }
                             wsSId = hsf.SectionId > 99 ? hsf.SectionId.ToString() : hsf.SectionId.ToString().PadLeft(2, '0');
                             wsPId = hsf.SubsectionId > 99 ? hsf.SubsectionId.ToString() : hsf.SubsectionId.ToString().PadLeft(2, '0');
                             wsFId = hsf.FieldId > 99 ? hsf.FieldId.ToString() : hsf.FieldId.ToString().PadLeft(2, '0');
@@ -1565,13 +1589,13 @@ namespace SafetyAudit {
                         while (ln < linesIn.Length && linesIn[ln].Substring(0, 1) != "#") {
                             // This first pass only checks the file. Nothing is written to the
                             // database until all three blocks pass, so a malformed file leaves the
-                            // data unchanged. The expected number of values per line is the grid's
-                            // column count minus one. With only English and the legislation
-                            // language, the Sections grid has 4 columns (SectionNr, two languages,
-                            // hidden SectionId), so each line carries 3 values: number, English
-                            // text and legislation-language text.
+                            // data unchanged. The expected number of values per line is the number
+                            // the export writes, also when the legislation language is English. With
+                            // English and another legislation language, the Sections grid has 4
+                            // columns (SectionNr, two languages, hidden SectionId), and each line
+                            // carries 3 values: number, English text and legislation-language text.
                             string[] data = linesIn[ln].Split(new char[] { '\t' });
-                            if (data.Length != SectionsDataGrid.Columns.Count - 1 ||
+                            if (data.Length != 3 ||
                                 !int.TryParse(data[0], out checkSecId)) {
                                 MessageBox.Show(Utils.AppMessage("139"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 return;
@@ -1585,7 +1609,7 @@ namespace SafetyAudit {
                             // Subsection lines carry 4 values (section nr, subsection nr, English,
                             // legislation language), one fewer than the 5 columns of the
                             // Subsections grid.
-                            if (data.Length != SubsectionsDataGrid.Columns.Count - 1 ||
+                            if (data.Length != 4 ||
                                 !int.TryParse(data[0], out checkSecId) ||
                                 !int.TryParse(data[1], out checkSubsecId)) {
                                 MessageBox.Show(Utils.AppMessage("139"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -1600,7 +1624,7 @@ namespace SafetyAudit {
                             // legislation and citation, then the same three for the legislation
                             // language, then the EU legislation. The Fields grid has 11 columns in
                             // the two-language layout.
-                            if (data.Length != FieldsDataGrid.Columns.Count - 1 ||
+                            if (data.Length != 10 ||
                                 !int.TryParse(data[0], out checkSecId) ||
                                 !int.TryParse(data[1], out checkSubsecId) ||
                                 !int.TryParse(data[2], out checkFldId)) {
@@ -1641,12 +1665,12 @@ namespace SafetyAudit {
                                     if (civSeek == null) {
                                         civSave = DBHandler.insertSection(secId, language, data[i], out iTag, false);
                                     } else {
-                                        // Updates from the file are sent with a zero tag and the
-                                        // last argument false. Grid edits send the cell's stored
-                                        // tag and true.
+                                        // Updates from the file are sent with the stored record's
+                                        // tag and the last argument false. Grid edits send the
+                                        // cell's stored tag and true.
                                         civSave = DBHandler.updateSection(
                                             new SafetyAuditTypes.SectionType(secId, language, 0, Globals.MinDate,
-                                            data[i], 0), out iTag, false);
+                                            data[i], civSeek.LastModified), out iTag, false);
                                     }
                                     if (civSave != SafetyAuditTypes.RecordUpdateStateType.Successful) {
                                         if (civSave == SafetyAuditTypes.RecordUpdateStateType.Unsuccessful) {
@@ -1682,7 +1706,7 @@ namespace SafetyAudit {
                                     } else {
                                         ipSave = DBHandler.updateSubsection(
                                             new SafetyAuditTypes.SubsectionType(secId, subsecId, language,
-                                                0, Globals.MinDate, data[i], 0), out iTag, false);
+                                                0, Globals.MinDate, data[i], ipSeek.LastModified), out iTag, false);
                                     }
                                     if (ipSave != SafetyAuditTypes.RecordUpdateStateType.Successful) {
                                         if (ipSave == SafetyAuditTypes.RecordUpdateStateType.Unsuccessful) {

@@ -34,6 +34,9 @@ namespace SafetyAudit
         public HSEProtocolsForm()
         {
             InitializeComponent();
+            MonoGrid.Attach(SectionsDataGrid, SectionsDataGrid_CellValueChanged);
+            MonoGrid.Attach(SubsectionsDataGrid, SubsectionsDataGrid_CellValueChanged);
+            MonoGrid.Attach(FieldsDataGrid, FieldsDataGrid_CellValueChanged);
         }
         //================================================================================================
         private void FillGrids()
@@ -1210,6 +1213,13 @@ namespace SafetyAudit
                         // written, because no later record will write it.
                         if (sect.Equals(lastSection))
                         {
+                            // The last record starts a new section: the previous one is written first.
+                            if (sect.SectionId != oldId)
+                            {
+                                allLines.Add((oldId > 99 ? oldId.ToString() : oldId.ToString().PadLeft(2, '0')) + ";" + englName + ";" + otheName);
+                                englName = "";
+                                otheName = "";
+                            }
                             number = sect.SectionId > 99 ? sect.SectionId.ToString() : sect.SectionId.ToString().PadLeft(2, '0');
                             if (sect.LangCode == "ENG")
                                 englName = sect.Name.Replace("\r\n", "%%%");    //escape cr-lf for export
@@ -1251,6 +1261,12 @@ namespace SafetyAudit
                     {
                         if (sect.Equals(lastSubsection))
                         {
+                            if (sect.SectionId != oldId || sect.SubsectionId != oldLowerId)
+                            {
+                                allLines.Add((oldId > 99 ? oldId.ToString() : oldId.ToString().PadLeft(2, '0')) + ";" + (oldLowerId > 99 ? oldLowerId.ToString() : oldLowerId.ToString().PadLeft(2, '0')) + ";" + englName + ";" + otheName);
+                                englName = "";
+                                otheName = "";
+                            }
                             number = sect.SectionId > 99 ? sect.SectionId.ToString() : sect.SectionId.ToString().PadLeft(2, '0');
                             lowerNumber = sect.SubsectionId > 99 ? sect.SubsectionId.ToString() : sect.SubsectionId.ToString().PadLeft(2, '0');
                             if (sect.LangCode == "ENG")
@@ -1425,10 +1441,10 @@ namespace SafetyAudit
                         while (colnr < fileLines.Length && fileLines[colnr].Substring(0, 1) != "#")   //part one of the file: SECTIONS
                         {
                             string[] lineItems = fileLines[colnr].Split(new char[] { ';' });
-                            // The expected item count is the grid's column count minus one. For
-                            // example, 4 sections columns give 3 items: "Nr;ENG;legislation". Only
-                            // the number is parsed in this pass.
-                            if (lineItems.Length != SectionsDataGrid.Columns.Count - 1 || !int.TryParse(lineItems[0], out sectionNr)) //number check, if no number conversion is possible
+                            // The expected item count is the 3 items of the export, the grid's
+                            // column count minus one with 4 sections columns: "Nr;ENG;legislation".
+                            // Only the number is parsed in this pass.
+                            if (lineItems.Length != 3 || !int.TryParse(lineItems[0], out sectionNr)) //number check, if no number conversion is possible
                             {
                                 MessageBox.Show(Utils.AppMessage("139"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 return;
@@ -1444,7 +1460,7 @@ namespace SafetyAudit
                             string[] lineItems = fileLines[colnr].Split(new char[] { ';' });
                             // 5 subsections columns give 4 items:
                             // "section;subsection;ENG;legislation", with both numbers parsed.
-                            if (lineItems.Length != SubsectionsDataGrid.Columns.Count - 1 || !int.TryParse(lineItems[0], out sectionNr) || !int.TryParse(lineItems[1], out subsectionNr)) //number check, if no number conversion is possible
+                            if (lineItems.Length != 4 || !int.TryParse(lineItems[0], out sectionNr) || !int.TryParse(lineItems[1], out subsectionNr)) //number check, if no number conversion is possible
                             {
                                 MessageBox.Show(Utils.AppMessage("139"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 return;

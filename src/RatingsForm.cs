@@ -42,6 +42,7 @@ namespace SafetyAudit
         public RatingsForm()
         {
             this.InitializeComponent();
+            MonoGrid.Attach(RatingsDataGrid, DataGridView_CellValueChanged);
         }
 
         private void FillGrid()

@@ -1,0 +1,90 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace SafetyAudit
+{
+    /// <summary>
+    /// Three differences of Mono's DataGridView from .NET that the master data grids run into:
+    /// - it counts its last row as the new row and reads the cells of that row as empty
+    ///   (DefaultNewRowValue), also while a value typed or set there is being committed; .NET reads
+    ///   the stored value and makes the row an ordinary one as soon as it is edited. The
+    ///   CellValueChanged handlers, which save the first value of a new record, would see nothing;
+    /// - its check box cell shows and toggles only bool values and ignores TrueValue/FalseValue,
+    ///   while the grids store the strings "True" and "False" there;
+    /// - it leaves a grid without a current cell, where .NET makes the first displayed cell current
+    ///   (the new row's, in an empty grid) once the grid has columns and rows; the forms read
+    ///   CurrentRow of a grid they have just filled.
+    /// Attach puts a handler ahead of the form's own CellValueChanged handler that, under Mono
+    /// only, makes the new row an ordinary row the way Mono's EndEdit does afterwards once a
+    /// non-empty value lands in it, and keeps a check box value equal to TrueValue or FalseValue
+    /// as the bool it stands for ("True".ToString() and true.ToString() read the same); and it
+    /// makes the first cell current in a grid without one when rows are added or removed (without
+    /// the RowEnter and CellEnter events, which .NET raises while the form still builds the grid).
+    /// </summary>
+    internal static class MonoGrid
+    {
+        // Members of Mono's DataGridView and DataGridViewCell (absent under .NET).
+        private static readonly FieldInfo editingRow = typeof(DataGridView).GetField("editing_row", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo newRowEditing = typeof(DataGridView).GetField("new_row_editing", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo prepareEditingRow = typeof(DataGridView).GetMethod("PrepareEditingRow", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo cellValue = typeof(DataGridViewCell).GetField("valuex", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo currentCell = typeof(DataGridView).GetField("currentCell", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly FieldInfo currentCellAddress = typeof(DataGridView).GetField("currentCellAddress", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        public static void Attach(DataGridView grid, DataGridViewCellEventHandler cellValueChanged)
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                return;
+            }
+            grid.CellValueChanged -= cellValueChanged;
+            grid.CellValueChanged += CellValueChanged;
+            grid.CellValueChanged += cellValueChanged;
+            grid.RowsAdded += MakeFirstCellCurrent;
+            grid.RowsRemoved += MakeFirstCellCurrent;
+        }
+
+        private static void MakeFirstCellCurrent(object sender, EventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            if (grid.CurrentCell != null || grid.Rows.Count == 0)
+            {
+                return;
+            }
+            foreach (DataGridViewColumn column in grid.Columns)
+            {
+                if (column.Visible)
+                {
+                    // Set without the events of CurrentCell, which Mono raises halfway through
+                    // building the new row.
+                    currentCell.SetValue(grid, grid.Rows[0].Cells[column.Index]);
+                    currentCellAddress.SetValue(grid, new System.Drawing.Point(column.Index, 0));
+                    break;
+                }
+            }
+        }
+
+        private static void CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            if (e.RowIndex < 0 || e.ColumnIndex < 0)
+            {
+                return;
+            }
+            DataGridViewCell cell = grid.Rows[e.RowIndex].Cells[e.ColumnIndex];
+            object value = cellValue.GetValue(cell);
+            DataGridViewCheckBoxCell check = cell as DataGridViewCheckBoxCell;
+            if (check != null && value != null && (value.Equals(check.TrueValue) || value.Equals(check.FalseValue)))
+            {
+                cellValue.SetValue(cell, value.Equals(check.TrueValue));
+            }
+            if (e.RowIndex == grid.NewRowIndex && value != null && value.ToString() != "")
+            {
+                editingRow.SetValue(grid, null);
+                newRowEditing.SetValue(grid, false);
+                prepareEditingRow.Invoke(grid, new object[] { true, false });
+            }
+        }
+    }
+}
