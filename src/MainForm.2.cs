@@ -146,23 +146,23 @@ namespace SafetyAudit
             // Each option is switched on only by the exact string "T". A null, "t", "True" or any
             // other text leaves the field at whatever value it already holds, because nothing here
             // sets it to false.
-            if (ConfigurationManager.AppSettings["OptionCopyFindings"] == "T")
+            if (configManager.AppSettings.Settings["OptionCopyFindings"].Value == "T")
             {
                 optionCopyFindings = true;
             }
-            if (ConfigurationManager.AppSettings["OptionCopyRatings"] == "T")
+            if (configManager.AppSettings.Settings["OptionCopyRatings"].Value == "T")
             {
                 optionCopyRatings = true;
             }
-            if (ConfigurationManager.AppSettings["OptionCopyRecommendations"] == "T")
+            if (configManager.AppSettings.Settings["OptionCopyRecommendations"].Value == "T")
             {
                 optionCopyRecommendations = true;
             }
-            if (ConfigurationManager.AppSettings["OptionCopyComments"] == "T")
+            if (configManager.AppSettings.Settings["OptionCopyComments"].Value == "T")
             {
                 optionCopyComments = true;
             }
-            if (ConfigurationManager.AppSettings["OptionCopyAttachments"] == "T")
+            if (configManager.AppSettings.Settings["OptionCopyAttachments"].Value == "T")
             {
                 optionCopyAttachments = true;
             }
