@@ -76,6 +76,8 @@ namespace SafetyAudit
             if (enabled) {
                 auditSectionTextBox.Click += new EventHandler(aSectionTextBox_Click);
                 auditSectionTextBox.Enter += new EventHandler(aSectionTextBox_Enter);
+                // Mono's TextBox keeps its own edit menu, which would be shown instead of the strip.
+                auditSectionTextBox.ContextMenu = null;
                 auditSectionTextBox.ContextMenuStrip = new ContextMenuStrip();
                 auditSectionTextBox.ContextMenuStrip.Items.Add(new System.Windows.Forms.ToolStripMenuItem(
                         Utils.AppLabel("Delete", "136"), null, MenuDeleteASectionHandler, sectionInd.ToString()));
@@ -214,10 +216,11 @@ namespace SafetyAudit
             auditSubsectionTextBox.BackColor = Color.White;
             auditSubsectionTextBox.Font = new Font("Microsoft Sans Serif", Globals.CurrentFontSize,
                 FontStyle.Regular, GraphicsUnit.Point, ((byte)(161)));
-            auditSubsectionTextBox.Tag = sectionInd.ToString() + "|" + subsectionInd.ToString() + "|0";
+            auditSubsectionTextBox.Tag = sectionInd.ToString() + "|" + subsectionInd.ToString();
             if (enabled) {
                 auditSubsectionTextBox.Click += new EventHandler(aSubsectionTextBox_Click);
                 auditSubsectionTextBox.Enter += new EventHandler(aSubsectionTextBox_Enter);
+                auditSubsectionTextBox.ContextMenu = null;
                 auditSubsectionTextBox.ContextMenuStrip = new ContextMenuStrip();
                 auditSubsectionTextBox.ContextMenuStrip.Items.Add(new System.Windows.Forms.ToolStripMenuItem(
                         Utils.AppLabel("Delete", "136"), null, MenuDeleteASubsectionHandler,
