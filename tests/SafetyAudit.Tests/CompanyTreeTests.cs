@@ -1,6 +1,7 @@
 // Company tree: copy and paste of sites and audits, delete audit, the selection and the tooltips
 // across a rebuild, through the nodes' context menus on an audit file made behind the licence check.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -43,7 +44,7 @@ namespace SafetyAudit.Tests
         /// Right-clicks the node and clicks the item of its context menu; answer fills in and closes
         /// the dialogs that open. Returns the texts of the dialogs.
         /// </summary>
-        static System.Collections.Generic.List<string> Menu(MainForm form, TreeNode node, string item, Func<Form, DialogResult> answer = null)
+        static List<string> Menu(MainForm form, TreeNode node, string item, Func<Form, DialogResult> answer = null)
         {
             Ui.Call(form, "CompanyTree_NodeMouseClick", node.TreeView, new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0));
             return Ui.Run(() => node.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == item).PerformClick(), answer);
@@ -57,6 +58,7 @@ namespace SafetyAudit.Tests
             return node;
         }
 
+        // The tree as text: each node's text and image index, with its children in brackets.
         static string Texts(TreeNodeCollection nodes)
         {
             return string.Join(",", nodes.Cast<TreeNode>().Select(n => n.Text + n.ImageIndex + "(" + Texts(n.Nodes) + ")"));
