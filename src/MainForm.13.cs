@@ -118,7 +118,7 @@ namespace SafetyAudit
         private void SaveConfigValue(string key, string value)
         {
             configManager.AppSettings.Settings[key].Value = value;
-            configManager.Save(System.Configuration.ConfigurationSaveMode.Modified);
+            configManager.Save(System.Configuration.ConfigurationSaveMode.Full);
         }
 
         #endregion

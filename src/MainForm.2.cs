@@ -20,7 +20,7 @@ namespace SafetyAudit
             AddEventHandlers();
 
             // 2- Restore last SplitterDistance value
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["SplitDistance"], out splitterDistance))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["SplitDistance"].Value, out splitterDistance))
             {
                 // Used when the SplitDistance setting is missing or not an integer. TryParse sets
                 // the out value to 0 on failure, so this default must be assigned explicitly.
@@ -41,13 +41,13 @@ namespace SafetyAudit
             }
 
             // 4- Initialize last directory and file directory values
-            Globals.LastOpenDir = ConfigurationManager.AppSettings["LastOpenDir"];
+            Globals.LastOpenDir = configManager.AppSettings.Settings["LastOpenDir"].Value;
             // Either value is null when the key is absent from the config file, and callers
             // receive it that way.
-            Globals.LastLinkFileDir = ConfigurationManager.AppSettings["LastLinkFileDir"];
+            Globals.LastLinkFileDir = configManager.AppSettings.Settings["LastLinkFileDir"].Value;
             // A missing or non-numeric LogRecordsDisplayed gives 200. A stored value such as "0"
             // or "-5" parses successfully and is kept as is.
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["LogRecordsDisplayed"], out Globals.LogRecordsDisplayed))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["LogRecordsDisplayed"].Value, out Globals.LogRecordsDisplayed))
             {
                 Globals.LogRecordsDisplayed = 200;
             }
@@ -55,91 +55,91 @@ namespace SafetyAudit
             // Each column width below follows the same rule. A missing or unparsable setting falls
             // back to the literal default, and any integer that parses, including 0 or a negative,
             // is used unchanged.
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantFirstNameWidth"], out auditParticipantFirstNameWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantFirstNameWidth"].Value, out auditParticipantFirstNameWidth))
             {
                 auditParticipantFirstNameWidth = 120;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantLastNameWidth"], out auditParticipantLastNameWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantLastNameWidth"].Value, out auditParticipantLastNameWidth))
             {
                 auditParticipantLastNameWidth = 120;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantTitleWidth"], out auditParticipantTitleWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantTitleWidth"].Value, out auditParticipantTitleWidth))
             {
                 auditParticipantTitleWidth = 120;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantFromDateWidth"], out auditParticipantFromDateWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantFromDateWidth"].Value, out auditParticipantFromDateWidth))
             {
                 auditParticipantFromDateWidth = 100;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantToDateWidth"], out auditParticipantToDateWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantToDateWidth"].Value, out auditParticipantToDateWidth))
             {
                 auditParticipantToDateWidth = 100;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantCompanyWidth"], out auditParticipantCompanyWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantCompanyWidth"].Value, out auditParticipantCompanyWidth))
             {
                 auditParticipantCompanyWidth = 120;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditParticipantFunctionWidth"], out auditParticipantFunctionWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditParticipantFunctionWidth"].Value, out auditParticipantFunctionWidth))
             {
                 auditParticipantFunctionWidth = 120;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditSectionNameWidth"], out auditSectionNameWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditSectionNameWidth"].Value, out auditSectionNameWidth))
             {
                 auditSectionNameWidth = 200;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditSubsectionNameWidth"], out auditSubsectionNameWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditSubsectionNameWidth"].Value, out auditSubsectionNameWidth))
             {
                 auditSubsectionNameWidth = 250;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditFieldsPanelWidth"], out auditFieldsPanelWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditFieldsPanelWidth"].Value, out auditFieldsPanelWidth))
             {
                 auditFieldsPanelWidth = 700;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditFieldDescriptionWidth"], out auditFieldDescriptionWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditFieldDescriptionWidth"].Value, out auditFieldDescriptionWidth))
             {
                 auditFieldDescriptionWidth = 200;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditC1ComplianceWidth"], out auditC1ComplianceWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditC1ComplianceWidth"].Value, out auditC1ComplianceWidth))
             {
                 auditC1ComplianceWidth = 80;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditFindingsWidth"], out auditFindingsWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditFindingsWidth"].Value, out auditFindingsWidth))
             {
                 auditFindingsWidth = 250;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditC1ProgressWidth"], out auditC1ProgressWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditC1ProgressWidth"].Value, out auditC1ProgressWidth))
             {
                 auditC1ProgressWidth = 150;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditRatingWidth"], out auditRatingWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditRatingWidth"].Value, out auditRatingWidth))
             {
                 auditRatingWidth = 80;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditC1ResponsibleWidth"], out auditC1ResponsibleWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditC1ResponsibleWidth"].Value, out auditC1ResponsibleWidth))
             {
                 auditC1ResponsibleWidth = 150;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditC1DeadlineWidth"], out auditC1DeadlineWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditC1DeadlineWidth"].Value, out auditC1DeadlineWidth))
             {
                 auditC1DeadlineWidth = 120;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditC1CompletionDateWidth"], out auditC1CompletionDateWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditC1CompletionDateWidth"].Value, out auditC1CompletionDateWidth))
             {
                 auditC1CompletionDateWidth = 100;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditRecommendationWidth"], out auditRecommendationWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditRecommendationWidth"].Value, out auditRecommendationWidth))
             {
                 auditRecommendationWidth = 250;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditCommentsWidth"], out auditCommentsWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditCommentsWidth"].Value, out auditCommentsWidth))
             {
                 auditCommentsWidth = 150;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditReferencesWidth"], out auditReferencesWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditReferencesWidth"].Value, out auditReferencesWidth))
             {
                 auditReferencesWidth = 150;
             }
-            if (!Int32.TryParse(ConfigurationManager.AppSettings["AuditAttachmentsNumWidth"], out auditAttachmentsNumWidth))
+            if (!Int32.TryParse(configManager.AppSettings.Settings["AuditAttachmentsNumWidth"].Value, out auditAttachmentsNumWidth))
             {
                 auditAttachmentsNumWidth = 30;
             }
@@ -166,57 +166,57 @@ namespace SafetyAudit
             {
                 optionCopyAttachments = true;
             }
-            if (ConfigurationManager.AppSettings["OptionIncludeRecommendations"] == "T")
+            if (configManager.AppSettings.Settings["OptionIncludeRecommendations"].Value == "T")
             {
                 optionIncludeRecommendations = true;
             }
-            if (ConfigurationManager.AppSettings["OptionPDFOutput"] == "T")
+            if (configManager.AppSettings.Settings["OptionPDFOutput"].Value == "T")
             {
                 optionPDFOutput = true;
             }
 
             // The report options follow the same "T"-only rule as the copy options above.
-            if (ConfigurationManager.AppSettings["OptionReportCoverPage"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportCoverPage"].Value == "T")
             {
                 optionReportCoverPage = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportGeneralData"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportGeneralData"].Value == "T")
             {
                 optionReportGeneralData = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportGraph1"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportGraph1"].Value == "T")
             {
                 optionReportGraph1 = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportGraph2"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportGraph2"].Value == "T")
             {
                 optionReportGraph2 = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportGraph3"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportGraph3"].Value == "T")
             {
                 optionReportGraph3 = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportDetails"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportDetails"].Value == "T")
             {
                 optionReportDetails = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportRatings"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportRatings"].Value == "T")
             {
                 optionReportRatings = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportRecommendations"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportRecommendations"].Value == "T")
             {
                 optionReportRecommendations = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportComments"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportComments"].Value == "T")
             {
                 optionReportComments = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportReferences"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportReferences"].Value == "T")
             {
                 optionReportReferences = true;
             }
-            if (ConfigurationManager.AppSettings["OptionReportPDFOutput"] == "T")
+            if (configManager.AppSettings.Settings["OptionReportPDFOutput"].Value == "T")
             {
                 optionReportPDFOutput = true;
             }

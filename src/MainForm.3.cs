@@ -118,7 +118,7 @@ namespace SafetyAudit
                 configManager.AppSettings.Settings["OptionCopyRecommendations"].Value = optionCopyRecommendations ? "T" : "F";
                 configManager.AppSettings.Settings["OptionCopyComments"].Value = optionCopyComments ? "T" : "F";
                 configManager.AppSettings.Settings["OptionCopyAttachments"].Value = optionCopyAttachments ? "T" : "F";
-                configManager.Save(System.Configuration.ConfigurationSaveMode.Modified);
+                configManager.Save(System.Configuration.ConfigurationSaveMode.Full);
 
                 TreeNode copiedTreeNode = null;
                 CompanyTree.SelectedNode = selectedNode;

@@ -484,6 +484,9 @@ namespace SafetyAudit
                 if (CompanyTree.Nodes.Count > 0) {
                     CompanyTree.SelectedNode = CompanyTree.Nodes[0];
                 }
+                // Widths, splitter and options changed in this session are kept for the next start
+                // (Full: under Mono, a second Modified save with no new change drops appSettings).
+                configManager.Save(System.Configuration.ConfigurationSaveMode.Full);
             }
             else {
                 e.Cancel = true;
@@ -582,11 +585,11 @@ namespace SafetyAudit
                     // works because the loop above has just made all of them equal. They go into
                     // the configuration so new panels and later sessions reuse them.
                     auditSectionNameWidth = auditSectionPanel[0].Width;
-                    configManager.AppSettings.Settings["auditSectionNameWidth"].Value = auditSectionNameWidth.ToString();
+                    configManager.AppSettings.Settings["AuditSectionNameWidth"].Value = auditSectionNameWidth.ToString();
                     auditSubsectionNameWidth = auditPanel[0][0][0].Width;
-                    configManager.AppSettings.Settings["auditSubsectionNameWidth"].Value = auditSubsectionNameWidth.ToString();
+                    configManager.AppSettings.Settings["AuditSubsectionNameWidth"].Value = auditSubsectionNameWidth.ToString();
                     auditFieldsPanelWidth = auditPanel[0][0][1].Width;
-                    configManager.AppSettings.Settings["auditFieldsPanelWidth"].Value = auditFieldsPanelWidth.ToString();
+                    configManager.AppSettings.Settings["AuditFieldsPanelWidth"].Value = auditFieldsPanelWidth.ToString();
 
                     // After a subsection row is resized, both panels of that row take the height
                     // of the resized one. The grid is kept 5 pixels shorter than the fields panel.
