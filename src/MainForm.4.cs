@@ -404,6 +404,10 @@ namespace SafetyAudit {
                         }
                     }
 
+                    // Mono fills the box from its DataSource only when the box is already on a
+                    // panel, so it is placed (with its Tag) before the DataSource is set.
+                    aC1ProgressComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1ProgressComboBox);
                     aC1ProgressComboBox.DataSource = new BindingSource(aProgressList, null);
                     aC1ProgressComboBox.DisplayMember = "Key";
                     aC1ProgressComboBox.ValueMember = "Value";
@@ -456,6 +460,10 @@ namespace SafetyAudit {
                         }
                     }
 
+                    // Mono fills the box from its DataSource only when the box is already on a
+                    // panel, so it is placed (with its Tag) before the DataSource is set.
+                    aC1DeadlinesComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1DeadlinesComboBox);
                     aC1DeadlinesComboBox.DataSource = new BindingSource(aDeadlinesList, null);
                     aC1DeadlinesComboBox.DisplayMember = "Key";
                     aC1DeadlinesComboBox.ValueMember = "Value";

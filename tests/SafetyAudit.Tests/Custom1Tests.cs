@@ -3,9 +3,12 @@
 // the template with DBHandler.CreateDB, as the new-file job does.
 using System;
 using System.Collections.ObjectModel;
+using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using Xunit;
@@ -75,35 +78,80 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // J21: a field's progress change, saved as MainForm.updateAuditField saves it, is listed by
-        // the history form.
+        // J21: a progress picked for a field of the questionnaire is saved, with a history row, when
+        // the user leaves the row; the row's "Progress Change History" then lists it.
         [Fact]
         public void ProgressHistory_ListedAfterProgressChange()
         {
-            int lastModified;
-            DBHandler.insertC1Progress(1, "ENG", "Open", 0xFFFFFF, 0, 1, out lastModified, true);
-            DBHandler.insertC1Progress(2, "ENG", "Closed", 0xFFFFFF, 0, 2, out lastModified, true);
-            int fieldNameId;
-            DBHandler.insertSSField(new SSFieldType(0, 0, 1, "ENG", 0, DateTime.Now, "Guards on moving parts", "", "Art. 4", "", 0, 1, 0, true, "", ""),
-                                    out fieldNameId, true);
+            int lm;
+            DBHandler.insertC1Progress(1, "ENG", "Open", 0xFFFFFF, 0, 1, out lm, true);
+            DBHandler.insertC1Progress(2, "ENG", "Closed", 0xFFFFFF, 0, 2, out lm, true);
+            DBHandler.insertCompanyNode(new StructureNodeType(2, "ENG", "Project", "", "", "", "", 1, StructureLevelType.Project, 0), out lm);
+            DBHandler.insertCompanyNode(new StructureNodeType(3, "ENG", "Site", "", "", "", "", 2, StructureLevelType.Site, 0), out lm);
+            DBHandler.insertSection(1, "ENG", "Machines", out lm);
+            DBHandler.insertSubsection(1, 1, "ENG", "Guards", out lm);
+            DBHandler.insertSSField(new SSFieldType(1, 1, 1, "ENG", 0, DateTime.Now, "Guards on moving parts", "", "Art. 4", "", 0, 0, 0, true, "", ""), out lm, true);
+            AuditType audit = new AuditType(0, 3, "ENG", 1, DateTime.Today, DateTime.Today, LegislationUsedType.National, "", "", "", 0);
+            DBHandler.insertAudit(ref audit, true);
+            DBHandler.insertAuditSection(audit.Id, 1, ref lm, true);
+            DBHandler.insertAuditSubsection(audit.Id, 1, 1, ref lm, true);
             DateTime none = (DateTime)Globals.GetField("MinDate").GetValue(null);
-            AuditType audit = new AuditType(0, 1, "ENG", 1, none, none, LegislationUsedType.National, "", "", "", 0);
-            Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAudit(ref audit, true));
-            AuditFieldType field = new AuditFieldType(0, audit.Id, 0, 0, 1, 0, "", -1, "", 0, "ENG", false, "", 1, "",
+            AuditFieldType field = new AuditFieldType(0, audit.Id, 1, 1, 1, 0, "", -1, "", 0, "ENG", false, "Guard missing", 1, "",
                                                       "", -1, "", none, "", "", "", 0, 0, "");
-            Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAuditField(ref field, true));
+            DBHandler.insertAuditField(ref field, true);
+            DBHandler.disconnectFromDB();
 
-            // MainForm.5.cs: update the row, then record the new progress when it differs from the old.
-            field.C1ProgressId = 2;
-            Assert.Equal(RecordUpdateStateType.Successful, DBHandler.updateAuditField(ref field, true, 1));
-            DBHandler.InsertC1AuditFieldsProgressHistory(field.Id, 2);
-
-            using (C1ProgressHistoryForm form = new C1ProgressHistoryForm(field.Id))
+            // The main window as AuditEditingTests starts it, with the file opened by its password.
+            string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
+            File.Copy(Path.Combine(exeDir, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
+            File.Copy(Path.Combine(exeDir, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
+            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
+                Set(name, dir);
+            Set("ActivationFile", Path.Combine(dir, "Files", "MFGSAAct.tbo"));
+            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            try
             {
-                form.Show();
-                DataGridView grid = (DataGridView)form.Controls["ProgressHistoryDataGrid"];
-                Assert.Equal("Closed", grid.Rows.Cast<DataGridViewRow>().Single(r => !r.IsNewRow).Cells["Progress"].Value);
+                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
             }
+            catch (TargetInvocationException)
+            {
+                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
+                    new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
+                Set("CurrentLanguage", "ENG");
+                Ui.Call(form, "ChangeLanguage", true);
+                Ui.Call(form, "SetFont");
+            }
+            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            Ui.Run(() => Ui.Call(form, "OpenFile", Path.Combine(dir, "c1.mfsa")), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = "admin";
+                return DialogResult.OK;
+            });
+            TreeNode node = Ui.Field<TreeView>(form, "CompanyTree").Nodes[0];
+            while (node.Level < 3)
+                node = node.Nodes[0];
+            Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = node;
+
+            DataGridView grid = Ui.Field<Collection<Collection<DataGridView>>>(form, "aFieldsDataGrid")[0][0];
+            // The questionnaire tab; a click on the progress cell opens its picker.
+            Ui.Field<TabControl>(form, "AuditTabControl").SelectedIndex = 1;
+            Ui.Call(form, "displayAC1ProgressCombo", grid, 0, grid.Columns["C1Progress"].Index);
+            Ui.Field<ComboBox>(form, "aC1ProgressComboBox").SelectedValue = 2;
+            Ui.Call(form, "aFieldsDataGrid_RowLeave", grid, new DataGridViewCellEventArgs(0, 0));
+
+            grid.CurrentCell = grid.Rows[0].Cells["C1Progress"];
+            string listed = null;
+            Ui.Run(() => Ui.Call(form, "MenuC1ProgressHistoryHandler", new ToolStripMenuItem("", null, null, "0|0"), EventArgs.Empty), f =>
+            {
+                DataGridView history = (DataGridView)f.Controls.Find("ProgressHistoryDataGrid", true)[0];
+                listed = string.Join(",", history.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Progress"].Value));
+                return DialogResult.Cancel;
+            });
+            Assert.Equal("Closed", listed);
+            Assert.Equal(2, DBHandler.readAuditFields(audit.Id, "ENG").Single().C1ProgressId);
+            Ui.Run(() => form.Close(), f => DialogResult.Yes);
         }
 
         // J28: the .xlsm import (through the Excel stand-in) adds each merged white heading of
