@@ -383,12 +383,13 @@ namespace SafetyAudit
                     foreach (var l in dtl)
                     {
                         // The buffered values belong to the previous legislation here, so they are
-                        // flushed before the current row overwrites them. Only the names are
-                        // reset; document and SysId carry over and are overwritten below.
+                        // flushed before the current row overwrites them. Names and documents are
+                        // reset, so a language missing for the next legislation stays empty; SysId
+                        // is overwritten below.
                         if (l.LegislationId != tmpLegislationId)
                         {
                             expQry.Add(leg_Id + "\t" + engName + "\t" + engDoc + "\t" + tranName + "\t" + tranDoc + "\t" + sysId);
-                            engName = ""; tranName = "";
+                            engName = ""; tranName = ""; engDoc = ""; tranDoc = "";
                         }
 
                         // The last row has no following id change to flush it, so its values are
@@ -462,9 +463,15 @@ namespace SafetyAudit
                             // and the field number is written raw here, while the last-row line
                             // below uses the unpadded FieldId as well.
                             expQry.Add(tmpLegislationId.ToString() + "\t" + tmpFieldId.ToString() + "\t" + engName + "\t" + engDoc + "\t" + tranName + "\t" + tranDoc + "\t" + section + "\t" + subsection + "\t" + sysId);
-                            engName = ""; tranName = "";
+                            engName = ""; tranName = ""; engDoc = ""; tranDoc = "";
                             section = ""; subsection = "";
                         }
+
+                        // Section and subsection are taken from the current row after any flush
+                        // (and before the last row's line is written), so the next flushed line
+                        // carries the values of the last row in its group.
+                        section = (f.SectionId > 99) ? f.SectionId.ToString() : f.SectionId.ToString().PadLeft(2, '0');
+                        subsection = (f.SubsectionId > 99) ? f.SubsectionId.ToString() : f.SubsectionId.ToString().PadLeft(2, '0');
 
                         if (f.Equals(lastField))
                         {
@@ -490,12 +497,6 @@ namespace SafetyAudit
                             // and 123 stays "123".
                             fieldId = (tmpFieldId>99)? tmpFieldId.ToString() : tmpFieldId.ToString().PadLeft(2, '0');
                         }
-
-                        // Section and subsection are taken from the current row after any flush,
-                        // so the next flushed line carries the values of the last row in its
-                        // group.
-                        section = (f.SectionId > 99) ? f.SectionId.ToString() : f.SectionId.ToString().PadLeft(2, '0');
-                        subsection = (f.SubsectionId > 99) ? f.SubsectionId.ToString() : f.SubsectionId.ToString().PadLeft(2, '0');
 
                         if (f.LangCode == "ENG")
                         {

@@ -204,5 +204,42 @@ namespace SafetyAudit.Tests
             Assert.NotEqual(0, directive.LegislationId);
             Assert.Equal("Guards on moving parts", DBHandler.readC1AllSSFields(directive.LegislationId, "").Single().Description);
         }
+
+        // J28: the export writes each field with its own section and subsection, the last one too,
+        // so that a re-import keeps them.
+        [Fact]
+        public void LegislationExport_KeepsTheLastFieldsSection()
+        {
+            string file = Path.Combine(dir, "In.zip"), export = Path.Combine(dir, "Legislation.zip");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
+            {
+                text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
+                text.WriteLine("1\tMachinery Directive\t\t\t\t0");
+                text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
+                text.WriteLine("1\t\tGuards on moving parts\tArt. 4\t\t\t3\t4\t0");
+            }
+
+            using (C1LegislationForm form = new C1LegislationForm())
+            {
+                form.Show();
+                Ui.Run(() => Ui.Call(form, "ImportButton_Click", form, EventArgs.Empty), f => Pick(f, file));
+                Ui.Run(() => Ui.Call(form, "ExportButton_Click", form, EventArgs.Empty), f =>
+                {
+                    ComboBox name = Ui.AllControls(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    if (name == null)
+                        return DialogResult.OK;
+                    name.Text = export;
+                    Ui.AllControls(f).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                    return DialogResult.OK;
+                });
+            }
+            using (ZipArchive zip = ZipFile.OpenRead(export))
+            using (StreamReader text = new StreamReader(zip.GetEntry("Legislation.txt").Open()))
+            {
+                string field = text.ReadToEnd().Split('\n').Single(l => l.Contains("Guards on moving parts"));
+                Assert.Contains("\t03\t04\t", field);
+            }
+        }
     }
 }
