@@ -501,7 +501,7 @@ namespace SafetyAudit
 						return;
 					}
 				}
-				for (int i = 0; i < Globals.AllLangs.Count; i += 2)
+				for (int i = 0; i < Globals.AllLangs.Count; i++)
 				{
 					if (Globals.AllLangs[i].Code == item.Value)
 					{
@@ -509,7 +509,7 @@ namespace SafetyAudit
 						break;
 					}
 				}
-				for (int i = 0; i < Globals.AllFileLangs.Count; i += 2)
+				for (int i = 0; i < Globals.AllFileLangs.Count; i++)
 				{
 					if (Globals.AllFileLangs[i].Code == item.Value)
 					{
@@ -578,6 +578,10 @@ namespace SafetyAudit
 					foreach (LanguageType langtype in Globals.AllLangs)
 					{
 						string fileName = Path.Combine(Globals.PublicAppDocumentsDir, "Lang", (langtype.Code + ".lng"));
+						// Without a labels file the new language has no file yet; it is written
+						// from the English texts when it is selected below.
+						if (!File.Exists(fileName))
+							continue;
 						List<string> lines = File.ReadAllLines(fileName).ToList();
 						int pos = 10;
 						bool foundIt = false;
@@ -713,7 +717,7 @@ namespace SafetyAudit
 			// If a folder was chosen, export the file.
 			string exportDir = Path.GetDirectoryName(exportFileDialog.FileName);
 			if (exportDir != "" && Directory.Exists(exportDir))
-				File.Copy(Path.Combine(Application.StartupPath, "Resources", "Lang", currLang + ".lng"), exportFileDialog.FileName);
+				File.Copy(Path.Combine(Globals.PublicAppDocumentsDir, "Lang", currLang + ".lng"), exportFileDialog.FileName);
 		}
 	}
 }

@@ -71,6 +71,11 @@ namespace SafetyAudit
                 return;
             }
 
+            // A file made before the interface language was inserted has no rows for it, and
+            // readSettings needs them; such a file is opened in English.
+            bool languageMissing = DBHandler.readLanguages(Globals.CurrentLanguage).Count == 0;
+            if (languageMissing)
+                Globals.CurrentLanguage = "ENG";
             Globals.Settings = DBHandler.readSettings(Globals.CurrentLanguage);
             Globals.AllFileLangs = DBHandler.readLanguages(Globals.CurrentLanguage);
             ShowLogo();
@@ -87,7 +92,7 @@ namespace SafetyAudit
 
             // As for a new file, the interface language must be English or the file's legislation
             // language.
-            if (Globals.CurrentLanguage != "ENG" && Globals.CurrentLanguage != Globals.Settings.LegislationLang)
+            if (languageMissing || (Globals.CurrentLanguage != "ENG" && Globals.CurrentLanguage != Globals.Settings.LegislationLang))
             {
                 ChangeLanguage(false);
             }

@@ -1,0 +1,166 @@
+// Labels editor (insert a language, edit a label), opening a file that lacks the chosen language,
+// audit trail, help and about of the main window, started and given a file as FileJobsTests does.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SafetyAudit.Tests
+{
+    public class LanguageJobsTests
+    {
+        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
+
+        static string TempDir() => (string)Ui.Call(typeof(FileJobsTests), "TempDir");
+        static MainForm Start(string dir) => (MainForm)Ui.Call(typeof(FileJobsTests), "Start", dir, null);
+        static void Close(MainForm form) => Ui.Call(typeof(FileJobsTests), "Close", form);
+
+        static string Resource(string name)
+        {
+            return (string)typeof(Utils).Assembly.GetType("SafetyAudit.Properties.Resources")
+                .GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        }
+
+        // Runs action from inside another dialog's answer, where Ui.Run's timer does not tick
+        // again: fills in the T dialog that action opens and closes it with OK.
+        static void Nested<T>(Action action, Action<T> fill) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                fill(dialog);
+                dialog.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+            action();
+            timer.Dispose();
+        }
+
+        [Fact]
+        public void InsertedLanguage_AppearsInTheLanguageButton()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+
+            Ui.Run(() => Ui.Call(form, "ApplicationLabelsButton_Click", null, EventArgs.Empty), f =>
+            {
+                Nested<LanguageInsertForm>(() => Ui.Call(f, "InsertLanguageButton_Click", null, EventArgs.Empty), insert =>
+                {
+                    insert.LanguageInsertNameText.Text = "Testish";
+                    insert.LanguageInsertAbbreviationText.Text = "TST";
+                    insert.LanguageInsertFlagFileText.Text = "ENG.png";
+                });
+                return DialogResult.OK;
+            });
+
+            ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "SelectLanguageButton");
+            Assert.Equal(new[] { "ENG", "TST" }, button.DropDownItems.Cast<ToolStripItem>().Select(i => (string)i.Tag));
+            Assert.True(File.Exists(Path.Combine(dir, "Lang", "TST.lng")));
+            Close(form);
+        }
+
+        [Fact]
+        public void EditedLabel_ShowsAfterTheEditorCloses()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+
+            Ui.Run(() => Ui.Call(form, "ApplicationLabelsButton_Click", null, EventArgs.Empty), f =>
+            {
+                // Finds the label "Open" and types over its text.
+                f.Controls.Find("SearchText", true)[0].Text = "Open";
+                Ui.Call(f, "FindNextButton_Click", null, EventArgs.Empty);
+                DataGridView grid = Ui.Field<DataGridView>(f, "LabelsDataGrid");
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Open file";
+                grid.EndEdit();
+                return DialogResult.OK;
+            });
+
+            Assert.Equal("Open file", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
+            Assert.Contains("\n1=Open file", File.ReadAllText(Path.Combine(dir, "Lang", "ENG.lng")));
+            Close(form);
+        }
+
+        [Fact]
+        public void OpenFile_WithoutTheChosenLanguage_OpensInEnglish()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            // The file is made with English only, before a language is inserted and chosen.
+            string file = (string)Ui.Call(typeof(FileJobsTests), "MakeAuditFile", dir);
+            string eng = File.ReadAllText(Path.Combine(dir, "Lang", "ENG.lng")).Replace("ENG=English,ENG.png", "ENG=English,ENG.png\nTST=Test,ENG.png");
+            File.WriteAllText(Path.Combine(dir, "Lang", "ENG.lng"), eng);
+            File.WriteAllText(Path.Combine(dir, "Lang", "TST.lng"), eng.Replace("\n1=Open\n", "\n1=Oeffnen\n"));
+            Ui.Call(form, "ChangeLanguage", false);
+            ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "SelectLanguageButton");
+            Ui.Call(form, "SelectLanguageButton_DropDownItemClicked", button, new ToolStripItemClickedEventArgs(button.DropDownItems[1]));
+            Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
+
+            Assert.Empty((List<string>)Ui.Call(typeof(FileJobsTests), "Open", form, file, "secret"));
+            Assert.Equal("ENG", Ui.Field<string>(Globals, "CurrentLanguage"));
+            Assert.Equal("Open", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
+            Assert.Equal("Contract A", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Text);
+            Close(form);
+        }
+
+        [Fact]
+        public void AuditTrail_ListsTheLatestActionFirst_OrGivesMessage1()
+        {
+            string dir = TempDir();
+            MainForm form = Start(dir);
+            Assert.Contains("SafetyAudit v1.0: " + Utils.AppMessage("1"),
+                Ui.Run(() => Ui.Call(form, "AuditTrailButton_Click", null, EventArgs.Empty)));
+
+            string file = (string)Ui.Call(typeof(FileJobsTests), "MakeAuditFile", dir);
+            Ui.Call(typeof(FileJobsTests), "Open", form, file, "secret");
+            // The trail keeps whole seconds: the new action comes a second after the file's own.
+            Thread.Sleep(1100);
+            TreeNode contract = Ui.Field<TreeView>(form, "CompanyTree").Nodes[0];
+            Ui.Run(() => Ui.Call(form, "MenuInsertNodeHandler", new ToolStripMenuItem("", null, null, Utils.GetTreeNodeId(contract).ToString()), EventArgs.Empty), f =>
+            {
+                f.Controls.Find("NameText", true)[0].Text = "Project 1";
+                return DialogResult.OK;
+            });
+
+            string latest = null;
+            Ui.Run(() => Ui.Call(form, "AuditTrailButton_Click", null, EventArgs.Empty), f =>
+            {
+                latest = (string)Ui.Field<DataGridView>(f, "AuditTrailDataGrid").Rows[0].Cells[1].Value;
+                return DialogResult.Cancel;
+            });
+            Assert.Equal("Insert Company node: Project 1", latest);
+            Close(form);
+        }
+
+        [Fact]
+        public void HelpFile_IsAPdfNextToTheProgramNamingIt()
+        {
+            string help = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "SafetyAudithelp.pdf");
+            string text = File.ReadAllText(help);
+            Assert.StartsWith("%PDF-", text);
+            Assert.Contains("(" + Resource("ApplicationTitle") + " - Help)", text);
+        }
+
+        [Fact]
+        public void About_ShowsTitleVersionAndMaker()
+        {
+            MainForm form = Start(TempDir());
+            var dialogs = Ui.Run(() => Ui.Call(form, "AboutButton_Click", null, EventArgs.Empty));
+
+            Assert.Single(dialogs);
+            Assert.StartsWith("About: ", dialogs[0]);
+            foreach (string text in new[] { Resource("ApplicationTitle"), "v" + Resource("ApplicationVersion"), Resource("ApplicationManufacturer") })
+                Assert.Contains(" " + text, dialogs[0]);
+            Close(form);
+        }
+    }
+}
