@@ -118,7 +118,7 @@ namespace SafetyAudit
                 configManager.AppSettings.Settings["OptionCopyRecommendations"].Value = optionCopyRecommendations ? "T" : "F";
                 configManager.AppSettings.Settings["OptionCopyComments"].Value = optionCopyComments ? "T" : "F";
                 configManager.AppSettings.Settings["OptionCopyAttachments"].Value = optionCopyAttachments ? "T" : "F";
-                configManager.Save(System.Configuration.ConfigurationSaveMode.Modified);
+                configManager.Save(System.Configuration.ConfigurationSaveMode.Full);
 
                 TreeNode copiedTreeNode = null;
                 CompanyTree.SelectedNode = selectedNode;
@@ -809,6 +809,7 @@ namespace SafetyAudit
             {
                 Utils.SetText(C1LegislationButton, "C1-22", "C1-23");
                 Utils.SetText(C1ProgressButton, "C1-11", "C1-12");
+                Utils.SetText(C1AuditReportToolStripMenuItem, "C1-110");
             }
         }
     }

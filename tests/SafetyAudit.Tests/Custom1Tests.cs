@@ -1,0 +1,208 @@
+// Custom1 jobs (progress types, progress history, legislation import), tried behind the licence
+// check: Globals.productCustomization is set to Custom1 directly, and the audit file is made from
+// the template with DBHandler.CreateDB, as the new-file job does.
+using System;
+using System.Collections.ObjectModel;
+using System.Configuration;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using ClosedXML.Excel;
+using Xunit;
+using static SafetyAudit.SafetyAuditTypes;
+
+namespace SafetyAudit.Tests
+{
+    public class Custom1Tests : IDisposable
+    {
+        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
+        readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        static void Set(string name, object value)
+        {
+            Globals.GetField(name).SetValue(null, value);
+        }
+
+        public Custom1Tests()
+        {
+            Directory.CreateDirectory(dir);
+            Set("productCustomization", ProductCustomizationType.Custom1);
+            var langs = new Collection<LanguageType> { new LanguageType("ENG", "ENG", "English", 1, "", 0) };
+            Set("AllLangs", langs);
+            Set("AllFileLangs", langs);
+            var settings = new SettingsType("ENG", "ENG", "Owner", "Contract", Utils.Enc("admin"), "", false, null, 0);
+            Set("Settings", settings);
+            string file = Path.Combine(dir, "c1.mfsa");
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Custom1Tests).Assembly.Location), "Resources", "SATemplateDB.mfsa"), file);
+            Assert.True(DBHandler.CreateDB(file, "ENG", settings));
+        }
+
+        public void Dispose()
+        {
+            DBHandler.disconnectFromDB();
+            Set("productCustomization", ProductCustomizationType.None);
+        }
+
+        // Answers the open-file dialog with the given file, then every message box with Yes/OK.
+        static DialogResult Pick(Form f, string file)
+        {
+            ComboBox name = Ui.AllControls(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            if (name == null)
+                return f.GetType().Name == "MessageBoxForm" ? DialogResult.Yes : DialogResult.Cancel;
+            name.Text = file;
+            Ui.AllControls(f).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+            return DialogResult.OK;
+        }
+
+        // J27: a name typed into the new row inserts a progress type; the row's Delete removes it.
+        [Fact]
+        public void ProgressType_InsertedFromNewRowAndDeleted()
+        {
+            using (C1ProgressForm form = new C1ProgressForm())
+            {
+                form.Show();
+                DataGridView grid = (DataGridView)form.Controls["C1ProgressDataGrid"];
+                grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells["ENG"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "Open";
+                grid.EndEdit();
+                Assert.Equal("Open", DBHandler.readAllC1Progress("").Single().Name);
+
+                grid.CurrentCell = grid.Rows[0].Cells["ENG"];
+                var dialogs = Ui.Run(() => Ui.Call(form, "MenuDeleteHandler", form, EventArgs.Empty), f => DialogResult.Yes);
+                Assert.Single(dialogs);
+                Assert.Empty(DBHandler.readAllC1Progress(""));
+            }
+        }
+
+        // J21: a progress picked for a field of the questionnaire is saved, with a history row, when
+        // the user leaves the row; the row's "Progress Change History" then lists it.
+        [Fact]
+        public void ProgressHistory_ListedAfterProgressChange()
+        {
+            int lm;
+            DBHandler.insertC1Progress(1, "ENG", "Open", 0xFFFFFF, 0, 1, out lm, true);
+            DBHandler.insertC1Progress(2, "ENG", "Closed", 0xFFFFFF, 0, 2, out lm, true);
+            DBHandler.insertCompanyNode(new StructureNodeType(2, "ENG", "Project", "", "", "", "", 1, StructureLevelType.Project, 0), out lm);
+            DBHandler.insertCompanyNode(new StructureNodeType(3, "ENG", "Site", "", "", "", "", 2, StructureLevelType.Site, 0), out lm);
+            DBHandler.insertSection(1, "ENG", "Machines", out lm);
+            DBHandler.insertSubsection(1, 1, "ENG", "Guards", out lm);
+            DBHandler.insertSSField(new SSFieldType(1, 1, 1, "ENG", 0, DateTime.Now, "Guards on moving parts", "", "Art. 4", "", 0, 0, 0, true, "", ""), out lm, true);
+            AuditType audit = new AuditType(0, 3, "ENG", 1, DateTime.Today, DateTime.Today, LegislationUsedType.National, "", "", "", 0);
+            DBHandler.insertAudit(ref audit, true);
+            DBHandler.insertAuditSection(audit.Id, 1, ref lm, true);
+            DBHandler.insertAuditSubsection(audit.Id, 1, 1, ref lm, true);
+            DateTime none = (DateTime)Globals.GetField("MinDate").GetValue(null);
+            AuditFieldType field = new AuditFieldType(0, audit.Id, 1, 1, 1, 0, "", -1, "", 0, "ENG", false, "Guard missing", 1, "",
+                                                      "", -1, "", none, "", "", "", 0, 0, "");
+            DBHandler.insertAuditField(ref field, true);
+            DBHandler.disconnectFromDB();
+
+            // The main window as AuditEditingTests starts it, with the file opened by its password.
+            string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
+            File.Copy(Path.Combine(exeDir, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
+            File.Copy(Path.Combine(exeDir, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
+            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
+                Set(name, dir);
+            Set("ActivationFile", Path.Combine(dir, "Files", "MFGSAAct.tbo"));
+            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            try
+            {
+                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
+            }
+            catch (TargetInvocationException)
+            {
+                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
+                    new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
+                Set("CurrentLanguage", "ENG");
+                Ui.Call(form, "ChangeLanguage", true);
+                Ui.Call(form, "SetFont");
+            }
+            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            Ui.Run(() => Ui.Call(form, "OpenFile", Path.Combine(dir, "c1.mfsa")), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = "admin";
+                return DialogResult.OK;
+            });
+            TreeNode node = Ui.Field<TreeView>(form, "CompanyTree").Nodes[0];
+            while (node.Level < 3)
+                node = node.Nodes[0];
+            Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = node;
+
+            DataGridView grid = Ui.Field<Collection<Collection<DataGridView>>>(form, "aFieldsDataGrid")[0][0];
+            // The questionnaire tab; a click on the progress cell opens its picker.
+            Ui.Field<TabControl>(form, "AuditTabControl").SelectedIndex = 1;
+            Ui.Call(form, "displayAC1ProgressCombo", grid, 0, grid.Columns["C1Progress"].Index);
+            Ui.Field<ComboBox>(form, "aC1ProgressComboBox").SelectedValue = 2;
+            Ui.Call(form, "aFieldsDataGrid_RowLeave", grid, new DataGridViewCellEventArgs(0, 0));
+
+            grid.CurrentCell = grid.Rows[0].Cells["C1Progress"];
+            string listed = null;
+            Ui.Run(() => Ui.Call(form, "MenuC1ProgressHistoryHandler", new ToolStripMenuItem("", null, null, "0|0"), EventArgs.Empty), f =>
+            {
+                DataGridView history = (DataGridView)f.Controls.Find("ProgressHistoryDataGrid", true)[0];
+                listed = string.Join(",", history.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Progress"].Value));
+                return DialogResult.Cancel;
+            });
+            Assert.Equal("Closed", listed);
+            Assert.Equal(2, DBHandler.readAuditFields(audit.Id, "ENG").Single().C1ProgressId);
+            Ui.Run(() => form.Close(), f => DialogResult.Yes);
+        }
+
+        // J28: the .xlsm import (through the Excel stand-in) adds each merged white heading of
+        // column B as a legislation, with its column A number as system id.
+        [Fact]
+        public void LegislationImport_FromXlsm()
+        {
+            string file = Path.Combine(dir, "Legislation_ENG.xlsm");
+            using (XLWorkbook book = new XLWorkbook())
+            {
+                IXLWorksheet sheet = book.AddWorksheet("Legislation");
+                sheet.Cell(1, 1).SetValue(100);
+                sheet.Cell(1, 2).SetValue("Safety at Work Act");
+                sheet.Range(1, 2, 1, 3).Merge();
+                sheet.Cell(2, 1).SetValue(1);
+                sheet.Cell(2, 2).SetValue("Art. 1 Duties of the employer");
+                book.SaveAs(file);
+            }
+
+            using (C1LegislationForm form = new C1LegislationForm())
+            {
+                form.Show();
+                var dialogs = Ui.Run(() => Ui.Call(form, "ImportButton_Click", form, EventArgs.Empty), f => Pick(f, file));
+                Assert.Equal(2, dialogs.Count);
+            }
+            C1LegislationType act = DBHandler.readAllC1Legislation("").Single(l => l.Name == "Safety at Work Act");
+            Assert.Equal(100, act.SystemId);
+        }
+
+        // J28: the .zip import adds the legislation of Legislation.txt and its fields.
+        [Fact]
+        public void LegislationImport_FromZip()
+        {
+            string file = Path.Combine(dir, "Legislation.zip");
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
+            {
+                text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
+                text.WriteLine("1\tMachinery Directive\t\t\t\t0");
+                text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
+                text.WriteLine("1\t\tGuards on moving parts\tArt. 4\t\t\t\t\t0");
+            }
+
+            using (C1LegislationForm form = new C1LegislationForm())
+            {
+                form.Show();
+                Ui.Run(() => Ui.Call(form, "ImportButton_Click", form, EventArgs.Empty), f => Pick(f, file));
+            }
+            C1LegislationType directive = DBHandler.readAllC1Legislation("").Single(l => l.Name == "Machinery Directive");
+            Assert.NotEqual(0, directive.LegislationId);
+            Assert.Equal("Guards on moving parts", DBHandler.readC1AllSSFields(directive.LegislationId, "").Single().Description);
+        }
+    }
+}
