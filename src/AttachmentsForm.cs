@@ -28,6 +28,9 @@ namespace SafetyAudit
         public AttachmentsForm(int auditId1, int sectionId1, int subsectionId1, int fieldId1, string fieldName1, int auditFieldId1, int left, int top)
         {
             InitializeComponent();
+            // The grid has no CellValueChanged handler of its own.
+            MonoGrid.Attach(AttachmentsDataGrid, null);
+            MonoGrid.AttachUserEvents(AttachmentsDataGrid);
             this.auditId = auditId1;
             this.sectionId = sectionId1;
             this.subsectionId = subsectionId1;

@@ -47,6 +47,8 @@ namespace SafetyAudit {
             aFieldsDataGrid[sectionInd][subsectionInd].CellClick += new DataGridViewCellEventHandler(aFieldsDataGrid_CellClick);
             aFieldsDataGrid[sectionInd][subsectionInd].CellContentClick += new DataGridViewCellEventHandler(aFieldsDataGrid_CellContentClick);
             aFieldsDataGrid[sectionInd][subsectionInd].CellValueChanged += new DataGridViewCellEventHandler(aFieldsDataGrid_CellValueChanged);
+            MonoGrid.Attach(aFieldsDataGrid[sectionInd][subsectionInd], aFieldsDataGrid_CellValueChanged);
+            MonoGrid.AttachUserEvents(aFieldsDataGrid[sectionInd][subsectionInd]);
             aFieldsDataGrid[sectionInd][subsectionInd].CellMouseDown += new DataGridViewCellMouseEventHandler(aFieldsDataGrid_CellMouseDown);
             aFieldsDataGrid[sectionInd][subsectionInd].RowHeaderMouseClick += new DataGridViewCellMouseEventHandler(aFieldsDataGrid_CellMouseDown);
             aFieldsDataGrid[sectionInd][subsectionInd].CellContentClick += new DataGridViewCellEventHandler(aFieldsDataGrid_CellContentClick);
@@ -281,6 +283,10 @@ namespace SafetyAudit {
                         }
                     }
 
+                    // Mono fills the box from its DataSource only when the box is already on a
+                    // panel, so it is placed (with its Tag) before the DataSource is set.
+                    aFieldsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    auditPanel[sectionInd][subsectionInd][1].Controls.Add(aFieldsComboBox);
                     aFieldsComboBox.DataSource = new BindingSource(aFieldsList, null);
                     aFieldsComboBox.DisplayMember = "Key";
                     aFieldsComboBox.ValueMember = "Value";
@@ -346,6 +352,10 @@ namespace SafetyAudit {
                         ratingDeadlines.Add(ratingsList[valInd].RatingId, ratingsList[valInd].DeadlineId);
                     }
 
+                    // Mono fills the box from its DataSource only when the box is already on a
+                    // panel, so it is placed (with its Tag) before the DataSource is set.
+                    aRatingsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    auditPanel[sectionInd][subsectionInd][1].Controls.Add(aRatingsComboBox);
                     aRatingsComboBox.DataSource = new BindingSource(aRatingsList, null);
                     aRatingsComboBox.DisplayMember = "Key";
                     aRatingsComboBox.ValueMember = "Value";

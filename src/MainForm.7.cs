@@ -605,8 +605,11 @@ namespace SafetyAudit
             int rowSectIndex = Convert.ToInt32(indexes[0]);
             int rowSubSectIndex = Convert.ToInt32(indexes[1]);
             // The pending edit is committed first so that the values read below, including
-            // RowChanged, include the last keystrokes.
-            senderGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+            // RowChanged, include the last keystrokes. Mono ends the edit before RowLeave and its
+            // CommitEdit writes the cell's value again even outside edit mode, which would mark
+            // every row left as changed.
+            if (senderGrid.IsCurrentCellInEditMode)
+                senderGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
             // Only rows that have a chosen field (FieldId not -1) and are marked dirty are saved.
             // FieldName must not be null here, or ToString throws.
             if (senderGrid.Rows[e.RowIndex].Cells["FieldId"].Value != null && Convert.ToInt32(senderGrid.Rows[e.RowIndex].Cells["FieldId"].Value) != -1 && senderGrid.Rows[e.RowIndex].Cells["RowChanged"].Value != null && senderGrid.Rows[e.RowIndex].Cells["RowChanged"].Value.ToString() == "True")

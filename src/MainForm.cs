@@ -19,6 +19,8 @@ namespace SafetyAudit
         public MainForm( string selectedFile )
         {
             InitializeComponent();
+            MonoGrid.Attach(AuditParticipantsDataGrid, AuditParticipantsDataGrid_CellValueChanged);
+            MonoGrid.AttachUserEvents(AuditParticipantsDataGrid);
 
 			// Copy sample files in the user My Documents directory
 			string myDocumentsAppsFolderPath = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Personal ), Properties.Resources.ApplicationManufacturer );

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -31,6 +32,9 @@ namespace SafetyAudit
         private static readonly FieldInfo cellValue = typeof(DataGridViewCell).GetField("valuex", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly FieldInfo currentCell = typeof(DataGridView).GetField("currentCell", BindingFlags.NonPublic | BindingFlags.Instance);
         private static readonly FieldInfo currentCellAddress = typeof(DataGridView).GetField("currentCellAddress", BindingFlags.NonPublic | BindingFlags.Instance);
+        // The raisers of the events that AttachUserEvents raises.
+        private static readonly MethodInfo onUserDeletingRow = typeof(DataGridView).GetMethod("OnUserDeletingRow", BindingFlags.NonPublic | BindingFlags.Instance);
+        private static readonly MethodInfo onCellDoubleClick = typeof(DataGridView).GetMethod("OnCellDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public static void Attach(DataGridView grid, DataGridViewCellEventHandler cellValueChanged)
         {
@@ -43,6 +47,85 @@ namespace SafetyAudit
             grid.CellValueChanged += cellValueChanged;
             grid.RowsAdded += MakeFirstCellCurrent;
             grid.RowsRemoved += MakeFirstCellCurrent;
+        }
+
+        /// <summary>
+        /// Two user events Mono's DataGridView never raises, for the grids whose handlers need
+        /// them (under Mono only): UserDeletingRow when Del deletes the selected rows (a row whose
+        /// deletion is cancelled is unselected, which Mono's Del then leaves in place), with the
+        /// row of a clicked row header made current first as .NET does; and CellDoubleClick when
+        /// the second click of a double click lands on the editing control that the first click
+        /// opened over the cell.
+        /// </summary>
+        public static void AttachUserEvents(DataGridView grid)
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                return;
+            }
+            grid.MouseDown += MakeRowCurrent;
+            grid.KeyDown += DeleteKeyDown;
+            grid.CellMouseDown += RememberCellMouseDown;
+            grid.EditingControlShowing += (s, e) =>
+            {
+                e.Control.MouseDown -= EditingControlMouseDown;
+                e.Control.MouseDown += EditingControlMouseDown;
+            };
+        }
+
+        // .NET makes the row of a clicked row header current (the handlers read CurrentRow);
+        // Mono only selects it, after this event.
+        private static void MakeRowCurrent(object sender, MouseEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            DataGridView.HitTestInfo hit = grid.HitTest(e.X, e.Y);
+            if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader && grid.CurrentCell != null && grid.CurrentCell.RowIndex != hit.RowIndex)
+            {
+                grid.CurrentCell = grid.Rows[hit.RowIndex].Cells[grid.CurrentCell.ColumnIndex];
+            }
+        }
+
+        private static void DeleteKeyDown(object sender, KeyEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            if (e.KeyData != Keys.Delete || !grid.AllowUserToDeleteRows)
+            {
+                return;
+            }
+            foreach (DataGridViewRow row in grid.SelectedRows.Cast<DataGridViewRow>().ToList())
+            {
+                if (!row.IsNewRow)
+                {
+                    DataGridViewRowCancelEventArgs args = new DataGridViewRowCancelEventArgs(row);
+                    onUserDeletingRow.Invoke(grid, new object[] { args });
+                    if (args.Cancel)
+                    {
+                        row.Selected = false;
+                    }
+                }
+            }
+        }
+
+        private static DataGridView mouseDownGrid;
+        private static int mouseDownColumn, mouseDownRow, mouseDownTime;
+
+        private static void RememberCellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            mouseDownGrid = (DataGridView)sender;
+            mouseDownColumn = e.ColumnIndex;
+            mouseDownRow = e.RowIndex;
+            mouseDownTime = Environment.TickCount;
+        }
+
+        private static void EditingControlMouseDown(object sender, MouseEventArgs e)
+        {
+            DataGridView grid = ((IDataGridViewEditingControl)sender).EditingControlDataGridView;
+            if (grid != null && grid == mouseDownGrid && grid.CurrentCellAddress == new System.Drawing.Point(mouseDownColumn, mouseDownRow)
+                && Environment.TickCount - mouseDownTime <= SystemInformation.DoubleClickTime)
+            {
+                mouseDownGrid = null;
+                onCellDoubleClick.Invoke(grid, new object[] { new DataGridViewCellEventArgs(mouseDownColumn, mouseDownRow) });
+            }
         }
 
         private static void MakeFirstCellCurrent(object sender, EventArgs e)

@@ -14,7 +14,8 @@ namespace SafetyAudit.Tests
     {
         /// <summary>
         /// Runs action; each modal dialog that opens meanwhile is handed to answer (which may fill it in
-        /// and returns the result to close it with; by default Cancel for forms, OK for message boxes).
+        /// and returns the result to close it with; by default Cancel for forms, OK for message boxes;
+        /// None leaves it open, for a dialog whose own dialogs a nested Run answers).
         /// Returns the texts of the dialogs, in the order they opened.
         /// </summary>
         public static List<string> Run(Action action, Func<Form, DialogResult> answer = null)
@@ -34,6 +35,8 @@ namespace SafetyAudit.Tests
                         ? f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f)
                         : string.Join(" ", AllControls(f).Select(c => c.Text))));
                     DialogResult result = answer != null ? answer(f) : (messageBox ? DialogResult.OK : DialogResult.Cancel);
+                    if (result == DialogResult.None)
+                        continue;
                     if (messageBox)
                         f.GetType().GetField("form_result", BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(f, result);
                     f.DialogResult = result;

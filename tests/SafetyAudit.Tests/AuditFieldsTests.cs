@@ -1,0 +1,217 @@
+// Audit fields, participants, the comment dialog and attachments (J16, J18, J19, J20), tried
+// through the handlers the main window joins to its grids, on an audit file made behind the
+// licence check with DBHandler.CreateDB.
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using static SafetyAudit.SafetyAuditTypes;
+
+namespace SafetyAudit.Tests
+{
+    public class AuditFieldsTests
+    {
+        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
+        static readonly string Out = Path.GetDirectoryName(typeof(AuditFieldsTests).Assembly.Location);
+        string dir, file;
+        int auditId;
+
+        /// <summary>
+        /// The main window started as the program starts it, with an audit file holding the
+        /// section Fire safety, its subsection Exits with the fields Exit signs and Exit doors,
+        /// the ratings Good and Poor, the audit function Auditor, and an audit that uses Exits
+        /// (with the field Exit signs when withField); the audit's node is selected.
+        /// </summary>
+        MainForm Open(bool withField)
+        {
+            dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
+            File.Copy(Path.Combine(Out, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
+            File.Copy(Path.Combine(Out, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
+            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
+                Globals.GetField(name).SetValue(null, dir);
+            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
+            MainForm form = new MainForm("");
+            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+
+            file = Path.Combine(dir, "test.mfsa");
+            File.Copy(Path.Combine(Out, "Resources", "SATemplateDB.mfsa"), file);
+            Assert.True(DBHandler.CreateDB(file, "ENG", new SettingsType("ENG", "ENG", "Owner", "Contract", Utils.Enc("admin"), Utils.Enc("user"), true, null, 0)));
+            int lm, contractId = DBHandler.getMaxNodeId();
+            DBHandler.insertCompanyNode(new StructureNodeType(contractId + 1, "ENG", "Project", "", "", "", "", contractId, StructureLevelType.Project, 0), out lm);
+            DBHandler.insertCompanyNode(new StructureNodeType(contractId + 2, "ENG", "Site", "", "", "", "", contractId + 1, StructureLevelType.Site, 0), out lm);
+            DBHandler.insertAuditFunction(1, "ENG", "Auditor", true, 1, out lm, true);
+            DBHandler.insertSection(1, "ENG", "Fire safety", out lm);
+            DBHandler.insertSubsection(1, 1, "ENG", "Exits", out lm);
+            DBHandler.insertSSField(new SSFieldType(1, 1, 1, "ENG", 0, DateTime.Today, "Exit signs", "", "", "", 0, 0, 0, true, ""), out lm);
+            DBHandler.insertSSField(new SSFieldType(1, 1, 2, "ENG", 0, DateTime.Today, "Exit doors", "", "", "", 0, 0, 0, true, ""), out lm);
+            DBHandler.insertRating(1, "ENG", "Good", "Good", 0, false, 0, 0, 1, out lm, true);
+            DBHandler.insertRating(2, "ENG", "Poor", "Poor", 0, true, 0, 0, 2, out lm, true);
+            var audit = new AuditType(0, contractId + 2, "ENG", 1, DateTime.Today, DateTime.Today, LegislationUsedType.National, "", "", "", 0);
+            DBHandler.insertAudit(ref audit, true);
+            auditId = audit.Id;
+            DBHandler.insertAuditSection(auditId, 1, ref lm, true);
+            DBHandler.insertAuditSubsection(auditId, 1, 1, ref lm, true);
+            if (withField)
+            {
+                var field = new AuditFieldType(0, auditId, 1, 1, 1, 0, "", 0, "", 0, "ENG", "Blocked", "", "", "", 0, 0, "");
+                DBHandler.insertAuditField(ref field, true);
+            }
+            DBHandler.disconnectFromDB();
+            OpenFile(form);
+            return form;
+        }
+
+        void OpenFile(MainForm form)
+        {
+            Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = "user";
+                return DialogResult.OK;
+            });
+            TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
+            tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0];
+        }
+
+        static void Close(MainForm form)
+        {
+            Ui.Call(form, "CloseFile");
+            Ui.Run(() => form.Close(), f => DialogResult.Yes);
+        }
+
+        static DataGridView FieldsGrid(MainForm form)
+        {
+            return Ui.Field<Collection<Collection<DataGridView>>>(form, "aFieldsDataGrid")[0][0];
+        }
+
+        // A click on a cell, as the grid raises it.
+        static void Click(DataGridView grid, int row, string column)
+        {
+            grid.CurrentCell = grid.Rows[row].Cells[column];
+            Ui.Call(grid, "OnCellClick", new DataGridViewCellEventArgs(grid.Columns[column].Index, row));
+        }
+
+        // J18: on the blank row, a field and a rating are picked and findings and a recommendation
+        // typed; leaving the row stores it, and it is shown again after the file is reopened.
+        [Fact]
+        public void FieldRow_PickedTypedAndLeft_IsStoredAndReread()
+        {
+            MainForm form = Open(false);
+            DataGridView grid = FieldsGrid(form);
+            Click(grid, 0, "FieldName");
+            ComboBox fields = Ui.Field<ComboBox>(form, "aFieldsComboBox");
+            Assert.Equal(new[] { "Exit signs", "Exit doors" }, fields.Items.Cast<System.Collections.Generic.KeyValuePair<string, int>>().Select(i => i.Key));
+            fields.SelectedIndex = 1;
+            grid.Rows[0].Cells["Findings"].Value = "Door blocked";
+            Click(grid, 0, "Rating");
+            ComboBox ratings = Ui.Field<ComboBox>(form, "aRatingsComboBox");
+            ratings.SelectedIndex = ratings.FindStringExact("Poor");
+            grid.Rows[0].Cells["Recommendation"].Value = "Clear the door";
+            grid.CurrentCell = grid.Rows[1].Cells["Findings"];
+
+            AuditFieldType stored = DBHandler.readAuditFields(auditId, 1, 1, "ENG").Single();
+            Assert.Equal(new object[] { 2, 2, "Door blocked", "Clear the door" }, new object[] { stored.FieldId, stored.RatingId, stored.Findings, stored.Recommendation });
+            Assert.Equal(2, grid.Rows.Count);
+
+            Ui.Call(form, "CloseFile");
+            OpenFile(form);
+            DataGridViewRow row = FieldsGrid(form).Rows[0];
+            Assert.Equal(new object[] { 2, "Door blocked", "Poor", "Clear the door" },
+                new[] { "FieldId", "Findings", "Rating", "Recommendation" }.Select(c => row.Cells[c].Value));
+            Close(form);
+        }
+
+        // J16: a participant is typed into the blank row, given a From date through the date
+        // picker and a function through the functions box, and deleted with Del.
+        [Fact]
+        public void Participant_AddedEditedAndDeleted()
+        {
+            MainForm form = Open(false);
+            DataGridView grid = Ui.Field<DataGridView>(form, "AuditParticipantsDataGrid");
+            grid.CurrentCell = grid.Rows[0].Cells["FirstName"];
+            grid.CurrentCell.Value = "Anna";
+            grid.CurrentCell = grid.Rows[0].Cells["LastName"];
+            grid.CurrentCell.Value = "Berg";
+            grid.CurrentCell = grid.Rows[0].Cells["FromDate"];
+            Ui.Field<DateTimePicker>(form, "dateTimePicker1").Value = new DateTime(2026, 3, 2);
+            grid.CurrentCell = grid.Rows[0].Cells["AuditFunction"];
+            Ui.Field<ComboBox>(form, "AuditFunctionsComboBox").SelectedIndex = 1;
+
+            AuditParticipantType stored = DBHandler.readAuditParticipants(auditId, "ENG", "").Single();
+            Assert.Equal(new object[] { "Anna", "Berg", new DateTime(2026, 3, 2), 1 }, new object[] { stored.FirstName, stored.LastName, stored.FromDate, stored.FunctionId });
+            Assert.Equal("Auditor", grid.Rows[0].Cells["AuditFunction"].Value);
+
+            grid.ClearSelection();
+            grid.Rows[0].Selected = true;
+            var dialogs = Ui.Run(() => Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete)), f => DialogResult.Yes);
+            Assert.Equal(new[] { "Safety Audit: " + Utils.AppMessage("59a") }, dialogs);
+            Assert.Empty(DBHandler.readAuditParticipants(auditId, "ENG", ""));
+            Assert.Equal(1, grid.Rows.Count);
+            Close(form);
+        }
+
+        // J19: a double click on a Comments cell (its first press opens the cell's editor, the
+        // second lands on it) opens the comment dialog; its text goes into the cell and is stored
+        // when the row is left.
+        [Fact]
+        public void Comment_EditedInTheDialog_IsStored()
+        {
+            MainForm form = Open(true);
+            DataGridView grid = FieldsGrid(form);
+            int comments = grid.Columns["Comments"].Index;
+            var press = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+            Ui.Call(grid, "OnCellMouseDown", new DataGridViewCellMouseEventArgs(comments, 0, 5, 5, press));
+            Click(grid, 0, "Comments");
+            Ui.Run(() => Ui.Call(grid.EditingControl, "OnMouseDown", press), f =>
+            {
+                ((UserInputForm)f).CommentsText.Text = "Checked with the site manager";
+                return DialogResult.OK;
+            });
+            grid.CurrentCell = grid.Rows[1].Cells["Findings"];
+
+            Assert.Equal("Checked with the site manager", DBHandler.readAuditFields(auditId, 1, 1, "ENG").Single().Comments);
+            Close(form);
+        }
+
+        // J20: a double click on the Attachments cell opens the attachments; a file attached
+        // there is stored and counted in the grid, and removed again.
+        [Fact]
+        public void Attachment_AttachedCountedAndRemoved()
+        {
+            MainForm form = Open(true);
+            string photo = Path.Combine(dir, "door.txt");
+            File.WriteAllText(photo, "photo of the door");
+            DataGridView grid = FieldsGrid(form);
+            // The attachments window clicks one of its row buttons; the dialogs this opens are
+            // answered by a nested Run (the file dialog with the photo, the question with Yes).
+            Func<string, Func<Form, DialogResult>> attachments = button => f =>
+            {
+                Ui.Run(() => Ui.Call(f, button, new Button { Tag = "0" }, EventArgs.Empty), d =>
+                {
+                    if (d == f)
+                        return DialogResult.None;
+                    if (d.GetType().Name != "MessageBoxForm")
+                    {
+                        Ui.AllControls(d).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = photo;
+                        Ui.AllControls(d).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                    }
+                    return DialogResult.Yes;
+                });
+                return DialogResult.Cancel;
+            };
+            Action doubleClick = () => Ui.Call(grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(grid.Columns["Attachments"].Index, 0));
+
+            Ui.Run(doubleClick, attachments("aAttachedFileAttachButton_ButtonClick"));
+            Assert.Equal("door.txt", DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG").Single().AttachedFileName);
+            Assert.Equal(1, grid.Rows[0].Cells["Attachments"].Value);
+
+            Ui.Run(doubleClick, attachments("aAttachedFileRemoveButton_ButtonClick"));
+            Assert.Empty(DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG"));
+            Assert.Equal(0, grid.Rows[0].Cells["Attachments"].Value);
+            Close(form);
+        }
+    }
+}
