@@ -42,6 +42,7 @@ namespace SafetyAudit
         {
             InitializeComponent();
             MonoGrid.Attach(AuditFunctionsDataGrid, DataGridView_CellValueChanged);
+            MonoGrid.AttachUserEvents(AuditFunctionsDataGrid);
         }
 
         private void FillGrid()

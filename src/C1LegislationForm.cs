@@ -37,6 +37,8 @@ namespace SafetyAudit
         public C1LegislationForm()
         {
             InitializeComponent();
+            MonoGrid.AttachUserEvents(LegislationDataGrid);
+            MonoGrid.AttachUserEvents(FieldsDataGrid);
 
             // Banner - OPEN
             aAttachedFileOpenButton.AutoSizeMode = AutoSizeMode.GrowAndShrink;

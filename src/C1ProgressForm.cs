@@ -33,6 +33,7 @@ namespace SafetyAudit
         public C1ProgressForm()
         {
             InitializeComponent();
+            MonoGrid.AttachUserEvents(C1ProgressDataGrid);
         }
 
         /// <summary>

@@ -42,6 +42,7 @@ namespace SafetyAudit
             {
             InitializeComponent();
             MonoGrid.Attach(DeadlinesDataGrid, DataGridView_CellValueChanged);
+            MonoGrid.AttachUserEvents(DeadlinesDataGrid);
             }
 
         // ----------------------------------

@@ -40,6 +40,9 @@ namespace SafetyAudit {
             MonoGrid.Attach(SectionsDataGrid, SectionsDataGrid_CellValueChanged);
             MonoGrid.Attach(SubsectionsDataGrid, SubsectionsDataGrid_CellValueChanged);
             MonoGrid.Attach(FieldsDataGrid, FieldsDataGrid_CellValueChanged);
+            MonoGrid.AttachUserEvents(SectionsDataGrid);
+            MonoGrid.AttachUserEvents(SubsectionsDataGrid);
+            MonoGrid.AttachUserEvents(FieldsDataGrid);
         }
 
         /// <summary>

@@ -43,6 +43,7 @@ namespace SafetyAudit
         {
             this.InitializeComponent();
             MonoGrid.Attach(RatingsDataGrid, DataGridView_CellValueChanged);
+            MonoGrid.AttachUserEvents(RatingsDataGrid);
         }
 
         private void FillGrid()

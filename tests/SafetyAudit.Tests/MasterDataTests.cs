@@ -265,6 +265,12 @@ namespace SafetyAudit.Tests
             Assert.Contains(string.Format(Utils.AppMessage("38"), "30 days"), duplicate.Single());
             Assert.Contains(Utils.AppMessage("37"), inUse.Single());
             Assert.Equal(new[] { "2 60 days 0", "1 30 days 1" }, DBHandler.readAllDeadlines("").Select(d => d.DeadlineId + " " + d.Name + " " + d.DisplayOrder));
+
+            // Del on a selected row deletes it, as the grid's UserDeletingRow handler does.
+            grid.ClearSelection();
+            grid.Rows[1].Selected = true;
+            Ui.Run(() => Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete)), f => DialogResult.Yes);
+            Assert.Equal(new[] { "30 days" }, DBHandler.readAllDeadlines("").Select(d => d.Name));
             form.Close();
         }
 
