@@ -656,16 +656,7 @@ namespace SafetyAudit
                         ChangeLanguage(false);
                     }
 
-                    if (Globals.Settings.ImageStream != null)
-                    {
-                        Globals.BackgroundLogoImageStream = Globals.Settings.ImageStream;
-                        BackgroundLogo.Image = Image.FromStream(Globals.BackgroundLogoImageStream);
-                    }
-                    else if (File.Exists(Path.Combine(Application.StartupPath, @"Resources\Images\mfg.jpg")))
-                    {
-                        BackgroundLogo.Image = Image.FromFile(Path.Combine(Application.StartupPath, @"Resources\Images\mfg.jpg"));
-                        BackgroundLogo.SendToBack();
-                    }
+                    ShowLogo();
 
                     if (createNewDB)
                     {
