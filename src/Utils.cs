@@ -308,11 +308,13 @@ namespace SafetyAudit
         }
 
         /// <summary>
-        /// Decodes nothing: returns its text as given.
+        /// Stands in for the maker's decoder, which is not part of this program, and decodes
+        /// nothing: the program's own connect string comes back as it is; any other text comes
+        /// back masked, of the same length, so that no typed code passes the activation check.
         /// </summary>
         public static string Dec(string text)
         {
-            return text;
+            return text == Properties.Resources.ConnectString ? text : new string('*', text.Length);
         }
 
         /// <summary>

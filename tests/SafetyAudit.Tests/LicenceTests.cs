@@ -2,6 +2,7 @@
 // of Utils), on the paths reachable without a licence.
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
@@ -65,6 +66,21 @@ namespace SafetyAudit.Tests
             string[] lines = File.ReadAllLines(Path.Combine(dir, "Files", "MFGSAAct.tbo"));
             Assert.Equal(new[] { Utils.Enc2(Utils.GetSerialNumber()), "ABCDE-FGHIJ-KLMNO", "A User" }, lines);
             Assert.Equal(2, dialogs.Count);
+            Assert.False(Ui.Field<bool>(form, "applicationActivated"));
+            Assert.StartsWith("Status: Deactivated", Ui.Field<ToolStripStatusLabel>(form, "ActivationStatusLabel").Text);
+        }
+
+        [Fact]
+        public void HandWrittenTrialFile_IsRefused()
+        {
+            string dir = TempDir();
+            Directory.CreateDirectory(Path.Combine(dir, "Files"));
+            File.WriteAllLines(Path.Combine(dir, "Files", "MFGSAAct.tbo"),
+                new[] { Utils.Enc2(Utils.GetSerialNumber()), "ABCDEFG" + DateTime.Now.ToString("yyyyMMdd") });
+            MainForm form = StartBehindCheck(dir);
+            var dialogs = Ui.Run(() => Ui.Call(form, "HandleActivationStatus"));
+
+            Assert.Equal(Utils.AppMessage("SafetyAudit") + ": " + Utils.AppMessage("21"), dialogs.Single());
             Assert.False(Ui.Field<bool>(form, "applicationActivated"));
             Assert.StartsWith("Status: Deactivated", Ui.Field<ToolStripStatusLabel>(form, "ActivationStatusLabel").Text);
         }
