@@ -380,9 +380,10 @@ namespace SafetyAudit
                                    + " AND " + tableSuffix + "Lang.SectionId = " + lReader.GetInt32(2).ToString()
                                    + " AND " + tableSuffix + "Lang.SubsectionId = " + lReader.GetInt32(3).ToString()
                                    + " AND " + tableSuffix + "Lang.FieldId = " + lReader.GetInt32(4).ToString();
-                // Unlike the per-subsection reader, Custom1 always keys texts by AuditFieldId
-                // here, whether or not FieldsMultiple is set.
-                if (Globals.productCustomization == ProductCustomizationType.Custom1)
+                // As in the per-subsection reader, texts are keyed by the row's own Id only with
+                // FieldsMultiple in Custom1.
+                if (Globals.productCustomization == ProductCustomizationType.Custom1
+                    && Globals.FieldsMultiple == true)
                 {
                     langWhere = tableSuffix + "Lang.AuditFieldId = " + lReader.GetInt32(0).ToString();
                 }

@@ -37,8 +37,6 @@ namespace SafetyAudit.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
             SetGlobal("productCustomization", custom1 ? ProductCustomizationType.Custom1 : ProductCustomizationType.None);
-            // A Custom1 file keeps the texts of its audit fields by the field's row (parameter FieldsMultiple).
-            SetGlobal("FieldsMultiple", custom1);
             SetGlobal("PublicAppDocumentsDir", Path.Combine(ExeDir, "Resources"));
             Collection<LanguageType> langs;
             System.Collections.Generic.Dictionary<string, string> labels;
@@ -177,7 +175,6 @@ namespace SafetyAudit.Tests
             finally
             {
                 SetGlobal("productCustomization", ProductCustomizationType.None);
-                SetGlobal("FieldsMultiple", false);
             }
 
             using (XLWorkbook book = new XLWorkbook(Path.Combine(dir, "internal.xlsx")))
@@ -185,7 +182,7 @@ namespace SafetyAudit.Tests
                 IXLWorksheet sheet = book.Worksheet(1);
                 Assert.Equal(SelectedNode(form).Parent.Text, sheet.Cell(2, 2).GetText());
                 Assert.Equal(new[] { "Exit doors", "Exit signs", "Extinguishers" }, Enumerable.Range(7, 3).Select(r => sheet.Cell(r, 3).GetText()));
-                Assert.Equal("Finding 2", sheet.Cell(8, 5).GetText());
+                Assert.Equal(new[] { "Finding 2", "Responsible 2", "Recommendation 2" }, new[] { 5, 8, 11 }.Select(c => sheet.Cell(8, c).GetText()));
                 Assert.Equal(DateTime.Today.AddDays(30).ToShortDateString(), sheet.Cell(7, 10).GetText());
             }
         }
