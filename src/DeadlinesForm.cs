@@ -331,6 +331,8 @@ namespace SafetyAudit
                     {
                     MessageBox.Show(Utils.AppMessage("29b"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     dg.Rows[e.RowIndex].Cells["DisplayOrder"].Value = origCellValue; 
+                    registerChanges = true;
+                    return;
                     }
 
                 // A language cell going from empty to filled inserts a new record for that
@@ -387,7 +389,13 @@ namespace SafetyAudit
                             switch (DBHandler.updateDeadline(new DeadlineType(id, langCode, name, displayOrder, Convert.ToInt32(dg[e.ColumnIndex, e.RowIndex].Tag)), out newTag))
                                 {
                                 case RecordUpdateStateType.Successful:
-                                    dg[e.ColumnIndex, e.RowIndex].Tag = newTag;
+                                    foreach (DataGridViewCell cell in dg.Rows[e.RowIndex].Cells)
+                                        {
+                                        if (langCode == "" || cell.ColumnIndex == e.ColumnIndex)
+                                            {
+                                            cell.Tag = newTag;
+                                            }
+                                        }
                                     break;
                                 case RecordUpdateStateType.Unsuccessful:
                                     MessageBox.Show(Utils.AppMessage("39"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);

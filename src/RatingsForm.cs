@@ -484,7 +484,7 @@ namespace SafetyAudit
                                 {
                                     dg[e.ColumnIndex, e.RowIndex].Tag = tag;
                                 }
-                                else if (e.ColumnIndex == 0)
+                                else
                                 {
                                     for (int i = this.langColFrom; i <= this.langColTo; i++)
                                     {

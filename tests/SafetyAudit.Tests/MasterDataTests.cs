@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using static SafetyAudit.SafetyAuditTypes;
@@ -271,6 +272,47 @@ namespace SafetyAudit.Tests
             grid.Rows[1].Selected = true;
             Ui.Run(() => Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Delete)), f => DialogResult.Yes);
             Assert.Equal(new[] { "30 days" }, DBHandler.readAllDeadlines("").Select(d => d.Name));
+            form.Close();
+        }
+
+        // A rename after a display order change keeps the row's stamp, so it and the delete go
+        // through without message 24; an order "x" gives 29b and leaves the stored order.
+        [Fact]
+        public void Deadline_RenameAndDeleteAfterOrderChange()
+        {
+            NewFile();
+            DeadlinesForm form = Open<DeadlinesForm>();
+            DataGridView grid = Grid(form, "DeadlinesDataGrid");
+
+            Type(grid, 0, "ENG", "1 week");
+            Thread.Sleep(1100); // stamps are whole seconds
+            Type(grid, 0, "DisplayOrder", "1");
+            Assert.Empty(Type(grid, 0, "ENG", "7 days"));
+            Assert.Contains(Utils.AppMessage("29b"), Type(grid, 0, "DisplayOrder", "x").Single());
+            Assert.Equal("7 days 1", DBHandler.readAllDeadlines("").Select(d => d.Name + " " + d.DisplayOrder).Single());
+
+            Assert.Single(MenuDelete(form, grid, 0, "MenuDeleteHandler"));
+            Assert.Empty(DBHandler.readAllDeadlines(""));
+            form.Close();
+        }
+
+        // A description edit after a display order change, and the delete, give no message 24.
+        [Fact]
+        public void Rating_EditAndDeleteAfterOrderChange()
+        {
+            NewFile();
+            RatingsForm form = Open<RatingsForm>();
+            DataGridView grid = Grid(form, "RatingsDataGrid");
+
+            Type(grid, 0, "Name", "Poor");
+            Type(grid, 0, "ENG", "Poor finding");
+            Thread.Sleep(1100);
+            Type(grid, 0, "DisplayOrder", "2");
+            Assert.Empty(Type(grid, 0, "ENG", "Poor result"));
+            Assert.Equal("Poor Poor result 2", DBHandler.readAllRatings("").Select(r => r.Name + " " + r.Description + " " + r.DisplayOrder).Single());
+
+            Assert.Single(MenuDelete(form, grid, 0, "MenuDeleteHandler"));
+            Assert.Empty(DBHandler.readAllRatings(""));
             form.Close();
         }
 
