@@ -322,8 +322,7 @@ namespace SafetyAudit
                     id = (int)dg.Rows[e.RowIndex].Cells["DeadlineId"].Value;
                     }
 
-                // -1 means no display order. When the text is not a number, TryParse leaves
-                // displayOrder at 0.
+                // -1 means no display order.
                 int displayOrder = -1;
                 if (dg.Rows[e.RowIndex].Cells["DisplayOrder"].Value != null && 
                     dg.Rows[e.RowIndex].Cells["DisplayOrder"].Value.ToString() != "" && 

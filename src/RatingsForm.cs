@@ -378,6 +378,8 @@ namespace SafetyAudit
                     {
                         MessageBox.Show(Utils.AppMessage("29b"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         dg.Rows[e.RowIndex].Cells["DisplayOrder"].Value = this.origCellValue;
+                        this.registerChanges = true;
+                        return;
                     }
                 }
                 // An empty colour cell is saved as white.

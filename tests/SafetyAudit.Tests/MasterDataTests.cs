@@ -296,7 +296,8 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // A description edit after a display order change, and the delete, give no message 24.
+        // A description edit after a display order change, and the delete, give no message 24; an
+        // order "x" gives 29b and leaves the stored order.
         [Fact]
         public void Rating_EditAndDeleteAfterOrderChange()
         {
@@ -309,6 +310,7 @@ namespace SafetyAudit.Tests
             Thread.Sleep(1100);
             Type(grid, 0, "DisplayOrder", "2");
             Assert.Empty(Type(grid, 0, "ENG", "Poor result"));
+            Assert.Contains(Utils.AppMessage("29b"), Type(grid, 0, "DisplayOrder", "x").Single());
             Assert.Equal("Poor Poor result 2", DBHandler.readAllRatings("").Select(r => r.Name + " " + r.Description + " " + r.DisplayOrder).Single());
 
             Assert.Single(MenuDelete(form, grid, 0, "MenuDeleteHandler"));
