@@ -234,7 +234,12 @@ namespace SafetyAudit
         /// </summary>
         private void SetFont()
         {
+            // Mono's tab control sizes its pages anew while the window is scaled to the new font, before
+            // the pages' controls are scaled; the General data tab lays out its anchored controls once
+            // all are scaled, so that they keep their distances to its edges.
+            GeneralDataTabPage.SuspendLayout();
             Utils.SetFont(this);
+            GeneralDataTabPage.ResumeLayout();
             foreach (ComboBox combo in new ComboBox[] { aSectionComboBox, aSubsectionComboBox, aFieldsComboBox, aRatingsComboBox, aC1ProgressComboBox, aC1DeadlinesComboBox })
             {
                 combo.Font = new Font("Microsoft Sans Serif", Globals.CurrentFontSize, FontStyle.Regular, GraphicsUnit.Point, ((byte)(161)));

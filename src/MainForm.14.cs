@@ -44,6 +44,10 @@ namespace SafetyAudit
             EnableAuditFields(controlsEnabled);
             AuditInsertButton.Visible = true;
             NewAuditCancelButton.Visible = true;
+            // Mono leaves hidden controls out of their tab's layout, so the buttons may stand where an
+            // earlier size of the tab put them; they are put under the participants grid again.
+            Utils.PlaceUnder(AuditInsertButton, AuditParticipantsPanel, 9);
+            Utils.PlaceUnder(NewAuditCancelButton, AuditParticipantsPanel, 9);
 
             auditChangesExist = false;
             registerAuditChanges = true;

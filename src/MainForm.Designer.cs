@@ -546,7 +546,6 @@ namespace SafetyAudit
             // 
             // GeneralDataTabPage
             // 
-            this.GeneralDataTabPage.AutoScroll = true;
             this.GeneralDataTabPage.Controls.Add(this.AuditNumPanel);
             this.GeneralDataTabPage.Controls.Add(this.StartDatePanel);
             this.GeneralDataTabPage.Controls.Add(this.EndDatePanel);

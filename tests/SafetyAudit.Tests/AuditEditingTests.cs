@@ -133,6 +133,38 @@ namespace SafetyAudit.Tests
             Close(form);
         }
 
+        // J13: the Insert and Cancel buttons of a new audit lie whole below the participants grid,
+        // in the window as it starts and after the toolbar's Font Size.
+        [Fact]
+        public void NewAudit_ButtonsBelowParticipantsGrid()
+        {
+            MainForm form = Open();
+            ToolStripSplitButton fontSize = Ui.Field<ToolStripSplitButton>(form, "FontSizeButton");
+            try
+            {
+                foreach (string size in new[] { "9", "12" })
+                {
+                    Ui.Call(form, "FontSizeButton_DropDownItemClicked", fontSize, new ToolStripItemClickedEventArgs(fontSize.DropDownItems.Cast<ToolStripItem>().First(i => i.Text == size)));
+                    Ui.Field<TreeView>(form, "CompanyTree").SelectedNode = Node(form, 2);
+                    Ui.Call(form, "MenuInsertAuditHandler", null, EventArgs.Empty);
+                    Application.DoEvents();
+                    // The grid's panel and the buttons lie on the General data tab: their bounds share its coordinates.
+                    Panel panel = Ui.Field<Panel>(form, "AuditParticipantsPanel");
+                    foreach (Button button in new[] { Ui.Field<Button>(form, "AuditInsertButton"), Ui.Field<Button>(form, "NewAuditCancelButton") })
+                    {
+                        Assert.Same(panel.Parent, button.Parent);
+                        Assert.False(button.Bounds.IntersectsWith(panel.Bounds), size + ": " + button.Bounds + " " + panel.Bounds);
+                        Assert.True(button.Bottom <= panel.Parent.ClientSize.Height, size + ": " + button.Bounds + " " + panel.Parent.ClientSize);
+                    }
+                }
+            }
+            finally
+            {
+                Globals.GetField("CurrentFontSize").SetValue(null, 9f);
+                Close(form);
+            }
+        }
+
         // J15: a change of the general data is saved when the user leaves the audit, and is there
         // when the file is opened again.
         [Fact]
