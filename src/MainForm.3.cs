@@ -154,8 +154,9 @@ namespace SafetyAudit
                             return;
                         }
                     }
-                    string msgStr = ((SafetyAuditTypes.StructureLevelType)copyProjectNode.Level).ToString();
-                    MessageBox.Show(String.Format(Utils.AppMessage("74"), msgStr, copiedTreeNode.Text),
+                    TreeNode shownNode = copyProjectNode ?? copySiteNode ?? copyAuditNode;
+                    string msgStr = shownNode == null ? "" : ((SafetyAuditTypes.StructureLevelType)shownNode.Level).ToString();
+                    MessageBox.Show(String.Format(Utils.AppMessage("74"), msgStr, shownNode == null ? "" : shownNode.Text),
                         Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
@@ -207,8 +208,8 @@ namespace SafetyAudit
                             return;
                         }
                     }
-                    string msgStr = ((SafetyAuditTypes.StructureLevelType)copyAuditNode.Level).ToString();
-                    MessageBox.Show(String.Format(Utils.AppMessage("76"), copiedTreeNode.Text, selectedNode.Text),
+                    string msgStr = copyAuditNode == null ? "" : ((SafetyAuditTypes.StructureLevelType)copyAuditNode.Level).ToString();
+                    MessageBox.Show(String.Format(Utils.AppMessage("76"), copiedTreeNode == null ? "" : copiedTreeNode.Text, selectedNode.Text),
                         Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }

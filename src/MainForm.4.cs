@@ -370,7 +370,7 @@ namespace SafetyAudit {
                     // Convert.ToInt32 of a null Tag gives 0, which selects the blank entry.
                     aRatingsComboBox.SelectedValue = Convert.ToInt32(dg.Rows[rowIndex].Cells["Rating"].Tag);
                     ratingsComboAct = savedRatingsComboAct;
-                    aRatingsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aRatingsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd + "|" + rowIndex);
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aRatingsComboBox);
 
                     aRatingsComboBox.Visible = true;

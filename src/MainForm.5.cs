@@ -188,13 +188,13 @@ namespace SafetyAudit
 
                         // The rating id lives in the cell Tag, and the cell Value holds only the
                         // display text. The ratings combo is the fallback while it is open on this
-                        // grid.
+                        // row.
                         if (aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["Rating"].Tag != null)
                         {
                             vRating = Convert.ToInt32(aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["Rating"].Tag);
                         }
                         else if (aRatingsComboBox != null && aRatingsComboBox.Tag != null
-                            && aRatingsComboBox.Tag.ToString() == currentSectionRow.ToString() + "|" + currentSubsectionRow.ToString()
+                            && aRatingsComboBox.Tag.ToString() == currentSectionRow.ToString() + "|" + currentSubsectionRow.ToString() + "|" + rowIndex.ToString()
                             && aRatingsComboBox.SelectedValue != null
                             && Convert.ToInt32(aRatingsComboBox.SelectedValue) > -1)
                         {

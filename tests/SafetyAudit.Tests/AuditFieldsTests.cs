@@ -124,6 +124,34 @@ namespace SafetyAudit.Tests
             Close(form);
         }
 
+        // J18: a row rated Poor, then a row left without a rating; each is stored, and shown
+        // after reopening, with its own rating.
+        [Fact]
+        public void FieldRows_RatedAndNotRated_KeepTheirOwnRatings()
+        {
+            MainForm form = Open(false);
+            DataGridView grid = FieldsGrid(form);
+            ComboBox fields = Ui.Field<ComboBox>(form, "aFieldsComboBox");
+            Click(grid, 0, "FieldName");
+            fields.SelectedIndex = 0;
+            grid.Rows[0].Cells["Findings"].Value = "Sign missing";
+            Click(grid, 0, "Rating");
+            ComboBox ratings = Ui.Field<ComboBox>(form, "aRatingsComboBox");
+            ratings.SelectedIndex = ratings.FindStringExact("Poor");
+            grid.CurrentCell = grid.Rows[1].Cells["Findings"];
+            Click(grid, 1, "FieldName");
+            fields.SelectedIndex = 0;
+            grid.Rows[1].Cells["Findings"].Value = "Door checked";
+            grid.CurrentCell = grid.Rows[0].Cells["Findings"];
+
+            var stored = DBHandler.readAuditFields(auditId, 1, 1, "ENG").OrderBy(f => f.FieldId).Select(f => f.FieldId + ":" + f.RatingId);
+            Assert.Equal(new[] { "1:2", "2:-1" }, stored);
+            Ui.Call(form, "CloseFile");
+            OpenFile(form);
+            Assert.Equal(new object[] { "Poor", "" }, FieldsGrid(form).Rows.Cast<DataGridViewRow>().Take(2).Select(r => r.Cells["Rating"].Value ?? ""));
+            Close(form);
+        }
+
         // J16: a participant is typed into the blank row, given a From date through the date
         // picker and a function through the functions box, and deleted with Del.
         [Fact]

@@ -106,6 +106,23 @@ namespace SafetyAudit.Tests
             Ui.Call(typeof(FileJobsTests), "Close", form);
         }
 
+        // Paste Audits with nothing copied, and Paste Sites with only an audit copied, show the
+        // warning and change nothing.
+        [Fact]
+        public void Paste_WithNothingToPaste_Warns()
+        {
+            MainForm form = OpenTree(out TreeView tree, out _);
+            string shown = Texts(tree.Nodes);
+            var dialogs = Menu(form, Find(tree, "Project 2/Site 2"), "Paste Audits", f => DialogResult.OK);
+            Assert.Equal("Safety Audit: " + string.Format(Utils.AppMessage("76"), "", "Site 2"), dialogs.Last());
+            TreeNode audit = Find(tree, "Project 1/Site 1").Nodes[0];
+            Menu(form, audit, "Copy Audit");
+            dialogs = Menu(form, Find(tree, "Project 2"), "Paste Sites", f => DialogResult.OK);
+            Assert.Equal("Safety Audit: " + string.Format(Utils.AppMessage("74"), "Audit", audit.Text), dialogs.Last());
+            Assert.Equal(shown, Texts(tree.Nodes));
+            Ui.Call(typeof(FileJobsTests), "Close", form);
+        }
+
         [Fact]
         public void DeleteAudit_AfterConfirmation()
         {
