@@ -434,7 +434,7 @@ namespace SafetyAudit {
                     string progressVal = dg.Rows[rowIndex].Cells["C1Progress"].Tag != null ? dg.Rows[rowIndex].Cells["C1Progress"].Tag.ToString() : "0";
                     aC1ProgressComboBox.SelectedValue = Convert.ToInt32(progressVal.Contains("|") ? progressVal.Substring(0, progressVal.IndexOf("|")) : progressVal);
                     ProgressComboAct = savedProgressComboAct;
-                    aC1ProgressComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aC1ProgressComboBox.Tag = (object)(sectionInd + "|" + subsectionInd + "|" + rowIndex);
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1ProgressComboBox);
 
                     aC1ProgressComboBox.Visible = true;
@@ -488,7 +488,7 @@ namespace SafetyAudit {
                     // A null Tag converts to 0 and selects the blank entry.
                     aC1DeadlinesComboBox.SelectedValue = Convert.ToInt32(dg.Rows[rowIndex].Cells["C1Deadline"].Tag);
                     deadlinesComboAct = savedDeadlinesComboAct;
-                    aC1DeadlinesComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aC1DeadlinesComboBox.Tag = (object)(sectionInd + "|" + subsectionInd + "|" + rowIndex);
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1DeadlinesComboBox);
 
                     aC1DeadlinesComboBox.Visible = true;

@@ -228,7 +228,7 @@ namespace SafetyAudit
                                 }
                             }
                             else if (aC1ProgressComboBox != null && aC1ProgressComboBox.Tag != null
-                                && aC1ProgressComboBox.Tag.ToString() == currentSectionRow.ToString() + "|" + currentSubsectionRow.ToString()
+                                && aC1ProgressComboBox.Tag.ToString() == currentSectionRow.ToString() + "|" + currentSubsectionRow.ToString() + "|" + rowIndex.ToString()
                                 && aC1ProgressComboBox.SelectedValue != null
                                 && Convert.ToInt32(aC1ProgressComboBox.SelectedValue) > -1)
                             {
@@ -247,7 +247,7 @@ namespace SafetyAudit
                                 C1Deadline = Convert.ToInt32(aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["C1Deadline"].Tag);
                             }
                             else if (aC1DeadlinesComboBox != null && aC1DeadlinesComboBox.Tag != null
-                                && aC1DeadlinesComboBox.Tag.ToString() == currentSectionRow.ToString() + "|" + currentSubsectionRow.ToString()
+                                && aC1DeadlinesComboBox.Tag.ToString() == currentSectionRow.ToString() + "|" + currentSubsectionRow.ToString() + "|" + rowIndex.ToString()
                                 && aC1DeadlinesComboBox.SelectedValue != null
                                 && Convert.ToInt32(aC1DeadlinesComboBox.SelectedValue) > -1)
                             {

@@ -152,6 +152,43 @@ namespace SafetyAudit.Tests
             Close(form);
         }
 
+        // Custom1: a progress picked on one row stays on that row; the next row, left without a
+        // progress, is stored without one.
+        [Fact]
+        public void C1FieldRows_ProgressStaysOnItsRow()
+        {
+            Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.Custom1);
+            try
+            {
+                MainForm form = Open(false);
+                int lm;
+                DBHandler.insertC1Progress(1, "ENG", "Open", 0xFFFFFF, 0, 1, out lm, true);
+                DataGridView grid = FieldsGrid(form);
+                ComboBox fields = Ui.Field<ComboBox>(form, "aFieldsComboBox");
+                for (int row = 0; row < 2; row++)
+                {
+                    Click(grid, row, "FieldName");
+                    fields.SelectedIndex = 0;
+                    grid.Rows[row].Cells["Findings"].Value = "Finding " + row;
+                    if (row == 0)
+                    {
+                        Click(grid, 0, "C1Progress");
+                        ComboBox progress = Ui.Field<ComboBox>(form, "aC1ProgressComboBox");
+                        progress.SelectedIndex = progress.FindStringExact("Open");
+                    }
+                    grid.CurrentCell = grid.Rows[1 - row].Cells["Findings"];
+                }
+
+                var stored = DBHandler.readAuditFields(auditId, 1, 1, "ENG").OrderBy(f => f.FieldId).Select(f => f.FieldId + ":" + f.C1ProgressId);
+                Assert.Equal(new[] { "1:1", "2:-1" }, stored);
+                Close(form);
+            }
+            finally
+            {
+                Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.None);
+            }
+        }
+
         // J16: a participant is typed into the blank row, given a From date through the date
         // picker and a function through the functions box, and deleted with Del.
         [Fact]
