@@ -176,42 +176,10 @@ namespace SafetyAudit
         {
             sectionsComboAct = false;
             Collection<AuditSectionType> usedSections = DBHandler.readAuditSections(auditId, Globals.CurrentLanguage);
-            Dictionary<string, int> aSectionsList = new Dictionary<string, int>();
-            foreach (SectionType section in DBHandler.readSections(Globals.CurrentLanguage))
-            {
-                if (section.SectionId == sectionId || !usedSections.Any(o => o.SectionId == section.SectionId))
-                {
-                    // Repeated names are padded with spaces, as in the fields picker.
-                    string tmpValue = section.Name;
-                    while (aSectionsList.ContainsKey(tmpValue))
-                    {
-                        tmpValue += " ";
-                    }
-                    aSectionsList.Add(tmpValue, section.SectionId);
-                }
-            }
-            if (aSectionsList.Count > 0)
-            {
-                auditSectionPanel[sectionIndex].Controls.Add(aSectionComboBox);
-                aSectionComboBox.DataSource = new BindingSource(aSectionsList, null);
-                aSectionComboBox.DisplayMember = "Key";
-                aSectionComboBox.ValueMember = "Value";
-                // A row without a section starts with nothing chosen, so any item is a change.
-                aSectionComboBox.SelectedIndex = -1;
-                if (sectionId > -1)
-                {
-                    aSectionComboBox.SelectedValue = sectionId;
-                }
-                aSectionComboBox.Tag = sectionIndex.ToString();
-                aSectionComboBox.Left = aSectionTextBox[sectionIndex].Left;
-                aSectionComboBox.Top = aSectionTextBox[sectionIndex].Top;
-                aSectionComboBox.Width = aSectionTextBox[sectionIndex].Width;
-
-                aSectionComboBox.Visible = true;
-                aSectionComboBox.BringToFront();
-                aSectionComboBox.Focus();
-                sectionsComboAct = true;
-            }
+            sectionsComboAct = ShowPicker(aSectionComboBox, auditSectionPanel[sectionIndex], aSectionTextBox[sectionIndex], sectionIndex.ToString(), sectionId,
+                DBHandler.readSections(Globals.CurrentLanguage)
+                    .Where(section => section.SectionId == sectionId || !usedSections.Any(o => o.SectionId == section.SectionId))
+                    .Select(section => new KeyValuePair<string, int>(section.Name, section.SectionId)));
         }
 
         /// <summary>
@@ -223,40 +191,53 @@ namespace SafetyAudit
         {
             subsectionsComboAct = false;
             Collection<AuditSubsectionType> usedSubsections = DBHandler.readAuditSubsections(auditId, sectionId, Globals.CurrentLanguage);
-            Dictionary<string, int> aSubsectionsList = new Dictionary<string, int>();
-            foreach (SubsectionType subsection in DBHandler.readSubsections(sectionId, Globals.CurrentLanguage))
-            {
-                if (subsection.SubsectionId == subsectionId || !usedSubsections.Any(o => o.SubsectionId == subsection.SubsectionId))
-                {
-                    string tmpValue = subsection.Name;
-                    while (aSubsectionsList.ContainsKey(tmpValue))
-                    {
-                        tmpValue += " ";
-                    }
-                    aSubsectionsList.Add(tmpValue, subsection.SubsectionId);
-                }
-            }
-            if (aSubsectionsList.Count > 0)
-            {
-                auditPanel[sectionIndex][subsectionIndex][0].Controls.Add(aSubsectionComboBox);
-                aSubsectionComboBox.DataSource = new BindingSource(aSubsectionsList, null);
-                aSubsectionComboBox.DisplayMember = "Key";
-                aSubsectionComboBox.ValueMember = "Value";
-                aSubsectionComboBox.SelectedIndex = -1;
-                if (subsectionId > -1)
-                {
-                    aSubsectionComboBox.SelectedValue = subsectionId;
-                }
-                aSubsectionComboBox.Tag = sectionIndex.ToString() + "|" + subsectionIndex.ToString();
-                aSubsectionComboBox.Left = aSubsectionTextBox[sectionIndex][subsectionIndex].Left;
-                aSubsectionComboBox.Top = aSubsectionTextBox[sectionIndex][subsectionIndex].Top;
-                aSubsectionComboBox.Width = aSubsectionTextBox[sectionIndex][subsectionIndex].Width;
+            subsectionsComboAct = ShowPicker(aSubsectionComboBox, auditPanel[sectionIndex][subsectionIndex][0], aSubsectionTextBox[sectionIndex][subsectionIndex],
+                sectionIndex.ToString() + "|" + subsectionIndex.ToString(), subsectionId,
+                DBHandler.readSubsections(sectionId, Globals.CurrentLanguage)
+                    .Where(subsection => subsection.SubsectionId == subsectionId || !usedSubsections.Any(o => o.SubsectionId == subsection.SubsectionId))
+                    .Select(subsection => new KeyValuePair<string, int>(subsection.Name, subsection.SubsectionId)));
+        }
 
-                aSubsectionComboBox.Visible = true;
-                aSubsectionComboBox.BringToFront();
-                aSubsectionComboBox.Focus();
-                subsectionsComboAct = true;
+        /// <summary>
+        /// Shows picker over textBox on panel, listing the given names and ids, with selectedId
+        /// chosen (nothing chosen for -1, so any item is a change). Repeated names are padded with
+        /// spaces, as in the fields picker. Returns false, showing nothing, when there is nothing to
+        /// list.
+        /// </summary>
+        private static bool ShowPicker(ComboBox picker, Control panel, TextBox textBox, string tag, int selectedId, IEnumerable<KeyValuePair<string, int>> items)
+        {
+            Dictionary<string, int> list = new Dictionary<string, int>();
+            foreach (KeyValuePair<string, int> item in items)
+            {
+                string tmpValue = item.Key;
+                while (list.ContainsKey(tmpValue))
+                {
+                    tmpValue += " ";
+                }
+                list.Add(tmpValue, item.Value);
             }
+            if (list.Count == 0)
+            {
+                return false;
+            }
+            panel.Controls.Add(picker);
+            picker.DataSource = new BindingSource(list, null);
+            picker.DisplayMember = "Key";
+            picker.ValueMember = "Value";
+            picker.SelectedIndex = -1;
+            if (selectedId > -1)
+            {
+                picker.SelectedValue = selectedId;
+            }
+            picker.Tag = tag;
+            picker.Left = textBox.Left;
+            picker.Top = textBox.Top;
+            picker.Width = textBox.Width;
+
+            picker.Visible = true;
+            picker.BringToFront();
+            picker.Focus();
+            return true;
         }
 
         /// <summary>
