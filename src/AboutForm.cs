@@ -17,11 +17,9 @@ namespace SafetyAudit
 
             // The title is shown larger and bold, the lines under it in the form's font.
             TitleLabel.Font = new Font(this.Font.FontFamily, this.Font.Size + 4, FontStyle.Bold);
-            Utils.PlaceUnder(VersionLabel, TitleLabel, 10);
-            Utils.PlaceUnder(ManufacturerLabel, VersionLabel, 6);
+            Utils.PlaceUnder(VersionLabel, TitleLabel, 10, true);
+            Utils.PlaceUnder(ManufacturerLabel, VersionLabel, 6, true);
             Utils.PlaceUnder(OKButton, ManufacturerLabel, 20);
-            VersionLabel.Left = TitleLabel.Left;
-            ManufacturerLabel.Left = TitleLabel.Left;
 
             this.Width = Math.Max(TitleLabel.Left + TitleLabel.Width, OKButton.Left + OKButton.Width) + 30 + (this.Width - this.ClientSize.Width);
             this.Height = OKButton.Top + OKButton.Height + 15 + (this.Height - this.ClientSize.Height);

@@ -39,8 +39,7 @@ namespace SafetyAudit
             Utils.PlaceRight(LabelsFileButton, LanguageInsertLabelsText, 6);
             LabelsFileButton.Top = LanguageInsertLabelsText.Top - 1;
 
-            Utils.PlaceUnder(OKButton, LanguageInsertLabelsText, 20);
-            OKButton.Left = LanguageInsertNameText.Left;
+            Utils.PlaceUnder(OKButton, LanguageInsertLabelsText, 20, true);
             CancelButton.Top = OKButton.Top;
             CancelButton.Left = FlagFileButton.Left + FlagFileButton.Width - CancelButton.Width;
 

@@ -48,8 +48,7 @@ namespace SafetyAudit
                 labels[i].Top = boxes[i].Top + 3;
             }
 
-            Utils.PlaceUnder(OKButton, SubcontractorsText, 20);
-            OKButton.Left = NameText.Left;
+            Utils.PlaceUnder(OKButton, SubcontractorsText, 20, true);
             // Cancel's right edge lines up with the boxes' right edge.
             CancelButton.Top = OKButton.Top;
             CancelButton.Left = NameText.Left + NameText.Width - CancelButton.Width;

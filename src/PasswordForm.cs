@@ -37,12 +37,10 @@ namespace SafetyAudit
             int delta = Math.Max(TextRenderer.MeasureText(PasswordLabel.Text, PasswordLabel.Font).Width,
                 TextRenderer.MeasureText(ConfirmLabel.Text, ConfirmLabel.Font).Width) + 15;
             PasswordText.Left = PasswordLabel.Left + delta;
-            Utils.PlaceUnder(ConfirmText, PasswordText, 8);
-            ConfirmText.Left = PasswordText.Left;
+            Utils.PlaceUnder(ConfirmText, PasswordText, 8, true);
             ConfirmLabel.Top = ConfirmText.Top + 3;
 
-            Utils.PlaceUnder(OKButton, confirm ? ConfirmText : PasswordText, 20);
-            OKButton.Left = PasswordText.Left;
+            Utils.PlaceUnder(OKButton, confirm ? ConfirmText : PasswordText, 20, true);
             // Cancel's right edge lines up with the boxes' right edge.
             CancelButton.Top = OKButton.Top;
             CancelButton.Left = PasswordText.Left + PasswordText.Width - CancelButton.Width;

@@ -70,12 +70,9 @@ namespace SafetyAudit
             }
 
             Utils.PlaceRight(LogoButton, LogoPictureBox, 6);
-            LogoButton.Top = LogoPictureBox.Top;
-            Utils.PlaceUnder(LogoRemoveButton, LogoButton, 6);
-            LogoRemoveButton.Left = LogoButton.Left;
+            Utils.PlaceUnder(LogoRemoveButton, LogoButton, 6, true);
 
-            Utils.PlaceUnder(OKButton, LogoPictureBox, 20);
-            OKButton.Left = LanguageComboBox.Left;
+            Utils.PlaceUnder(OKButton, LogoPictureBox, 20, true);
             // Cancel's right edge lines up with the boxes' right edge.
             CancelButton.Top = OKButton.Top;
             CancelButton.Left = LanguageComboBox.Left + LanguageComboBox.Width - CancelButton.Width;

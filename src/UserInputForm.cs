@@ -29,8 +29,7 @@ namespace SafetyAudit
         {
             Utils.SetFont(this);
 
-            Utils.PlaceUnder(OKButton, CommentsText, 10);
-            OKButton.Left = CommentsText.Left;
+            Utils.PlaceUnder(OKButton, CommentsText, 10, true);
             // Cancel's right edge lines up with the text's right edge.
             CancelButton.Top = OKButton.Top;
             CancelButton.Left = CommentsText.Left + CommentsText.Width - CancelButton.Width;
