@@ -19,20 +19,8 @@ namespace SafetyAudit
         {
             Utils.SetFont(this);
 
-            Label[] labels = { NameLabel, AbbreviationLabel, FlagFileLabel, LabelsFileLabel };
-            TextBox[] boxes = { LanguageInsertNameText, LanguageInsertAbbreviationText, LanguageInsertFlagFileText, LanguageInsertLabelsText };
-
-            // The boxes start 15 pixels past the widest label.
-            int delta = 0;
-            foreach (Label label in labels)
-                delta = Math.Max(delta, TextRenderer.MeasureText(label.Text, label.Font).Width);
-            for (int i = 0; i < boxes.Length; i++)
-            {
-                if (i > 0) Utils.PlaceUnder(boxes[i], boxes[i - 1], 8);
-                boxes[i].Left = NameLabel.Left + delta + 15;
-                labels[i].Left = NameLabel.Left;
-                labels[i].Top = boxes[i].Top + 3;
-            }
+            Utils.PlaceRows(new Label[] { NameLabel, AbbreviationLabel, FlagFileLabel, LabelsFileLabel },
+                new Control[] { LanguageInsertNameText, LanguageInsertAbbreviationText, LanguageInsertFlagFileText, LanguageInsertLabelsText }, 8);
 
             Utils.PlaceRight(FlagFileButton, LanguageInsertFlagFileText, 6);
             FlagFileButton.Top = LanguageInsertFlagFileText.Top - 1;

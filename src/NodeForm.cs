@@ -33,20 +33,8 @@ namespace SafetyAudit
         {
             Utils.SetFont(this);
 
-            Label[] labels = { NameLabel, CountryLabel, AddressLabel, ContractorLabel, SubcontractorsLabel };
-            TextBox[] boxes = { NameText, CountryText, AddressText, ContractorText, SubcontractorsText };
-
-            // The boxes start 15 pixels past the widest label.
-            int delta = 0;
-            foreach (Label label in labels)
-                delta = Math.Max(delta, TextRenderer.MeasureText(label.Text, label.Font).Width);
-            for (int i = 0; i < boxes.Length; i++)
-            {
-                if (i > 0) Utils.PlaceUnder(boxes[i], boxes[i - 1], 8);
-                boxes[i].Left = NameLabel.Left + delta + 15;
-                labels[i].Left = NameLabel.Left;
-                labels[i].Top = boxes[i].Top + 3;
-            }
+            Utils.PlaceRows(new Label[] { NameLabel, CountryLabel, AddressLabel, ContractorLabel, SubcontractorsLabel },
+                new Control[] { NameText, CountryText, AddressText, ContractorText, SubcontractorsText }, 8);
 
             Utils.PlaceUnder(OKButton, SubcontractorsText, 20, true);
             // Cancel's right edge lines up with the boxes' right edge.

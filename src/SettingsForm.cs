@@ -46,28 +46,10 @@ namespace SafetyAudit
 
             // One row per box, its label on the left; the contract name is asked for a new file
             // only (the contract node is named from it when the file is created).
-            Control[] boxes = { LanguageComboBox, LegislationLangComboBox, OwnerTitleText, ContractNameText, RecommendationsCheckBox,
-                AdminPasswordText, AdminPasswordConfirmText, PasswordText, PasswordConfirmText, LogoPictureBox };
-            Label[] labels = { LanguageLabel, LegislationLangLabel, OwnerTitleLabel, ContractNameLabel, null,
-                AdminPasswordLabel, AdminPasswordConfirmLabel, PasswordLabel, PasswordConfirmLabel, LogoLabel };
-
-            int delta = 0;
-            foreach (Label label in labels)
-                if (label != null) delta = Math.Max(delta, TextRenderer.MeasureText(label.Text, label.Font).Width);
-
-            Control above = null;
-            for (int i = 0; i < boxes.Length; i++)
-            {
-                if (boxes[i] == ContractNameText && !newFile) continue;
-                if (above != null) Utils.PlaceUnder(boxes[i], above, 8);
-                boxes[i].Left = LanguageLabel.Left + delta + 15;
-                if (labels[i] != null)
-                {
-                    labels[i].Left = LanguageLabel.Left;
-                    labels[i].Top = boxes[i].Top + 3;
-                }
-                above = boxes[i];
-            }
+            Utils.PlaceRows(new Label[] { LanguageLabel, LegislationLangLabel, OwnerTitleLabel, ContractNameLabel, null,
+                AdminPasswordLabel, AdminPasswordConfirmLabel, PasswordLabel, PasswordConfirmLabel, LogoLabel },
+                new Control[] { LanguageComboBox, LegislationLangComboBox, OwnerTitleText, newFile ? ContractNameText : null, RecommendationsCheckBox,
+                AdminPasswordText, AdminPasswordConfirmText, PasswordText, PasswordConfirmText, LogoPictureBox }, 8);
 
             Utils.PlaceRight(LogoButton, LogoPictureBox, 6);
             Utils.PlaceUnder(LogoRemoveButton, LogoButton, 6, true);

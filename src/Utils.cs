@@ -200,6 +200,33 @@ namespace SafetyAudit
             }
         }
 
+        /// <summary>
+        /// A dialog's rows of a label and its box: each box gap pixels under the one above, all
+        /// starting 15 pixels past the widest label from the first label's left edge, each label
+        /// at that edge and 3 pixels under its box's top. A null label is left out; a row whose
+        /// box is null is not laid out (its label is still measured).
+        /// </summary>
+        public static void PlaceRows(Label[] labels, Control[] boxes, int gap)
+        {
+            int delta = 0;
+            foreach (Label label in labels)
+                if (label != null) delta = Math.Max(delta, TextRenderer.MeasureText(label.Text, label.Font).Width);
+
+            Control above = null;
+            for (int i = 0; i < boxes.Length; i++)
+            {
+                if (boxes[i] == null) continue;
+                if (above != null) PlaceUnder(boxes[i], above, gap);
+                boxes[i].Left = labels[0].Left + delta + 15;
+                if (labels[i] != null)
+                {
+                    labels[i].Left = labels[0].Left;
+                    labels[i].Top = boxes[i].Top + 3;
+                }
+                above = boxes[i];
+            }
+        }
+
         #endregion
 
         #region Files and tree nodes
