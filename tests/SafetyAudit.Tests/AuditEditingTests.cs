@@ -3,11 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
 using static SafetyAudit.SafetyAuditTypes;
@@ -22,36 +19,15 @@ namespace SafetyAudit.Tests
         bool auditWithField;
 
         /// <summary>
-        /// The main window with its folders in a new folder, then the audit file made there and
-        /// opened with its password. The constructor stops where it lists the language folder next
-        /// to the running executable (here the test runner), so its remaining steps are taken here
-        /// as it takes them; showing the window runs its Load (the activation dialog is cancelled).
+        /// The main window with its folders in a new folder (Ui.Start), then the audit file made
+        /// there and opened with its password.
         /// </summary>
         MainForm Open()
         {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string dir = Ui.TempDir();
             string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
-            File.Copy(Path.Combine(exeDir, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
-            File.Copy(Path.Combine(exeDir, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
-            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
-                Globals.GetField(name).SetValue(null, dir);
-            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
             Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.None);
-            var form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
-            try
-            {
-                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
-            }
-            catch (TargetInvocationException)
-            {
-                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
-                    new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
-                Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
-                Ui.Call(form, "ChangeLanguage", true);
-                Ui.Call(form, "SetFont");
-            }
-            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            MainForm form = Ui.Start(dir);
 
             // The file: a site, an audit function, and the sections Fire safety (subsections Exits,
             // Extinguishers, the field Exit signs) and Electrical.
@@ -81,18 +57,8 @@ namespace SafetyAudit.Tests
             }
             DBHandler.disconnectFromDB();
 
-            OpenFile(form);
+            Ui.Open(form, file, "user");
             return form;
-        }
-
-        void OpenFile(MainForm form)
-        {
-            Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
-            {
-                if (f is PasswordForm)
-                    f.Controls.Find("PasswordText", true)[0].Text = "user";
-                return DialogResult.OK;
-            });
         }
 
         // Closes the window as the user does (the question whether to exit is answered Yes).
@@ -178,7 +144,7 @@ namespace SafetyAudit.Tests
             tree.SelectedNode = Node(form, 2);
 
             Ui.Call(form, "CloseFile");
-            OpenFile(form);
+            Ui.Open(form, file, "user");
             tree.SelectedNode = Node(form, 3);
             Assert.Equal("Rain", Ui.Field<TextBox>(form, "WeatherConditionsTextBox").Text);
             Close(form);

@@ -26,15 +26,8 @@ namespace SafetyAudit.Tests
         /// </summary>
         MainForm Open(bool withField)
         {
-            dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
-            File.Copy(Path.Combine(Out, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
-            File.Copy(Path.Combine(Out, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
-            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
-                Globals.GetField(name).SetValue(null, dir);
-            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
-            MainForm form = new MainForm("");
-            Ui.Run(() => { form.Show(); Application.DoEvents(); });
+            dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
 
             file = Path.Combine(dir, "test.mfsa");
             File.Copy(Path.Combine(Out, "Resources", "SATemplateDB.mfsa"), file);
@@ -66,20 +59,9 @@ namespace SafetyAudit.Tests
 
         void OpenFile(MainForm form)
         {
-            Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
-            {
-                if (f is PasswordForm)
-                    f.Controls.Find("PasswordText", true)[0].Text = "user";
-                return DialogResult.OK;
-            });
+            Ui.Open(form, file, "user");
             TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
             tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0].Nodes[0];
-        }
-
-        static void Close(MainForm form)
-        {
-            Ui.Call(form, "CloseFile");
-            Ui.Run(() => form.Close(), f => DialogResult.Yes);
         }
 
         static DataGridView FieldsGrid(MainForm form)
@@ -121,7 +103,7 @@ namespace SafetyAudit.Tests
             DataGridViewRow row = FieldsGrid(form).Rows[0];
             Assert.Equal(new object[] { 2, "Door blocked", "Poor", "Clear the door" },
                 new[] { "FieldId", "Findings", "Rating", "Recommendation" }.Select(c => row.Cells[c].Value));
-            Close(form);
+            Ui.Close(form);
         }
 
         // J18: a row rated Poor, then a row left without a rating; each is stored, and shown
@@ -149,7 +131,7 @@ namespace SafetyAudit.Tests
             Ui.Call(form, "CloseFile");
             OpenFile(form);
             Assert.Equal(new object[] { "Poor", "" }, FieldsGrid(form).Rows.Cast<DataGridViewRow>().Take(2).Select(r => r.Cells["Rating"].Value ?? ""));
-            Close(form);
+            Ui.Close(form);
         }
 
         // Custom1: a progress picked on one row stays on that row; the next row, left without a
@@ -181,7 +163,7 @@ namespace SafetyAudit.Tests
 
                 var stored = DBHandler.readAuditFields(auditId, 1, 1, "ENG").OrderBy(f => f.FieldId).Select(f => f.FieldId + ":" + f.C1ProgressId);
                 Assert.Equal(new[] { "1:1", "2:-1" }, stored);
-                Close(form);
+                Ui.Close(form);
             }
             finally
             {
@@ -215,7 +197,7 @@ namespace SafetyAudit.Tests
             Assert.Equal(new[] { "Safety Audit: " + Utils.AppMessage("59a") }, dialogs);
             Assert.Empty(DBHandler.readAuditParticipants(auditId, "ENG", ""));
             Assert.Equal(1, grid.Rows.Count);
-            Close(form);
+            Ui.Close(form);
         }
 
         // J19: a double click on a Comments cell (its first press opens the cell's editor, the
@@ -238,7 +220,7 @@ namespace SafetyAudit.Tests
             grid.CurrentCell = grid.Rows[1].Cells["Findings"];
 
             Assert.Equal("Checked with the site manager", DBHandler.readAuditFields(auditId, 1, 1, "ENG").Single().Comments);
-            Close(form);
+            Ui.Close(form);
         }
 
         // J20: a double click on the Attachments cell opens the attachments; a file attached
@@ -276,7 +258,7 @@ namespace SafetyAudit.Tests
             Ui.Run(doubleClick, attachments("aAttachedFileRemoveButton_ButtonClick"));
             Assert.Empty(DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG"));
             Assert.Equal(0, grid.Rows[0].Cells["Attachments"].Value);
-            Close(form);
+            Ui.Close(form);
         }
     }
 }

@@ -13,14 +13,14 @@ namespace SafetyAudit.Tests
     public class CompanyTreeTests
     {
         /// <summary>
-        /// The main window (started as in FileJobsTests) with its file open: "Project 1" holds
+        /// The main window (started by Ui.Start) with its file open: "Project 1" holds
         /// "Site 1" with audit 1, whose one field has a finding; "Project 2" holds "Site 2".
         /// </summary>
         static MainForm OpenTree(out TreeView tree, out string file)
         {
-            string dir = (string)Ui.Call(typeof(FileJobsTests), "TempDir");
-            MainForm form = (MainForm)Ui.Call(typeof(FileJobsTests), "Start", dir, null);
-            file = (string)Ui.Call(typeof(FileJobsTests), "MakeAuditFile", dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
+            file = Ui.MakeAuditFile(dir);
             DBHandler.connectToDB(file);
             int lm;
             DBHandler.insertCompanyNode(new StructureNodeType(2, "ENG", "Project 1", "", "", "", "", 1, StructureLevelType.Project, 0), out lm);
@@ -35,7 +35,7 @@ namespace SafetyAudit.Tests
             AuditFieldType field = new AuditFieldType(0, audit.Id, 1, 1, 1, 0, "", -1, "", 0, "ENG", "Finding", "", "Comment", "", 0, 0, "");
             Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAuditField(ref field, true));
             DBHandler.disconnectFromDB();
-            Ui.Call(typeof(FileJobsTests), "Open", form, file, "secret");
+            Ui.Open(form, file, "secret");
             tree = Ui.Field<TreeView>(form, "CompanyTree");
             return form;
         }
@@ -77,9 +77,9 @@ namespace SafetyAudit.Tests
             Assert.Equal("Project 2", tree.SelectedNode.Text);
             string shown = Texts(tree.Nodes);
             Ui.Call(form, "CloseFile");
-            Ui.Call(typeof(FileJobsTests), "Open", form, file, "secret");
+            Ui.Open(form, file, "secret");
             Assert.Equal(shown, Texts(tree.Nodes));
-            Ui.Call(typeof(FileJobsTests), "Close", form);
+            Ui.Close(form);
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace SafetyAudit.Tests
             Assert.Equal(new[] { "1 [", "2 [" }, Find(tree, "Project 2/Site 2").Nodes.Cast<TreeNode>().Select(n => n.Text.Substring(0, 3)));
             var findings = DBHandler.readAudits("ENG", " NodeId=5 ").Select(a => DBHandler.readAuditFields(a.Id, "ENG")[0].Findings);
             Assert.Equal(new[] { "Finding", "" }, findings);
-            Ui.Call(typeof(FileJobsTests), "Close", form);
+            Ui.Close(form);
         }
 
         // Paste Audits with nothing copied, and Paste Sites with only an audit copied, show the
@@ -120,7 +120,7 @@ namespace SafetyAudit.Tests
             dialogs = Menu(form, Find(tree, "Project 2"), "Paste Sites", f => DialogResult.OK);
             Assert.Equal("Safety Audit: " + string.Format(Utils.AppMessage("74"), "Audit", audit.Text), dialogs.Last());
             Assert.Equal(shown, Texts(tree.Nodes));
-            Ui.Call(typeof(FileJobsTests), "Close", form);
+            Ui.Close(form);
         }
 
         [Fact]
@@ -135,7 +135,7 @@ namespace SafetyAudit.Tests
             Menu(form, site.Nodes[0], "Delete Audit", f => DialogResult.Yes);
             Assert.Empty(site.Nodes);
             Assert.Empty(DBHandler.readAudits("ENG", " NodeId=4 "));
-            Ui.Call(typeof(FileJobsTests), "Close", form);
+            Ui.Close(form);
         }
 
         [Fact]
@@ -147,7 +147,7 @@ namespace SafetyAudit.Tests
             Ui.Call(form, "BuildCompanyTree", false);
             Assert.NotSame(site, tree.SelectedNode);
             Assert.Same(Find(tree, "Project 2/Site 2"), tree.SelectedNode);
-            Ui.Call(typeof(FileJobsTests), "Close", form);
+            Ui.Close(form);
         }
 
         [Fact]
@@ -160,7 +160,7 @@ namespace SafetyAudit.Tests
                 return DialogResult.OK;
             });
             Assert.Equal("Site 2" + Environment.NewLine + "Address: Harbour road", Find(tree, "Project 2/Site 2").ToolTipText);
-            Ui.Call(typeof(FileJobsTests), "Close", form);
+            Ui.Close(form);
         }
     }
 }

@@ -3,12 +3,9 @@
 // the template with DBHandler.CreateDB, as the new-file job does.
 using System;
 using System.Collections.ObjectModel;
-using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using Xunit;
@@ -101,34 +98,9 @@ namespace SafetyAudit.Tests
             DBHandler.insertAuditField(ref field, true);
             DBHandler.disconnectFromDB();
 
-            // The main window as AuditEditingTests starts it, with the file opened by its password.
-            string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
-            File.Copy(Path.Combine(exeDir, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
-            File.Copy(Path.Combine(exeDir, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
-            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
-                Set(name, dir);
-            Set("ActivationFile", Path.Combine(dir, "Files", "MFGSAAct.tbo"));
-            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
-            try
-            {
-                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
-            }
-            catch (TargetInvocationException)
-            {
-                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
-                    new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
-                Set("CurrentLanguage", "ENG");
-                Ui.Call(form, "ChangeLanguage", true);
-                Ui.Call(form, "SetFont");
-            }
-            Ui.Run(() => { form.Show(); Application.DoEvents(); });
-            Ui.Run(() => Ui.Call(form, "OpenFile", Path.Combine(dir, "c1.mfsa")), f =>
-            {
-                if (f is PasswordForm)
-                    f.Controls.Find("PasswordText", true)[0].Text = "admin";
-                return DialogResult.OK;
-            });
+            // The main window as Ui.Start starts it, with the file opened by its password.
+            MainForm form = Ui.Start(Ui.TempDir());
+            Ui.Open(form, Path.Combine(dir, "c1.mfsa"), "admin");
             TreeNode node = Ui.Field<TreeView>(form, "CompanyTree").Nodes[0];
             while (node.Level < 3)
                 node = node.Nodes[0];

@@ -2,11 +2,8 @@
 // the main window, on an audit file made behind the licence check with DBHandler.CreateDB.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
 
@@ -15,35 +12,12 @@ namespace SafetyAudit.Tests
     public class FileJobsTests
     {
         static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
-        static readonly string Out = Path.GetDirectoryName(typeof(FileJobsTests).Assembly.Location);
-
-        static string TempDir()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
-            File.Copy(Path.Combine(Out, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
-            File.Copy(Path.Combine(Out, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
-            return dir;
-        }
-
-        // The main window, started as the program starts it, with its per-user and public folders in
-        // dir; showing it runs its Load and so the activation check, whose dialog is cancelled.
-        static MainForm Start(string dir, List<string> dialogs = null)
-        {
-            Globals.GetField("AppDocumentsDir").SetValue(null, dir);
-            Globals.GetField("PublicAppDocumentsDir").SetValue(null, dir);
-            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
-            MainForm form = new MainForm("");
-            List<string> shown = Ui.Run(() => { form.Show(); Application.DoEvents(); });
-            dialogs?.AddRange(shown);
-            return form;
-        }
 
         [Fact]
         public void Start_ShowsTheLabelledWindowBehindTheActivationCheck()
         {
             var dialogs = new List<string>();
-            MainForm form = Start(TempDir(), dialogs);
+            MainForm form = Ui.Start(Ui.TempDir(), dialogs);
 
             Assert.Single(dialogs);
             Assert.StartsWith("Application Activation", dialogs[0]);
@@ -52,82 +26,53 @@ namespace SafetyAudit.Tests
             ToolStripStatusLabel status = Ui.Field<ToolStripStatusLabel>(form, "ActivationStatusLabel");
             Assert.StartsWith("Status: Not activated yet", status.Text);
             Assert.True(status.IsLink);
-            Close(form);
-        }
-
-        // An audit file with the contract "Contract A", user password "secret", admin password "admin".
-        static string MakeAuditFile(string dir)
-        {
-            string file = Path.Combine(dir, "test.mfsa");
-            File.Copy(Path.Combine(Out, "Resources", "SATemplateDB.mfsa"), file);
-            Assert.True(DBHandler.CreateDB(file, "ENG", new SafetyAuditTypes.SettingsType("ENG", "ENG", "Owner", "Contract A",
-                Utils.Enc("admin"), Utils.Enc("secret"), true, null, 0)));
-            DBHandler.disconnectFromDB();
-            return file;
-        }
-
-        // The messages shown while the file is opened with the password.
-        static List<string> Open(MainForm form, string file, string password)
-        {
-            return Ui.Run(() => Ui.Call(form, "OpenFile", file), f =>
-            {
-                if (f is PasswordForm)
-                    f.Controls.Find("PasswordText", true)[0].Text = password;
-                return DialogResult.OK;
-            }).Where(d => !d.StartsWith("Password:")).ToList();
-        }
-
-        // Closes the file and the window (its question whether to exit is answered Yes).
-        static void Close(MainForm form)
-        {
-            Ui.Call(form, "CloseFile");
-            Ui.Run(() => form.Close(), f => DialogResult.Yes);
+            Ui.Close(form);
         }
 
         [Fact]
         public void OpenFile_WithUserOrAdminPassword()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
-            string file = MakeAuditFile(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
+            string file = Ui.MakeAuditFile(dir);
 
-            Assert.Empty(Open(form, file, "secret"));
+            Assert.Empty(Ui.Open(form, file, "secret"));
             Assert.True(DBHandler.isConnectedToDB());
             Assert.False(Ui.Field<bool>(Globals, "IsSpecialUser"));
             Assert.Equal("Contract A", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Text);
             Assert.EndsWith("(" + file + ")", form.Text);
 
-            Assert.Empty(Open(form, file, "admin"));
+            Assert.Empty(Ui.Open(form, file, "admin"));
             Assert.True(Ui.Field<bool>(Globals, "IsSpecialUser"));
             Assert.Equal(dir, MainForm.configManager.AppSettings.Settings["LastOpenDir"].Value);
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void OpenFile_WrongPasswordOrNoAuditFile_LeavesNoFileOpen()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
-            string file = MakeAuditFile(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
+            string file = Ui.MakeAuditFile(dir);
 
-            Assert.Equal(new[] { "Safety Audit: The password is not valid." }, Open(form, file, "guess"));
+            Assert.Equal(new[] { "Safety Audit: The password is not valid." }, Ui.Open(form, file, "guess"));
             Assert.False(DBHandler.isConnectedToDB());
 
             string text = Path.Combine(dir, "notes.mfsa");
             File.WriteAllText(text, "These are notes, not an audit file.");
-            Assert.Equal(new[] { "Safety Audit: The file " + text + " is not an audit file." }, Open(form, text, "secret"));
+            Assert.Equal(new[] { "Safety Audit: The file " + text + " is not an audit file." }, Ui.Open(form, text, "secret"));
             Assert.False(DBHandler.isConnectedToDB());
             Assert.Empty(Ui.Field<TreeView>(form, "CompanyTree").Nodes);
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void Settings_SurviveReopen()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
-            string file = MakeAuditFile(dir);
-            Open(form, file, "secret");
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
+            string file = Ui.MakeAuditFile(dir);
+            Ui.Open(form, file, "secret");
 
             Ui.Run(() => Ui.Call(form, "SettingsButton_Click", null, EventArgs.Empty), f =>
             {
@@ -143,18 +88,18 @@ namespace SafetyAudit.Tests
             });
             Ui.Call(form, "CloseFile");
 
-            Assert.Empty(Open(form, file, "newsecret"));
+            Assert.Empty(Ui.Open(form, file, "newsecret"));
             Assert.Equal("New Owner", Ui.Field<SafetyAuditTypes.SettingsType>(Globals, "Settings").OwnerTitle);
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void CompanyTree_InsertEditDeleteNodes()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
-            string file = MakeAuditFile(dir);
-            Open(form, file, "secret");
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
+            string file = Ui.MakeAuditFile(dir);
+            Ui.Open(form, file, "secret");
             TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
             Func<TreeNode, string> id = node => Utils.GetTreeNodeId(node).ToString();
             Action<string, TreeNode, string, string> menu = (handler, target, name, country) =>
@@ -175,31 +120,31 @@ namespace SafetyAudit.Tests
             menu("MenuDeleteNodeHandler", tree.Nodes[0].Nodes[0].Nodes[0], "", "");
 
             Ui.Call(form, "CloseFile");
-            Open(form, file, "secret");
+            Ui.Open(form, file, "secret");
             TreeNode project = tree.Nodes[0].Nodes[0];
             Assert.Equal("Project One", project.Text);
             Assert.Contains("Greece", project.ToolTipText);
             Assert.Equal(new[] { "Site 2" }, project.Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void LanguageSwitch_IsKeptForTheNextStart()
         {
-            string dir = TempDir();
+            string dir = Ui.TempDir();
             string eng = File.ReadAllText(Path.Combine(dir, "Lang", "ENG.lng")).Replace("ENG=English,ENG.png", "ENG=English,ENG.png\nTST=Test,ENG.png");
             File.WriteAllText(Path.Combine(dir, "Lang", "ENG.lng"), eng);
             File.WriteAllText(Path.Combine(dir, "Lang", "TST.lng"), eng.Replace("\n1=Open\n", "\n1=Oeffnen\n"));
-            MainForm form = Start(dir);
+            MainForm form = Ui.Start(dir);
             try
             {
                 ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "SelectLanguageButton");
                 ToolStripItem test = button.DropDownItems.Cast<ToolStripItem>().First(i => (string)i.Tag == "TST");
                 Ui.Call(form, "SelectLanguageButton_DropDownItemClicked", button, new ToolStripItemClickedEventArgs(test));
                 Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
-                Close(form);
+                Ui.Close(form);
 
-                form = Start(dir);
+                form = Ui.Start(dir);
                 Assert.Equal("TST", Ui.Field<string>(Globals, "CurrentLanguage"));
                 Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
             }
@@ -207,15 +152,15 @@ namespace SafetyAudit.Tests
             {
                 Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
                 Ui.Call(form, "ChangeLanguage", true);
-                Close(form);
+                Ui.Close(form);
             }
         }
 
         [Fact]
         public void FontSize_IsAppliedAndKept()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
             try
             {
                 ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "FontSizeButton");
@@ -229,29 +174,29 @@ namespace SafetyAudit.Tests
             finally
             {
                 Globals.GetField("CurrentFontSize").SetValue(null, 9f);
-                Close(form);
+                Ui.Close(form);
             }
         }
 
         [Fact]
         public void MasterDataButtons_OpenTheirFormsOrGiveMessage1()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
-            string file = MakeAuditFile(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
+            string file = Ui.MakeAuditFile(dir);
 
             // Without a file the form itself gives message 1 and closes.
             Assert.Contains("SafetyAudit v1.0: " + Utils.AppMessage("1"),
                 Ui.Run(() => Ui.Call(form, "RatingsButton_Click", null, EventArgs.Empty)));
 
-            Open(form, file, "secret");
+            Ui.Open(form, file, "secret");
             var forms = new List<string>();
             foreach (string handler in new[] { "HSEProtocolsButton_Click", "RatingsButton_Click", "DeadlinesButton_Click", "AuditFunctionsButton_Click" })
             {
                 Ui.Run(() => Ui.Call(form, handler, null, EventArgs.Empty), f => { forms.Add(f.GetType().Name); return DialogResult.Cancel; });
             }
             Assert.Equal(new[] { "HSEProtocols2Form", "RatingsForm", "DeadlinesForm", "AuditFunctionsForm" }, forms);
-            Close(form);
+            Ui.Close(form);
         }
     }
 }

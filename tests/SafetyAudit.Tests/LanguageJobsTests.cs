@@ -1,7 +1,6 @@
 // Labels editor (insert a language, edit a label), opening a file that lacks the chosen language,
-// audit trail, help and about of the main window, started and given a file as FileJobsTests does.
+// audit trail, help and about of the main window, started and given a file by Ui's helpers.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,10 +13,6 @@ namespace SafetyAudit.Tests
     public class LanguageJobsTests
     {
         static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
-
-        static string TempDir() => (string)Ui.Call(typeof(FileJobsTests), "TempDir");
-        static MainForm Start(string dir) => (MainForm)Ui.Call(typeof(FileJobsTests), "Start", dir, null);
-        static void Close(MainForm form) => Ui.Call(typeof(FileJobsTests), "Close", form);
 
         static string Resource(string name)
         {
@@ -47,8 +42,8 @@ namespace SafetyAudit.Tests
         [Fact]
         public void InsertedLanguage_AppearsInTheLanguageButton()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
 
             Ui.Run(() => Ui.Call(form, "ApplicationLabelsButton_Click", null, EventArgs.Empty), f =>
             {
@@ -64,14 +59,14 @@ namespace SafetyAudit.Tests
             ToolStripSplitButton button = Ui.Field<ToolStripSplitButton>(form, "SelectLanguageButton");
             Assert.Equal(new[] { "ENG", "TST" }, button.DropDownItems.Cast<ToolStripItem>().Select(i => (string)i.Tag));
             Assert.True(File.Exists(Path.Combine(dir, "Lang", "TST.lng")));
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void EditedLabel_ShowsAfterTheEditorCloses()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
 
             Ui.Run(() => Ui.Call(form, "ApplicationLabelsButton_Click", null, EventArgs.Empty), f =>
             {
@@ -87,16 +82,16 @@ namespace SafetyAudit.Tests
 
             Assert.Equal("Open file", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
             Assert.Contains("\n1=Open file", File.ReadAllText(Path.Combine(dir, "Lang", "ENG.lng")));
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void OpenFile_WithoutTheChosenLanguage_OpensInEnglish()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
             // The file is made with English only, before a language is inserted and chosen.
-            string file = (string)Ui.Call(typeof(FileJobsTests), "MakeAuditFile", dir);
+            string file = Ui.MakeAuditFile(dir);
             string eng = File.ReadAllText(Path.Combine(dir, "Lang", "ENG.lng")).Replace("ENG=English,ENG.png", "ENG=English,ENG.png\nTST=Test,ENG.png");
             File.WriteAllText(Path.Combine(dir, "Lang", "ENG.lng"), eng);
             File.WriteAllText(Path.Combine(dir, "Lang", "TST.lng"), eng.Replace("\n1=Open\n", "\n1=Oeffnen\n"));
@@ -105,23 +100,23 @@ namespace SafetyAudit.Tests
             Ui.Call(form, "SelectLanguageButton_DropDownItemClicked", button, new ToolStripItemClickedEventArgs(button.DropDownItems[1]));
             Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
 
-            Assert.Empty((List<string>)Ui.Call(typeof(FileJobsTests), "Open", form, file, "secret"));
+            Assert.Empty(Ui.Open(form, file, "secret"));
             Assert.Equal("ENG", Ui.Field<string>(Globals, "CurrentLanguage"));
             Assert.Equal("Open", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
             Assert.Equal("Contract A", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Text);
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
         public void AuditTrail_ListsTheLatestActionFirst_OrGivesMessage1()
         {
-            string dir = TempDir();
-            MainForm form = Start(dir);
+            string dir = Ui.TempDir();
+            MainForm form = Ui.Start(dir);
             Assert.Contains("SafetyAudit v1.0: " + Utils.AppMessage("1"),
                 Ui.Run(() => Ui.Call(form, "AuditTrailButton_Click", null, EventArgs.Empty)));
 
-            string file = (string)Ui.Call(typeof(FileJobsTests), "MakeAuditFile", dir);
-            Ui.Call(typeof(FileJobsTests), "Open", form, file, "secret");
+            string file = Ui.MakeAuditFile(dir);
+            Ui.Open(form, file, "secret");
             // The trail keeps whole seconds: the new action comes a second after the file's own.
             Thread.Sleep(1100);
             TreeNode contract = Ui.Field<TreeView>(form, "CompanyTree").Nodes[0];
@@ -138,7 +133,7 @@ namespace SafetyAudit.Tests
                 return DialogResult.Cancel;
             });
             Assert.Equal("Insert Company node: Project 1", latest);
-            Close(form);
+            Ui.Close(form);
         }
 
         [Fact]
@@ -153,14 +148,14 @@ namespace SafetyAudit.Tests
         [Fact]
         public void About_ShowsTitleVersionAndMaker()
         {
-            MainForm form = Start(TempDir());
+            MainForm form = Ui.Start(Ui.TempDir());
             var dialogs = Ui.Run(() => Ui.Call(form, "AboutButton_Click", null, EventArgs.Empty));
 
             Assert.Single(dialogs);
             Assert.StartsWith("About: ", dialogs[0]);
             foreach (string text in new[] { Resource("ApplicationTitle"), "v" + Resource("ApplicationVersion"), Resource("ApplicationManufacturer") })
                 Assert.Contains(" " + text, dialogs[0]);
-            Close(form);
+            Ui.Close(form);
         }
     }
 }

@@ -2,16 +2,73 @@
 // as it opens, so that a job can be tried from its handler without a person at the keyboard.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Xunit;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SafetyAudit.Tests
 {
     internal static class Ui
     {
+        public static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
+        static readonly string Out = Path.GetDirectoryName(typeof(Ui).Assembly.Location);
+
+        /// <summary>A new folder holding the English language file and the program's config.</summary>
+        public static string TempDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
+            File.Copy(Path.Combine(Out, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
+            File.Copy(Path.Combine(Out, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
+            return dir;
+        }
+
+        // The main window, started as the program starts it, with its per-user and public folders in
+        // dir; showing it runs its Load and so the activation check, whose dialog is cancelled.
+        public static MainForm Start(string dir, List<string> dialogs = null)
+        {
+            Globals.GetField("AppDocumentsDir").SetValue(null, dir);
+            Globals.GetField("PublicAppDocumentsDir").SetValue(null, dir);
+            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
+            MainForm form = new MainForm("");
+            List<string> shown = Run(() => { form.Show(); Application.DoEvents(); });
+            dialogs?.AddRange(shown);
+            return form;
+        }
+
+        // An audit file with the contract "Contract A", user password "secret", admin password "admin".
+        public static string MakeAuditFile(string dir)
+        {
+            string file = Path.Combine(dir, "test.mfsa");
+            File.Copy(Path.Combine(Out, "Resources", "SATemplateDB.mfsa"), file);
+            Assert.True(DBHandler.CreateDB(file, "ENG", new SafetyAuditTypes.SettingsType("ENG", "ENG", "Owner", "Contract A",
+                Utils.Enc("admin"), Utils.Enc("secret"), true, null, 0)));
+            DBHandler.disconnectFromDB();
+            return file;
+        }
+
+        // The messages shown while the file is opened with the password.
+        public static List<string> Open(MainForm form, string file, string password)
+        {
+            return Run(() => Call(form, "OpenFile", file), f =>
+            {
+                if (f is PasswordForm)
+                    f.Controls.Find("PasswordText", true)[0].Text = password;
+                return DialogResult.OK;
+            }).Where(d => !d.StartsWith("Password:")).ToList();
+        }
+
+        // Closes the file and the window (its question whether to exit is answered Yes).
+        public static void Close(MainForm form)
+        {
+            Call(form, "CloseFile");
+            Run(() => form.Close(), f => DialogResult.Yes);
+        }
+
         /// <summary>
         /// Runs action; each modal dialog that opens meanwhile is handed to answer (which may fill it in
         /// and returns the result to close it with; by default Cancel for forms, OK for message boxes;
