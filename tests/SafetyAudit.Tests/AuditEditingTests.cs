@@ -13,7 +13,6 @@ namespace SafetyAudit.Tests
 {
     public class AuditEditingTests
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         int siteId, auditId;
         string file;
         bool auditWithField;
@@ -26,7 +25,7 @@ namespace SafetyAudit.Tests
         {
             string dir = Ui.TempDir();
             string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-            Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.None);
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.None);
             MainForm form = Ui.Start(dir);
 
             // The file: a site, an audit function, and the sections Fire safety (subsections Exits,
@@ -126,7 +125,7 @@ namespace SafetyAudit.Tests
             }
             finally
             {
-                Globals.GetField("CurrentFontSize").SetValue(null, 9f);
+                Ui.SetGlobal("CurrentFontSize", 9f);
                 Close(form);
             }
         }

@@ -13,7 +13,6 @@ namespace SafetyAudit.Tests
 {
     public class AuditFieldsTests
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         static readonly string Out = Path.GetDirectoryName(typeof(AuditFieldsTests).Assembly.Location);
         string dir, file;
         int auditId;
@@ -139,7 +138,7 @@ namespace SafetyAudit.Tests
         [Fact]
         public void C1FieldRows_ProgressStaysOnItsRow()
         {
-            Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.Custom1);
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.Custom1);
             try
             {
                 MainForm form = Open(false);
@@ -167,7 +166,7 @@ namespace SafetyAudit.Tests
             }
             finally
             {
-                Globals.GetField("productCustomization").SetValue(null, ProductCustomizationType.None);
+                Ui.SetGlobal("productCustomization", ProductCustomizationType.None);
             }
         }
 

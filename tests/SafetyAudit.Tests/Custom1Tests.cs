@@ -15,23 +15,17 @@ namespace SafetyAudit.Tests
 {
     public class Custom1Tests : IDisposable
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-
-        static void Set(string name, object value)
-        {
-            Globals.GetField(name).SetValue(null, value);
-        }
 
         public Custom1Tests()
         {
             Directory.CreateDirectory(dir);
-            Set("productCustomization", ProductCustomizationType.Custom1);
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.Custom1);
             var langs = new Collection<LanguageType> { new LanguageType("ENG", "ENG", "English", 1, "", 0) };
-            Set("AllLangs", langs);
-            Set("AllFileLangs", langs);
+            Ui.SetGlobal("AllLangs", langs);
+            Ui.SetGlobal("AllFileLangs", langs);
             var settings = new SettingsType("ENG", "ENG", "Owner", "Contract", Utils.Enc("admin"), "", false, null, 0);
-            Set("Settings", settings);
+            Ui.SetGlobal("Settings", settings);
             string file = Path.Combine(dir, "c1.mfsa");
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Custom1Tests).Assembly.Location), "Resources", "SATemplateDB.mfsa"), file);
             Assert.True(DBHandler.CreateDB(file, "ENG", settings));
@@ -40,7 +34,7 @@ namespace SafetyAudit.Tests
         public void Dispose()
         {
             DBHandler.disconnectFromDB();
-            Set("productCustomization", ProductCustomizationType.None);
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.None);
         }
 
         // Answers the open-file dialog with the given file, then every message box with Yes/OK.
@@ -92,7 +86,7 @@ namespace SafetyAudit.Tests
             DBHandler.insertAudit(ref audit, true);
             DBHandler.insertAuditSection(audit.Id, 1, ref lm, true);
             DBHandler.insertAuditSubsection(audit.Id, 1, 1, ref lm, true);
-            DateTime none = (DateTime)Globals.GetField("MinDate").GetValue(null);
+            DateTime none = Ui.Field<DateTime>(Ui.Globals, "MinDate");
             AuditFieldType field = new AuditFieldType(0, audit.Id, 1, 1, 1, 0, "", -1, "", 0, "ENG", false, "Guard missing", 1, "",
                                                       "", -1, "", none, "", "", "", 0, 0, "");
             DBHandler.insertAuditField(ref field, true);

@@ -11,7 +11,6 @@ namespace SafetyAudit.Tests
 {
     public class FileJobsTests
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
 
         [Fact]
         public void Start_ShowsTheLabelledWindowBehindTheActivationCheck()
@@ -38,12 +37,12 @@ namespace SafetyAudit.Tests
 
             Assert.Empty(Ui.Open(form, file, "secret"));
             Assert.True(DBHandler.isConnectedToDB());
-            Assert.False(Ui.Field<bool>(Globals, "IsSpecialUser"));
+            Assert.False(Ui.Field<bool>(Ui.Globals, "IsSpecialUser"));
             Assert.Equal("Contract A", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Text);
             Assert.EndsWith("(" + file + ")", form.Text);
 
             Assert.Empty(Ui.Open(form, file, "admin"));
-            Assert.True(Ui.Field<bool>(Globals, "IsSpecialUser"));
+            Assert.True(Ui.Field<bool>(Ui.Globals, "IsSpecialUser"));
             Assert.Equal(dir, MainForm.configManager.AppSettings.Settings["LastOpenDir"].Value);
             Ui.Close(form);
         }
@@ -89,7 +88,7 @@ namespace SafetyAudit.Tests
             Ui.Call(form, "CloseFile");
 
             Assert.Empty(Ui.Open(form, file, "newsecret"));
-            Assert.Equal("New Owner", Ui.Field<SafetyAuditTypes.SettingsType>(Globals, "Settings").OwnerTitle);
+            Assert.Equal("New Owner", Ui.Field<SafetyAuditTypes.SettingsType>(Ui.Globals, "Settings").OwnerTitle);
             Ui.Close(form);
         }
 
@@ -145,12 +144,12 @@ namespace SafetyAudit.Tests
                 Ui.Close(form);
 
                 form = Ui.Start(dir);
-                Assert.Equal("TST", Ui.Field<string>(Globals, "CurrentLanguage"));
+                Assert.Equal("TST", Ui.Field<string>(Ui.Globals, "CurrentLanguage"));
                 Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
             }
             finally
             {
-                Globals.GetField("CurrentLanguage").SetValue(null, "ENG");
+                Ui.SetGlobal("CurrentLanguage", "ENG");
                 Ui.Call(form, "ChangeLanguage", true);
                 Ui.Close(form);
             }
@@ -173,7 +172,7 @@ namespace SafetyAudit.Tests
             }
             finally
             {
-                Globals.GetField("CurrentFontSize").SetValue(null, 9f);
+                Ui.SetGlobal("CurrentFontSize", 9f);
                 Ui.Close(form);
             }
         }

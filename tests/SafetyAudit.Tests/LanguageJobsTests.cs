@@ -12,7 +12,6 @@ namespace SafetyAudit.Tests
 {
     public class LanguageJobsTests
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
 
         static string Resource(string name)
         {
@@ -101,7 +100,7 @@ namespace SafetyAudit.Tests
             Assert.Equal("Oeffnen", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
 
             Assert.Empty(Ui.Open(form, file, "secret"));
-            Assert.Equal("ENG", Ui.Field<string>(Globals, "CurrentLanguage"));
+            Assert.Equal("ENG", Ui.Field<string>(Ui.Globals, "CurrentLanguage"));
             Assert.Equal("Open", Ui.Field<ToolStripButton>(form, "OpenFileButton").Text);
             Assert.Equal("Contract A", Ui.Field<TreeView>(form, "CompanyTree").Nodes[0].Text);
             Ui.Close(form);

@@ -15,28 +15,27 @@ namespace SafetyAudit.Tests
 {
     public class MasterDataTests
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         static readonly string ExeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
 
         /// <summary>A new audit file (English only) and the texts of ENG.lng.</summary>
         static string NewFile(bool custom1 = false)
         {
-            Globals.GetField("productCustomization").SetValue(null, custom1 ? ProductCustomizationType.Custom1 : ProductCustomizationType.None);
-            Globals.GetField("PublicAppDocumentsDir").SetValue(null, Path.Combine(ExeDir, "Resources"));
+            Ui.SetGlobal("productCustomization", custom1 ? ProductCustomizationType.Custom1 : ProductCustomizationType.None);
+            Ui.SetGlobal("PublicAppDocumentsDir", Path.Combine(ExeDir, "Resources"));
             Collection<LanguageType> langs;
             Dictionary<string, string> labels;
             Collection<string> messages;
             Utils.ReadLangFile("ENG", out langs, out labels, out messages);
-            Globals.GetField("AllLangs").SetValue(null, langs);
-            Globals.GetField("AllFileLangs").SetValue(null, langs);
-            Globals.GetField("ApplicationLabels").SetValue(null, labels);
-            Globals.GetField("ApplicationMessages").SetValue(null, messages.ToDictionary(m => m.Substring(0, m.IndexOf('=')), m => m.Substring(m.IndexOf('=') + 1)));
+            Ui.SetGlobal("AllLangs", langs);
+            Ui.SetGlobal("AllFileLangs", langs);
+            Ui.SetGlobal("ApplicationLabels", labels);
+            Ui.SetGlobal("ApplicationMessages", messages.ToDictionary(m => m.Substring(0, m.IndexOf('=')), m => m.Substring(m.IndexOf('=') + 1)));
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, "audits.mfsa");
             File.Copy(Path.Combine(ExeDir, "Resources", "SATemplateDB.mfsa"), file);
             Assert.True(DBHandler.CreateDB(file, "ENG", new SettingsType("ENG", "ENG", "Owner", "Contract", Utils.Enc("admin"), Utils.Enc("user"), true, null, 0)));
-            Globals.GetField("Settings").SetValue(null, DBHandler.readSettings("ENG"));
+            Ui.SetGlobal("Settings", DBHandler.readSettings("ENG"));
             return dir;
         }
 

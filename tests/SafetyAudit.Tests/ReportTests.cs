@@ -16,13 +16,7 @@ namespace SafetyAudit.Tests
 {
     public class ReportTests
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         static readonly string ExeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-
-        static void SetGlobal(string name, object value)
-        {
-            Globals.GetField(name).SetValue(null, value);
-        }
 
         /// <summary>
         /// The main window, built by its designer part (the rest of the constructor waits for the
@@ -36,19 +30,19 @@ namespace SafetyAudit.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
-            SetGlobal("productCustomization", custom1 ? ProductCustomizationType.Custom1 : ProductCustomizationType.None);
-            SetGlobal("PublicAppDocumentsDir", Path.Combine(ExeDir, "Resources"));
+            Ui.SetGlobal("productCustomization", custom1 ? ProductCustomizationType.Custom1 : ProductCustomizationType.None);
+            Ui.SetGlobal("PublicAppDocumentsDir", Path.Combine(ExeDir, "Resources"));
             Collection<LanguageType> langs;
             System.Collections.Generic.Dictionary<string, string> labels;
             Collection<string> messages;
             Utils.ReadLangFile("ENG", out langs, out labels, out messages);
-            SetGlobal("AllLangs", langs);
-            SetGlobal("AllFileLangs", langs);
-            SetGlobal("ApplicationLabels", labels);
+            Ui.SetGlobal("AllLangs", langs);
+            Ui.SetGlobal("AllFileLangs", langs);
+            Ui.SetGlobal("ApplicationLabels", labels);
             string file = Path.Combine(dir, "audits.mfsa");
             File.Copy(Path.Combine(ExeDir, "Resources", "SATemplateDB.mfsa"), file);
             Assert.True(DBHandler.CreateDB(file, "ENG", new SettingsType("ENG", "ENG", "Owner", "Contract C", Utils.Enc("admin"), Utils.Enc("user"), true, null, 0)));
-            SetGlobal("Settings", DBHandler.readSettings("ENG"));
+            Ui.SetGlobal("Settings", DBHandler.readSettings("ENG"));
 
             int lm;
             DBHandler.insertDeadline(1, "ENG", "30", 1, out lm, true);
@@ -70,7 +64,7 @@ namespace SafetyAudit.Tests
             for (int i = 0; i < 3; i++)
             {
                 AuditFieldType field = custom1
-                    ? new AuditFieldType(0, audit.Id, 1, 1, i + 1, 0, "", ratings[i], "", 0, "ENG", false, "Finding " + (i + 1), -1, "", "Responsible " + (i + 1), -1, "", (DateTime)Globals.GetField("MinDate").GetValue(null), "Recommendation " + (i + 1), "", "", 0, 0, "")
+                    ? new AuditFieldType(0, audit.Id, 1, 1, i + 1, 0, "", ratings[i], "", 0, "ENG", false, "Finding " + (i + 1), -1, "", "Responsible " + (i + 1), -1, "", Ui.Field<DateTime>(Ui.Globals, "MinDate"), "Recommendation " + (i + 1), "", "", 0, 0, "")
                     : new AuditFieldType(0, audit.Id, 1, 1, i + 1, 0, "", ratings[i], "", 0, "ENG", "Finding " + (i + 1), "Recommendation " + (i + 1), "", "", 0, 0, "");
                 Assert.Equal(RecordUpdateStateType.Successful, DBHandler.insertAuditField(ref field, true));
             }
@@ -174,7 +168,7 @@ namespace SafetyAudit.Tests
             }
             finally
             {
-                SetGlobal("productCustomization", ProductCustomizationType.None);
+                Ui.SetGlobal("productCustomization", ProductCustomizationType.None);
             }
 
             using (XLWorkbook book = new XLWorkbook(Path.Combine(dir, "internal.xlsx")))

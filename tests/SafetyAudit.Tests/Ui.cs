@@ -17,6 +17,11 @@ namespace SafetyAudit.Tests
         public static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         static readonly string Out = Path.GetDirectoryName(typeof(Ui).Assembly.Location);
 
+        public static void SetGlobal(string name, object value)
+        {
+            Globals.GetField(name).SetValue(null, value);
+        }
+
         /// <summary>A new folder holding the English language file and the program's config.</summary>
         public static string TempDir()
         {
@@ -31,9 +36,9 @@ namespace SafetyAudit.Tests
         // dir; showing it runs its Load and so the activation check, whose dialog is cancelled.
         public static MainForm Start(string dir, List<string> dialogs = null)
         {
-            Globals.GetField("AppDocumentsDir").SetValue(null, dir);
-            Globals.GetField("PublicAppDocumentsDir").SetValue(null, dir);
-            Globals.GetField("ActivationFile").SetValue(null, Path.Combine(dir, "Files", "MFGSAAct.tbo"));
+            SetGlobal("AppDocumentsDir", dir);
+            SetGlobal("PublicAppDocumentsDir", dir);
+            SetGlobal("ActivationFile", Path.Combine(dir, "Files", "MFGSAAct.tbo"));
             MainForm form = new MainForm("");
             List<string> shown = Run(() => { form.Show(); Application.DoEvents(); });
             dialogs?.AddRange(shown);
