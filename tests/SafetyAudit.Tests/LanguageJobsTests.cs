@@ -19,25 +19,6 @@ namespace SafetyAudit.Tests
                 .GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
-        // Runs action from inside another dialog's answer, where Ui.Run's timer does not tick
-        // again: fills in the T dialog that action opens and closes it with OK.
-        static void Nested<T>(Action action, Action<T> fill) where T : Form
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible);
-                if (dialog == null)
-                    return;
-                timer.Stop();
-                fill(dialog);
-                dialog.DialogResult = DialogResult.OK;
-            };
-            timer.Start();
-            action();
-            timer.Dispose();
-        }
-
         [Fact]
         public void InsertedLanguage_AppearsInTheLanguageButton()
         {
@@ -46,11 +27,16 @@ namespace SafetyAudit.Tests
 
             Ui.Run(() => Ui.Call(form, "ApplicationLabelsButton_Click", null, EventArgs.Empty), f =>
             {
-                Nested<LanguageInsertForm>(() => Ui.Call(f, "InsertLanguageButton_Click", null, EventArgs.Empty), insert =>
+                // The labels editor stays open while a nested Run fills in the language dialog.
+                Ui.Run(() => Ui.Call(f, "InsertLanguageButton_Click", null, EventArgs.Empty), d =>
                 {
+                    if (d == f)
+                        return DialogResult.None;
+                    LanguageInsertForm insert = (LanguageInsertForm)d;
                     insert.LanguageInsertNameText.Text = "Testish";
                     insert.LanguageInsertAbbreviationText.Text = "TST";
                     insert.LanguageInsertFlagFileText.Text = "ENG.png";
+                    return DialogResult.OK;
                 });
                 return DialogResult.OK;
             });
