@@ -3,12 +3,9 @@
 // the template with DBHandler.CreateDB, as the new-file job does.
 using System;
 using System.Collections.ObjectModel;
-using System.Configuration;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using Xunit;
@@ -18,23 +15,17 @@ namespace SafetyAudit.Tests
 {
     public class Custom1Tests : IDisposable
     {
-        static readonly Type Globals = typeof(Utils).Assembly.GetType("SafetyAudit.Globals");
         readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-
-        static void Set(string name, object value)
-        {
-            Globals.GetField(name).SetValue(null, value);
-        }
 
         public Custom1Tests()
         {
             Directory.CreateDirectory(dir);
-            Set("productCustomization", ProductCustomizationType.Custom1);
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.Custom1);
             var langs = new Collection<LanguageType> { new LanguageType("ENG", "ENG", "English", 1, "", 0) };
-            Set("AllLangs", langs);
-            Set("AllFileLangs", langs);
+            Ui.SetGlobal("AllLangs", langs);
+            Ui.SetGlobal("AllFileLangs", langs);
             var settings = new SettingsType("ENG", "ENG", "Owner", "Contract", Utils.Enc("admin"), "", false, null, 0);
-            Set("Settings", settings);
+            Ui.SetGlobal("Settings", settings);
             string file = Path.Combine(dir, "c1.mfsa");
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(Custom1Tests).Assembly.Location), "Resources", "SATemplateDB.mfsa"), file);
             Assert.True(DBHandler.CreateDB(file, "ENG", settings));
@@ -43,7 +34,7 @@ namespace SafetyAudit.Tests
         public void Dispose()
         {
             DBHandler.disconnectFromDB();
-            Set("productCustomization", ProductCustomizationType.None);
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.None);
         }
 
         // Answers the open-file dialog with the given file, then every message box with Yes/OK.
@@ -95,40 +86,15 @@ namespace SafetyAudit.Tests
             DBHandler.insertAudit(ref audit, true);
             DBHandler.insertAuditSection(audit.Id, 1, ref lm, true);
             DBHandler.insertAuditSubsection(audit.Id, 1, 1, ref lm, true);
-            DateTime none = (DateTime)Globals.GetField("MinDate").GetValue(null);
+            DateTime none = Ui.Field<DateTime>(Ui.Globals, "MinDate");
             AuditFieldType field = new AuditFieldType(0, audit.Id, 1, 1, 1, 0, "", -1, "", 0, "ENG", false, "Guard missing", 1, "",
                                                       "", -1, "", none, "", "", "", 0, 0, "");
             DBHandler.insertAuditField(ref field, true);
             DBHandler.disconnectFromDB();
 
-            // The main window as AuditEditingTests starts it, with the file opened by its password.
-            string exeDir = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
-            Directory.CreateDirectory(Path.Combine(dir, "Lang"));
-            File.Copy(Path.Combine(exeDir, "Resources", "Lang", "ENG.lng"), Path.Combine(dir, "Lang", "ENG.lng"));
-            File.Copy(Path.Combine(exeDir, "SafetyAudit.exe.config"), Path.Combine(dir, "SafetyAudit.exe.config"));
-            foreach (string name in new[] { "AppDocumentsDir", "PublicAppDocumentsDir" })
-                Set(name, dir);
-            Set("ActivationFile", Path.Combine(dir, "Files", "MFGSAAct.tbo"));
-            MainForm form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
-            try
-            {
-                typeof(MainForm).GetConstructor(new[] { typeof(string) }).Invoke(form, new object[] { "" });
-            }
-            catch (TargetInvocationException)
-            {
-                MainForm.configManager = ConfigurationManager.OpenMappedExeConfiguration(
-                    new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(dir, "SafetyAudit.exe.config") }, ConfigurationUserLevel.None);
-                Set("CurrentLanguage", "ENG");
-                Ui.Call(form, "ChangeLanguage", true);
-                Ui.Call(form, "SetFont");
-            }
-            Ui.Run(() => { form.Show(); Application.DoEvents(); });
-            Ui.Run(() => Ui.Call(form, "OpenFile", Path.Combine(dir, "c1.mfsa")), f =>
-            {
-                if (f is PasswordForm)
-                    f.Controls.Find("PasswordText", true)[0].Text = "admin";
-                return DialogResult.OK;
-            });
+            // The main window as Ui.Start starts it, with the file opened by its password.
+            MainForm form = Ui.Start(Ui.TempDir());
+            Ui.Open(form, Path.Combine(dir, "c1.mfsa"), "admin");
             TreeNode node = Ui.Field<TreeView>(form, "CompanyTree").Nodes[0];
             while (node.Level < 3)
                 node = node.Nodes[0];
