@@ -6,7 +6,8 @@ using System.Windows.Forms;
 namespace SafetyAudit
 {
     /// <summary>
-    /// Three differences of Mono's DataGridView from .NET that the master data grids run into:
+    /// Four differences of Mono's DataGridView from .NET that the master data and participants grids
+    /// run into:
     /// - it counts its last row as the new row and reads the cells of that row as empty
     ///   (DefaultNewRowValue), also while a value typed or set there is being committed; .NET reads
     ///   the stored value and makes the row an ordinary one as soon as it is edited. The
@@ -15,13 +16,16 @@ namespace SafetyAudit
     ///   while the grids store the strings "True" and "False" there;
     /// - it leaves a grid without a current cell, where .NET makes the first displayed cell current
     ///   (the new row's, in an empty grid) once the grid has columns and rows; the forms read
-    ///   CurrentRow of a grid they have just filled.
+    ///   CurrentRow of a grid they have just filled;
+    /// - its Columns.Clear leaves a grid whose new row was current without a new row once columns
+    ///   are added again (the participants grid is cleared so when another audit is selected).
     /// Attach puts a handler ahead of the form's own CellValueChanged handler that, under Mono
     /// only, makes the new row an ordinary row the way Mono's EndEdit does afterwards once a
     /// non-empty value lands in it, and keeps a check box value equal to TrueValue or FalseValue
     /// as the bool it stands for ("True".ToString() and true.ToString() read the same); and it
     /// makes the first cell current in a grid without one when rows are added or removed (without
-    /// the RowEnter and CellEnter events, which .NET raises while the form still builds the grid).
+    /// the RowEnter and CellEnter events, which .NET raises while the form still builds the grid),
+    /// and ends the new row's edit when the rows go with the last column.
     /// </summary>
     internal static class MonoGrid
     {
@@ -47,6 +51,7 @@ namespace SafetyAudit
             grid.CellValueChanged += cellValueChanged;
             grid.RowsAdded += MakeFirstCellCurrent;
             grid.RowsRemoved += MakeFirstCellCurrent;
+            grid.RowsRemoved += EndNewRowEdit;
         }
 
         /// <summary>
@@ -145,6 +150,18 @@ namespace SafetyAudit
                     currentCellAddress.SetValue(grid, new System.Drawing.Point(column.Index, 0));
                     break;
                 }
+            }
+        }
+
+        // Mono begins an edit of the new row as soon as one of its cells becomes current, and
+        // Columns.Clear drops every row, the new row too, without ending that edit; while it
+        // stands, the grid makes no new row when columns are added again.
+        private static void EndNewRowEdit(object sender, DataGridViewRowsRemovedEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            if (grid.Columns.Count == 0)
+            {
+                newRowEditing.SetValue(grid, false);
             }
         }
 

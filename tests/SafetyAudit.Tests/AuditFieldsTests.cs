@@ -199,6 +199,33 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
+        // J16: after a click in the participants' new row, the site and the audit again show the
+        // audit's participant with the new row under it, in which another participant is added.
+        [Fact]
+        public void Participants_ShownAgainAfterTheNewRowWasCurrent()
+        {
+            MainForm form = Open(false);
+            DataGridView grid = Ui.Field<DataGridView>(form, "AuditParticipantsDataGrid");
+            TreeView tree = Ui.Field<TreeView>(form, "CompanyTree");
+            TreeNode audit = tree.SelectedNode;
+            foreach (string[] names in new[] { new[] { "Anna", "Berg" }, new[] { "Carl", "Dahl" } })
+            {
+                int row = grid.NewRowIndex;
+                grid.CurrentCell = grid.Rows[row].Cells["FirstName"];
+                grid.CurrentCell.Value = names[0];
+                grid.CurrentCell = grid.Rows[row].Cells["LastName"];
+                grid.CurrentCell.Value = names[1];
+                grid.CurrentCell = grid.Rows[grid.NewRowIndex].Cells["FirstName"];
+                tree.SelectedNode = audit.Parent;
+                tree.SelectedNode = audit;
+                Assert.Equal(row + 1, grid.NewRowIndex);
+            }
+            Ui.Call(form, "CloseFile");
+            OpenFile(form);
+            Assert.Equal(new object[] { "Anna", "Carl", null }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["FirstName"].Value));
+            Ui.Close(form);
+        }
+
         // J19: a double click on a Comments cell (its first press opens the cell's editor, the
         // second lands on it) opens the comment dialog; its text goes into the cell and is stored
         // when the row is left.
