@@ -147,19 +147,26 @@ namespace SafetyAudit.Tests
             Assert.Equal(100, act.SystemId);
         }
 
-        // J28: the .zip import adds the legislation of Legislation.txt and its fields.
-        [Fact]
-        public void LegislationImport_FromZip()
+        // A .zip holding Legislation.txt with the Machinery Directive and its field Guards on
+        // moving parts, in the section and subsection columns given.
+        static void LegislationZip(string file, string sectionAndSubsection)
         {
-            string file = Path.Combine(dir, "Legislation.zip");
             using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
             using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
             {
                 text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
                 text.WriteLine("1\tMachinery Directive\t\t\t\t0");
                 text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
-                text.WriteLine("1\t\tGuards on moving parts\tArt. 4\t\t\t\t\t0");
+                text.WriteLine("1\t\tGuards on moving parts\tArt. 4\t\t\t" + sectionAndSubsection + "\t0");
             }
+        }
+
+        // J28: the .zip import adds the legislation of Legislation.txt and its fields.
+        [Fact]
+        public void LegislationImport_FromZip()
+        {
+            string file = Path.Combine(dir, "Legislation.zip");
+            LegislationZip(file, "\t");
 
             using (C1LegislationForm form = new C1LegislationForm())
             {
@@ -177,14 +184,7 @@ namespace SafetyAudit.Tests
         public void LegislationExport_KeepsTheLastFieldsSection()
         {
             string file = Path.Combine(dir, "In.zip"), export = Path.Combine(dir, "Legislation.zip");
-            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
-            using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
-            {
-                text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
-                text.WriteLine("1\tMachinery Directive\t\t\t\t0");
-                text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
-                text.WriteLine("1\t\tGuards on moving parts\tArt. 4\t\t\t3\t4\t0");
-            }
+            LegislationZip(file, "3\t4");
 
             using (C1LegislationForm form = new C1LegislationForm())
             {
