@@ -265,9 +265,9 @@ namespace SafetyAudit
         // Delete Row (user)
         private bool DeleteRow(DataGridView dg, int curRow)
         {
-            // Returns false only when the row has no Id, which makes the grid cancel a user
-            // delete. A confirmed, declined or failed delete all return true.
-            bool result = true;
+            // Returns true only when the record was deleted and its row removed here. A row
+            // without an Id, or a declined or failed delete, returns false.
+            bool result = false;
             DataGridViewRow dr = dg.Rows[curRow];
             if (dr.Cells["Id"].Value != null)
             {
@@ -308,9 +308,10 @@ namespace SafetyAudit
         private void DataGridView_UserDeletingRow(object sender, DataGridViewRowCancelEventArgs e)
         {
             DataGridView dg = (DataGridView)sender;
-            // The grid's own removal is cancelled only for rows without an Id, such as the
-            // trailing new row.
-            e.Cancel = DeleteRow(dg, e.Row.Index) ? false : true;
+            // The grid's own removal is always cancelled, since DeleteRow removes the row
+            // itself once the record is deleted.
+            DeleteRow(dg, e.Row.Index);
+            e.Cancel = true;
         }
 
         // Delete menu

@@ -57,10 +57,10 @@ namespace SafetyAudit
         /// <summary>
         /// Two user events Mono's DataGridView never raises, for the grids whose handlers need
         /// them (under Mono only): UserDeletingRow when Del deletes the selected rows (a row whose
-        /// deletion is cancelled is unselected, which Mono's Del then leaves in place), with the
-        /// row of a clicked row header made current first as .NET does; and CellDoubleClick when
-        /// the second click of a double click lands on the editing control that the first click
-        /// opened over the cell.
+        /// deletion is cancelled is unselected if still there, which Mono's Del then leaves in
+        /// place), with the row of a clicked row header made current first as .NET does; and
+        /// CellDoubleClick when the second click of a double click lands on the editing control
+        /// that the first click opened over the cell.
         /// </summary>
         public static void AttachUserEvents(DataGridView grid)
         {
@@ -103,7 +103,7 @@ namespace SafetyAudit
                 {
                     DataGridViewRowCancelEventArgs args = new DataGridViewRowCancelEventArgs(row);
                     onUserDeletingRow.Invoke(grid, new object[] { args });
-                    if (args.Cancel)
+                    if (args.Cancel && row.DataGridView != null)
                     {
                         row.Selected = false;
                     }

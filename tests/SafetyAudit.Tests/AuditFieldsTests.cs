@@ -258,33 +258,74 @@ namespace SafetyAudit.Tests
             string photo = Path.Combine(dir, "door.txt");
             File.WriteAllText(photo, "photo of the door");
             DataGridView grid = FieldsGrid(form);
-            // The attachments window clicks one of its row buttons; the dialogs this opens are
-            // answered by a nested Run (the file dialog with the photo, the question with Yes).
-            Func<string, Func<Form, DialogResult>> attachments = button => f =>
-            {
-                Ui.Run(() => Ui.Call(f, button, new Button { Tag = "0" }, EventArgs.Empty), d =>
-                {
-                    if (d == f)
-                        return DialogResult.None;
-                    if (d.GetType().Name != "MessageBoxForm")
-                    {
-                        Ui.AllControls(d).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = photo;
-                        Ui.AllControls(d).OfType<Button>().First(b => b.Text == "Open").PerformClick();
-                    }
-                    return DialogResult.Yes;
-                });
-                return DialogResult.Cancel;
-            };
-            Action doubleClick = () => Ui.Call(grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(grid.Columns["Attachments"].Index, 0));
 
-            Ui.Run(doubleClick, attachments("aAttachedFileAttachButton_ButtonClick"));
+            InAttachments(grid, f => RowButton(f, "aAttachedFileAttachButton_ButtonClick", 0, photo));
             Assert.Equal("door.txt", DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG").Single().AttachedFileName);
             Assert.Equal(1, grid.Rows[0].Cells["Attachments"].Value);
 
-            Ui.Run(doubleClick, attachments("aAttachedFileRemoveButton_ButtonClick"));
+            InAttachments(grid, f => RowButton(f, "aAttachedFileRemoveButton_ButtonClick", 0, photo));
             Assert.Empty(DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG"));
             Assert.Equal(0, grid.Rows[0].Cells["Attachments"].Value);
             Ui.Close(form);
+        }
+
+        // J20: Del on an attachment's row asks first: No keeps the row, Yes removes that
+        // attachment alone, from the window and from the file.
+        [Fact]
+        public void Attachment_DeletedWithDel_OnlyThatOneAndOnlyWhenConfirmed()
+        {
+            MainForm form = Open(true);
+            DataGridView grid = FieldsGrid(form);
+            var shown = new System.Collections.Generic.List<string>();
+            InAttachments(grid, f =>
+            {
+                foreach (string name in new[] { "plan.txt", "door.txt" })
+                {
+                    File.WriteAllText(Path.Combine(dir, name), name);
+                    RowButton(f, "aAttachedFileAttachButton_ButtonClick", shown.Count, Path.Combine(dir, name));
+                    shown.Add(name);
+                }
+                DataGridView attachments = Ui.Field<DataGridView>(f, "AttachmentsDataGrid");
+                foreach (DialogResult answer in new[] { DialogResult.No, DialogResult.Yes })
+                {
+                    attachments.CurrentCell = attachments.Rows[0].Cells["Attachment"];
+                    attachments.ClearSelection();
+                    attachments.Rows[0].Selected = true;
+                    Ui.Run(() => Ui.Call(attachments, "OnKeyDown", new KeyEventArgs(Keys.Delete)), d => d == f ? DialogResult.None : answer);
+                    shown.Add(string.Join(",", attachments.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["Attachment"].Value)));
+                }
+            });
+            Assert.Equal(new[] { "plan.txt", "door.txt", "plan.txt,door.txt", "door.txt" }, shown);
+            Assert.Equal("door.txt", DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG").Single().AttachedFileName);
+            Ui.Close(form);
+        }
+
+        // The attachments window of the first fields row, opened by a double click on its
+        // Attachments cell; work is done in it before it is closed.
+        static void InAttachments(DataGridView grid, Action<Form> work)
+        {
+            Ui.Run(() => Ui.Call(grid, "OnCellDoubleClick", new DataGridViewCellEventArgs(grid.Columns["Attachments"].Index, 0)), f =>
+            {
+                work(f);
+                return DialogResult.Cancel;
+            });
+        }
+
+        // A row button of the attachments window clicked; the dialogs this opens are answered by
+        // a nested Run (the file dialog with file, the question with Yes).
+        static void RowButton(Form f, string button, int row, string file)
+        {
+            Ui.Run(() => Ui.Call(f, button, new Button { Tag = row.ToString() }, EventArgs.Empty), d =>
+            {
+                if (d == f)
+                    return DialogResult.None;
+                if (d.GetType().Name != "MessageBoxForm")
+                {
+                    Ui.AllControls(d).OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = file;
+                    Ui.AllControls(d).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                }
+                return DialogResult.Yes;
+            });
         }
     }
 }
