@@ -171,8 +171,8 @@ namespace SafetyAudit
                             AuditFunctionsDataGrid.Rows[row].Cells["ApprovalHierarchy"].Value = Utils.AppLabel("Auditor", "70a");
                         }
                     }
+                    prevId = f.FunctionId;
                 }
-                prevId = f.FunctionId;
             }
             registerChanges = true;
         }

@@ -340,5 +340,22 @@ namespace SafetyAudit.Tests
             Assert.Equal(2, DBHandler.readAllAuditFunctions("").Count);
             form.Close();
         }
+
+        // J26: a function whose first record is in a language the form shows no column for (a
+        // former legislation language) still gets its own row.
+        [Fact]
+        public void AuditFunctions_FirstRecordInALanguageWithoutColumn_KeepsTheRows()
+        {
+            NewFile();
+            int lm;
+            DBHandler.insertAuditFunction(1, "ENG", "Lead auditor", true, 1, out lm, true);
+            DBHandler.insertAuditFunction(2, "DEU", "Bauleiter", false, 0, out lm, true);
+            DBHandler.insertAuditFunction(2, "ENG", "Site manager", false, 0, out lm, true);
+            AuditFunctionsForm form = Open<AuditFunctionsForm>();
+            DataGridView grid = Grid(form, "AuditFunctionsDataGrid");
+            Assert.Equal(new object[] { "Lead auditor", "Site manager" },
+                grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells["ENG"].Value));
+            form.Close();
+        }
     }
 }
