@@ -64,12 +64,11 @@ namespace SafetyAudit
                     legislationId = Convert.ToInt32(grid.Rows[e.RowIndex].Cells["LegislationId"].Value);
                 }
 
-                // The id is only read when the cell is null or "". In that case Convert.ToInt32
-                // yields 0 (null gives 0), so systemId always stays 0 here.
-                if (grid.Rows[e.RowIndex].Cells["SystemId"].Value == null
-                    || grid.Rows[e.RowIndex].Cells["SystemId"].Value.ToString() == "")
+                // The id is only read when the cell holds a value; otherwise systemId stays 0.
+                if (grid.Rows[e.RowIndex].Cells["SystemId"].Value != null
+                    && grid.Rows[e.RowIndex].Cells["SystemId"].Value.ToString() != "")
                 {
-                    systemId = Convert.ToInt32(grid.Rows[e.RowIndex].Cells["SystemId"].Value); // = 0
+                    systemId = Convert.ToInt32(grid.Rows[e.RowIndex].Cells["SystemId"].Value);
                 }
 
                 // Name and Document cells
@@ -490,19 +489,17 @@ namespace SafetyAudit
                     path = grid.Rows[e.RowIndex].Cells[prefix + "Citation"].Value.ToString();
                 }
 
-                // Positive values override the ids found above. The (int) cast requires the cell
-                // to hold a boxed int; a string value would throw here even though Convert
-                // succeeded.
+                // Positive values override the ids found above.
                 if (grid.Rows[e.RowIndex].Cells["SectionId"].Value != null
                     && Convert.ToInt32(grid.Rows[e.RowIndex].Cells["SectionId"].Value) > 0)
                 {
-                    sectionId = (int)grid.Rows[e.RowIndex].Cells["SectionId"].Value;
+                    sectionId = Convert.ToInt32(grid.Rows[e.RowIndex].Cells["SectionId"].Value);
                 }
 
                 if (grid.Rows[e.RowIndex].Cells["SubsectionId"].Value != null
                     && Convert.ToInt32(grid.Rows[e.RowIndex].Cells["SubsectionId"].Value) > 0)
                 {
-                    subsectionId = (int)grid.Rows[e.RowIndex].Cells["SubsectionId"].Value;
+                    subsectionId = Convert.ToInt32(grid.Rows[e.RowIndex].Cells["SubsectionId"].Value);
                 }
 
 
