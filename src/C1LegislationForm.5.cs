@@ -133,7 +133,8 @@ namespace SafetyAudit
                 fileDialog.InitialDirectory = Globals.LastLinkFileDir;
             else
                 fileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            fileDialog.ShowDialog();
+            if (fileDialog.ShowDialog() != DialogResult.OK)
+                return;
             string savedFilePath = fileDialog.FileName;
             if (savedFilePath != "")
             {
