@@ -130,8 +130,8 @@ namespace SafetyAudit
             int crow = -1;
             foreach (C1ProgressType cp in c1progressCollection)
             {
-                // Records in a language without a column are skipped, but ctype still advances, so
-                // the next record of the same type joins the same row.
+                // Records in a language without a column are skipped and do not advance ctype, so
+                // the next shown record of that type still starts its own row.
                 if (C1ProgressDataGrid.Columns[cp.LangCode] != null)
                 {
                     // A new grid row starts only when TypeId differs from the previous record. All
@@ -170,8 +170,8 @@ namespace SafetyAudit
                     // back as -1.
                     if(cp.DisplayOrder>0)
                         C1ProgressDataGrid.Rows[crow].Cells["DisplayOrder"].Value = cp.DisplayOrder;
+                    ctype = cp.TypeId;
                 }
-                ctype = cp.TypeId;
             }
             
             registerChanges = true;
@@ -296,6 +296,8 @@ namespace SafetyAudit
                 {
                     MessageBox.Show(Utils.AppMessage("29b"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     dg.Rows[e.RowIndex].Cells["DisplayOrder"].Value = origCellValue;
+                    registerChanges = true;
+                    return;
                 }
 
                 //Color must be an integer
