@@ -23,6 +23,7 @@ namespace SafetyAudit
                 // A committed or rolled-back SQLiteTransaction has a null Connection. In that case
                 // a new transaction is started; otherwise the open one is joined.
                 if (transaction == null || transaction.Connection == null) { transaction = conn.BeginTransaction(IsolationLevel.ReadCommitted); }
+                bool otherLangExists = false;
                 if (legislation.LangCode != "")
                 {
                     SQLiteCommand cmd1 = sqlCommand("SELECT 1 " +
@@ -31,12 +32,12 @@ namespace SafetyAudit
                                                     "   AND LangCode <> @langCode", conn);
                     cmd1.Parameters.AddWithValue("@langCode", legislation.LangCode);
                     SQLiteDataReader rdr1 = cmd1.ExecuteReader();
-                    rdr1.Read();
+                    otherLangExists = rdr1.Read();
                     rdr1.Close();
                 }
                 // SSFields rows are removed only when all languages go, so a single-language
                 // delete leaves the shared fields for the other languages.
-                if (legislation.LangCode == "")
+                if (legislation.LangCode == "" || !otherLangExists)
                 {
                     sqlCommand("DELETE FROM SSFields " +
                                " WHERE C1LegislationId = " + legislation.LegislationId.ToString(), conn).ExecuteNonQuery();
