@@ -32,9 +32,10 @@ namespace SafetyAudit
                 if (transaction != null && (transaction.Connection != null))
                     transaction.Commit();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any failure is swallowed, so callers cannot tell whether the row was written.
+                // Any failure is recorded in lastErrorMessage after the transaction is rolled back.
+                lastErrorMessage = ex.Message;
                 if (transaction != null && (transaction.Connection != null))
                     transaction.Rollback();
             }
