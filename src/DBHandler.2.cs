@@ -11,6 +11,10 @@ namespace SafetyAudit
 {
     public partial class DBHandler
     {
+        // Depth of the nested calls that deleteCompanyNode and copyCompanyNodeStructure make into
+        // themselves. Only the outermost call commits.
+        private static int deleteNodeDepth = 0;
+        private static int copyNodeDepth = 0;
 	    /// <summary>
 	    /// Adds a node in two steps: the CompanyStructure row, then its CompanyStructureNames row
 	    /// for node.LangCode. Both run in the shared transaction. It is committed here only when no
@@ -281,7 +285,7 @@ namespace SafetyAudit
 
                 // For company and project levels, the children are found by ParentId and each is
                 // deleted recursively. The recursive calls share this transaction. An inner
-                // failure rolls it back, but the loop here does not check the result it returns.
+                // failure rolls it back, and the deletion stops with the child's result.
                 if (node.Level == SafetyAuditTypes.StructureLevelType.Contract || node.Level == SafetyAuditTypes.StructureLevelType.Project)
                 {
                     SQLiteDataReader rdr = sqlCommand("SELECT Id, NodeLevel"
@@ -291,8 +295,26 @@ namespace SafetyAudit
                     {
                         // The child is built with empty text fields and LastModified 0. Deletion
                         // uses only its Id and Level. Name is used only in the audit trail text.
-                        deleteCompanyNode(new SafetyAuditTypes.StructureNodeType(rdr.GetInt32(0), Globals.CurrentLanguage,
+                        SafetyAuditTypes.RecordUpdateStateType childResult;
+                        deleteNodeDepth++;
+                        try
+                        {
+                            childResult = deleteCompanyNode(new SafetyAuditTypes.StructureNodeType(rdr.GetInt32(0), Globals.CurrentLanguage,
                                                        "", "", "", "", "", node.Id, (SafetyAuditTypes.StructureLevelType)rdr.GetInt32(1), 0));
+                        }
+                        finally
+                        {
+                            deleteNodeDepth--;
+                        }
+                        if (childResult != SafetyAuditTypes.RecordUpdateStateType.Successful)
+                        {
+                            rdr.Close();
+                            if (transaction.Connection != null)
+                            {
+                                transaction.Rollback();
+                            }
+                            return childResult;
+                        }
                     }
                     rdr.Close();
 
@@ -311,9 +333,16 @@ namespace SafetyAudit
                     {
                         // The audit's current LastModified is passed through from the table. Any
                         // concurrency check in deleteAudit is then made against the stored value.
-                        deleteAudit(new SafetyAuditTypes.AuditType(rdr.GetInt32(0), node.Id, Globals.CurrentLanguage, rdr.GetInt32(1),
+                        SafetyAuditTypes.RecordUpdateStateType auditResult = deleteAudit(new SafetyAuditTypes.AuditType(rdr.GetInt32(0), node.Id, Globals.CurrentLanguage, rdr.GetInt32(1),
                                                                     new DateTime(), new DateTime(),
                                                                     SafetyAuditTypes.LegislationUsedType.National, "", "", "", rdr.GetInt32(2)), false);
+                        // A failed audit delete has rolled the transaction back; the site's
+                        // deletion stops with its result.
+                        if (auditResult != SafetyAuditTypes.RecordUpdateStateType.Successful)
+                        {
+                            rdr.Close();
+                            return auditResult;
+                        }
                     }
                     rdr.Close();
                 }
@@ -344,7 +373,7 @@ namespace SafetyAudit
                 insertAuditTrail("Delete project/site: " + node.Name.Replace("\"", "\"\""));
 
 
-                if (!collectiveTransactionOpen && transaction.Connection != null)
+                if (!collectiveTransactionOpen && deleteNodeDepth == 0 && transaction.Connection != null)
                 {
                     transaction.Commit();
                 }
@@ -520,7 +549,17 @@ namespace SafetyAudit
 					    {
 						    // Each child is copied with includeSourceNode true, so it gets a new
 						    // Id under the copy made at this level.
-						    if(!copyCompanyNodeStructure(node.Id, nodeId, lang, true, copyFindings, copyRatings, copyComments, copyRecommendation, copyReferences, copyAttachments))
+						    bool copied;
+						    copyNodeDepth++;
+						    try
+						    {
+							    copied = copyCompanyNodeStructure(node.Id, nodeId, lang, true, copyFindings, copyRatings, copyComments, copyRecommendation, copyReferences, copyAttachments);
+						    }
+						    finally
+						    {
+							    copyNodeDepth--;
+						    }
+						    if(!copied)
 						    {
                                 if (transaction.Connection != null)
                                 {
@@ -572,7 +611,7 @@ namespace SafetyAudit
 
 			    insertAuditTrail("Copy structure from " + source.Name.Replace("\"","\"\"") + " to " + dest.Name.Replace("\"","\"\""));
 
-                if (!collectiveTransactionOpen && transaction.Connection != null)
+                if (!collectiveTransactionOpen && copyNodeDepth == 0 && transaction.Connection != null)
                 {
                     transaction.Commit();
                 }
@@ -753,9 +792,8 @@ namespace SafetyAudit
         }
 
         /// <summary>
-        /// Updates a single pair of code and display language, guarded by LastModified. This method
-        /// opens a transaction but never commits it, so the change only lasts if a later call
-        /// commits.
+        /// Updates a single pair of code and display language, guarded by LastModified. The change
+        /// is committed here unless a collective transaction is open.
         /// </summary>
         public static SafetyAuditTypes.RecordUpdateStateType updateLanguage(SafetyAuditTypes.LanguageType lang)
         {
@@ -792,6 +830,10 @@ namespace SafetyAudit
                 else
                 {
                     insertAuditTrail("Update Language: " + lang.Name.Replace("\"", "\"\""));
+                    if (!collectiveTransactionOpen && transaction.Connection != null)
+                    {
+                        transaction.Commit();
+                    }
                     return SafetyAuditTypes.RecordUpdateStateType.Successful;
                 }
 
