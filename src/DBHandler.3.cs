@@ -518,7 +518,7 @@ namespace SafetyAudit
             string cmd = "SELECT " + dboName + ".DeadlineId, " +
                          " MAX(CASE WHEN LangCode=@lang THEN " + dboName + ".Name " +
                             "          ELSE SUBSTR('               ', 1, Languages.DisplayOrder) || " + dboName + ".Name END), " +
-                         " MAX(CASE WHEN LangCode=@lang THEN " + dboName + ".DisplayOrder " +
+                         " MIN(CASE WHEN LangCode=@lang THEN " + dboName + ".DisplayOrder " +
                          "          ELSE " + dboName + ".DisplayOrder + 1000000 END) " +
                          " FROM " + dboName + " INNER JOIN Languages ON " + dboName + ".LangCode = Languages.Code " +
                          " WHERE Languages.DisplayLang = @lang ";
@@ -865,8 +865,8 @@ namespace SafetyAudit
             }
 
             // ColorId and Factor are only selected when the schema has them, so their column
-            // indexes shift: ColorId is 8 and Factor is 9. Factor is read at 9 only when ColorId
-            // is also present.
+            // indexes shift: ColorId is 8 and Factor is 9. Factor is read at 9 when ColorId
+            // is also present, else at 8.
             string cmd = "SELECT RatingId, LangCode, Name, Description, DeadlineId, CAR, DisplayOrder, LastModified " +
                          (Globals.Version099OrLater ? ", ColorId " : "" ) +
                          (Globals.productCustomization == SafetyAuditTypes.ProductCustomizationType.Custom1 ? ", Factor " : "" ) +
@@ -887,7 +887,7 @@ namespace SafetyAudit
                                                            reader.GetInt32(4),
                                                            reader.GetBoolean(5),
                                                            Globals.Version099OrLater ? reader.GetInt32(8) : 0,
-                                                           Globals.productCustomization == SafetyAuditTypes.ProductCustomizationType.Custom1 ? reader.GetInt32(9) : 0,
+                                                           Globals.productCustomization == SafetyAuditTypes.ProductCustomizationType.Custom1 ? reader.GetInt32(Globals.Version099OrLater ? 9 : 8) : 0,
                                                            reader.GetInt32(6),
                                                            reader.GetInt32(7))
                           );
