@@ -19,8 +19,9 @@ namespace SafetyAudit
                 conn.Open();
 
             // Rows in the requested language return their raw values. Rows in other languages are
-            // offset by 1000000, or have their text prefixed with Languages.DisplayOrder spaces,
-            // before MAX folds all languages of one rating into a single row.
+            // offset by 1000000 (LastModified is negated instead), or have their text prefixed with
+            // Languages.DisplayOrder spaces, before MAX (MIN for DisplayOrder) folds all languages of one
+            // rating into a single row.
             string txtSQL = "SELECT " + table + ".RatingId, " +
                                    " MAX(CASE WHEN LangCode=@lang THEN " + table + ".DeadlineId ELSE " +
                                         table + ".DeadlineId + 1000000 END), " +
@@ -29,10 +30,10 @@ namespace SafetyAudit
                                         "SUBSTR('               ', 1, Languages.DisplayOrder) || " + table + ".Name END), " +
                                    " MAX(CASE WHEN LangCode=@lang THEN " + table + ".Description ELSE " +
                                         "SUBSTR('               ', 1, Languages.DisplayOrder) || " + table + ".Description END), " +
-                                   " MAX(CASE WHEN LangCode=@lang THEN " + table + ".DisplayOrder ELSE " +
+                                   " MIN(CASE WHEN LangCode=@lang THEN " + table + ".DisplayOrder ELSE " +
                                         table + ".DisplayOrder + 1000000 END), " +
                                    " MAX(CASE WHEN LangCode=@lang THEN " + table + ".LastModified ELSE " +
-                                        table + ".LastModified + 1000000 END) " +
+                                        "-" + table + ".LastModified END) " +
                             (Globals.Version099OrLater == true ? ", " + table + ".ColorId " : "") +
                             (Globals.productCustomization == ProductCustomizationType.Custom1 ? ", " + table + ".Factor " : "") +
                             " FROM " + table + " INNER JOIN Languages ON " + table + ".LangCode = Languages.Code " +
@@ -60,12 +61,12 @@ namespace SafetyAudit
                 if (displayOrder1 > 1000000)
                     displayOrder1 = displayOrder1 - 1000000;
                 int lastModified1 = dbReader.GetInt32(6);
-                if (lastModified1 > 1000000)
-                    lastModified1 = lastModified1 - 1000000;
+                if (lastModified1 < 0)
+                    lastModified1 = -lastModified1;
                 // These reader indices must follow the column order that the SELECT builds from
                 // the same two flags.
                 int myColorId = (Globals.Version099OrLater) ? dbReader.GetInt32(7) : 0;
-                int myC1Factor = (Globals.productCustomization == ProductCustomizationType.Custom1) ? dbReader.GetInt32(8) : 0;
+                int myC1Factor = (Globals.productCustomization == ProductCustomizationType.Custom1) ? dbReader.GetInt32(Globals.Version099OrLater ? 8 : 7) : 0;
                 retVal.Add(new RatingType(
                     dbReader.GetInt32(0),
                     lang,
@@ -114,7 +115,7 @@ namespace SafetyAudit
                                          table + ".LastModified, DisplayOrder " +
                             (Globals.Version099OrLater == true ? ", " + table + ".ColorId" : "") +
                             (Globals.productCustomization == ProductCustomizationType.Custom1 ? ", " + table + ".Factor " : "") +
-                            "  FROM " + table + " INNER JOIN Languages ON Tasks.LangCode = Languages.Code " +
+                            "  FROM " + table + " INNER JOIN Languages ON " + table + ".LangCode = Languages.Code " +
                                 " WHERE RatingId = " + ratingId.ToString() +
                                 "   AND Languages.DisplayLang = @lang ";
                 if (extraWhere != "")
@@ -128,7 +129,7 @@ namespace SafetyAudit
                 if (dbReader.Read())
                 {
                     int myColorId = (Globals.Version099OrLater) ? dbReader.GetInt32(8) : 0;
-                    int myC1Factor = (Globals.productCustomization == ProductCustomizationType.Custom1) ? dbReader.GetInt32(9) : 0;
+                    int myC1Factor = (Globals.productCustomization == ProductCustomizationType.Custom1) ? dbReader.GetInt32(Globals.Version099OrLater ? 9 : 8) : 0;
                     retVal = new RatingType(dbReader.GetInt32(0), dbReader.GetString(1),
                         dbReader.GetString(2), dbReader.GetString(3),
                         dbReader.GetInt32(4), dbReader.GetBoolean(5), myColorId, myC1Factor,
@@ -489,7 +490,7 @@ namespace SafetyAudit
                 txtSQL = txtSQL + " AND " + extraWhere;
 
             // ORDER BY 3 sorts by Version.
-            txtSQL = txtSQL + " GROUP BY Sections.SectionId " +
+            txtSQL = txtSQL + " GROUP BY Sections.SectionId, Version " +
                             " ORDER BY 3";
 
             System.Data.SQLite.SQLiteCommand cmd = sqlCommand(txtSQL, conn);
