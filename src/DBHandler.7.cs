@@ -496,10 +496,10 @@ namespace SafetyAudit
             // also add the placeholder row for fields stored under SectionId 0.
             if (sectionId > -1)
                 sqlCmd += " AND r1.SectionId = " + sectionId.ToString();
-            if (sectionId <= 0)
-                sqlCmd += " UNION SELECT 0, AuditId, 0, 0, '', 0 FROM " + (Globals.productCustomization == ProductCustomizationType.Custom1 ? "C1AuditFields" : "AuditFields") + " WHERE AuditId = " + auditId.ToString() + " AND SectionId = 0 ";
             if (extraWhere != "")
                 sqlCmd += " AND " + extraWhere;
+            if (sectionId <= 0)
+                sqlCmd += " UNION SELECT 0, AuditId, 0, 0, '', 0 FROM " + (Globals.productCustomization == ProductCustomizationType.Custom1 ? "C1AuditFields" : "AuditFields") + " WHERE AuditId = " + auditId.ToString() + " AND SectionId = 0 ";
             sqlCmd += " ORDER BY r1.SubsectionId";
 
             SQLiteCommand cmdSQL = sqlCommand(sqlCmd, conn);
@@ -591,8 +591,9 @@ namespace SafetyAudit
                 // Delete all fields in this subsection
                 RecordUpdateStateType updRes = RecordUpdateStateType.Successful;
                 // The fields are deleted using auditSub.SubsectionId, which still holds the id
-                // from before the UPDATE above. Only LastModified was refreshed in auditSub.
+                // from before the UPDATE above; the new id is stored in auditSub after that.
                 updRes = deleteAuditFields(new AuditFieldType(0, auditSub.AuditId, auditSub.SectionId, auditSub.SubsectionId, 0, 0, "", 0, "", 0, "ENG", "", "", "", "", 0, 0, ""), false);
+                auditSub.SubsectionId = newSubsectionId;
                 switch (updRes)
                 {
                     case RecordUpdateStateType.Successful:
