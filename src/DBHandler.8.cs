@@ -262,12 +262,12 @@ namespace SafetyAudit
                         lReader.GetInt32(6), Globals.CurrentLanguage, (lReader[9] != DBNull.Value) ? lReader.GetBoolean(9): false, lFindings, // ComplianceInd = 9
                         (lReader[10] != DBNull.Value) ? lReader.GetInt32(10): -1 , progressName, lResponsible,        // ProgressId = 10
                         (lReader[11] != DBNull.Value) ? lReader.GetInt32(11): -1, deadlineName, complDate, lRecommendation,           // DeadlineId = 11
-                        lComments, lReferences, lReader.GetInt32(7), int.Parse(leginf), legName));      // LastModified = 7
+                        lComments, lReferences, lReader.GetInt32(7), (leginf != "") ? int.Parse(leginf) : 0, legName));      // LastModified = 7
                 }
                 else
                 {
                     lCol.Add(new AuditFieldType(lReader.GetInt32(0), lReader.GetInt32(1), lReader.GetInt32(2), lReader.GetInt32(3), lReader.GetInt32(4), lReader.GetInt32(8), description, lReader.GetInt32(5), rateName,
-                        lReader.GetInt32(6), Globals.CurrentLanguage, lFindings, lRecommendation, lComments, lReferences, lReader.GetInt32(7), int.Parse(leginf), legName));      // LastModified = 7
+                        lReader.GetInt32(6), Globals.CurrentLanguage, lFindings, lRecommendation, lComments, lReferences, lReader.GetInt32(7), (leginf != "") ? int.Parse(leginf) : 0, legName));      // LastModified = 7
                 }
             }
             lReader.Close();
@@ -417,12 +417,12 @@ namespace SafetyAudit
                         lReader.GetInt32(6), Globals.CurrentLanguage, (lReader[9] != DBNull.Value) ? lReader.GetBoolean(9) : false, lFindings, // ComplianceInd = 9
                         (lReader[10] != DBNull.Value) ? lReader.GetInt32(10) : -1, progressName, lResponsible,        // ProgressId = 10
                         (lReader[11] != DBNull.Value) ? lReader.GetInt32(11) : -1, deadlineName, complDate, lRecommendation,           // DeadlineId = 11
-                        lComments, lReferences, lReader.GetInt32(7), int.Parse(leginf), legName));      // LastModified = 7
+                        lComments, lReferences, lReader.GetInt32(7), (leginf != "") ? int.Parse(leginf) : 0, legName));      // LastModified = 7
                 }
                 else
                 {
                     lCol.Add(new AuditFieldType(lReader.GetInt32(0), lReader.GetInt32(1), lReader.GetInt32(2), lReader.GetInt32(3), lReader.GetInt32(4), lReader.GetInt32(8), description, lReader.GetInt32(5), rateName,
-                        lReader.GetInt32(6), Globals.CurrentLanguage, lFindings, lRecommendation, lComments, lReferences, lReader.GetInt32(7), int.Parse(leginf), legName));      // LastModified = 7
+                        lReader.GetInt32(6), Globals.CurrentLanguage, lFindings, lRecommendation, lComments, lReferences, lReader.GetInt32(7), (leginf != "") ? int.Parse(leginf) : 0, legName));      // LastModified = 7
                 }
             }
             lReader.Close();
