@@ -201,17 +201,43 @@ namespace SafetyAudit
 				// a new language, so a zero count falls through to an INSERT rather than failing.
 				if (updateTextCmd.ExecuteNonQuery() == 0)
 				{
+					string versionValue = version.ToString();
+					if (version == -1)
+					{
+						versionValue = "(SELECT Version FROM " + table + " WHERE AuditId = @auditId";
+						if (Globals.productCustomization != SafetyAuditTypes.ProductCustomizationType.Custom1)
+						{
+							versionValue += " AND SectionId = @sectionId AND SubsectionId = @subsectionId";
+						}
+						if (Globals.FieldsMultiple == false)
+						{
+							versionValue += " AND FieldId = @fieldId";
+						}
+						else if (Globals.productCustomization == SafetyAuditTypes.ProductCustomizationType.Custom1)
+						{
+							versionValue += " AND Id = @id";
+						}
+						versionValue += " LIMIT 1)";
+					}
 					SQLiteCommand insertTextCmd = sqlCommand("INSERT INTO " + table + "Lang (AuditId, SectionId, SubsectionId, FieldId, Version, LangCode, Findings, " +
 						" Recommendation, Comments, Referencess, LastModified" + c1NamedElements + ") " +
 						" VALUES (" + auditField.AuditId.ToString() + ", " + auditField.SectionId.ToString() + ", " +
 						auditField.SubsectionId.ToString() + ", " + (newFieldId > 0 ? newFieldId.ToString() : auditField.FieldId.ToString()) + ", " +
-						version.ToString() + ", @langCode, " + 
+						versionValue + ", @langCode, " + 
 						"@findings, " +
 						"@recommendation, " +
 						"@comments, " +
 						"@references, " +
 						now.ToString() + c1NamedResponsibles + ")", conn);
 					insertTextCmd.Parameters.AddWithValue("@langCode", auditField.LangCode);
+					if (version == -1)
+					{
+						insertTextCmd.Parameters.AddWithValue("@auditId", auditField.AuditId);
+						insertTextCmd.Parameters.AddWithValue("@sectionId", auditField.SectionId);
+						insertTextCmd.Parameters.AddWithValue("@subsectionId", auditField.SubsectionId);
+						insertTextCmd.Parameters.AddWithValue("@fieldId", newFieldId > 0 ? newFieldId : auditField.FieldId);
+						insertTextCmd.Parameters.AddWithValue("@id", auditField.Id);
+					}
 					// A space is appended to each text on insert only; the UPDATE above stores the
 					// texts unchanged.
 					insertTextCmd.Parameters.AddWithValue("@findings", auditField.Findings + " ");
@@ -243,11 +269,11 @@ namespace SafetyAudit
                 {
 					// update attacchments as well
 					SafetyAuditTypes.RecordUpdateStateType updateReturnData = SafetyAuditTypes.RecordUpdateStateType.Successful;
-					// newFieldId is passed both inside the attachment object and as the move
+					// The attachment object carries the current FieldId and newFieldId is the move
 					// argument. doCommit is false so the attachment change stays inside this
 					// transaction.
 					updateReturnData = updateAuditFieldAttachments(new SafetyAuditTypes.AuditFieldAttachmentType(0, auditField.AuditId, auditField.SectionId, auditField.SubsectionId, 
-						newFieldId, "ENG", "", null, auditField.Id), false, newFieldId);
+						auditField.FieldId, "ENG", "", null, auditField.Id), false, newFieldId);
 					switch (updateReturnData)
 					{
 						// UpdatedByOtherUser is accepted here as well as Successful, so it does

@@ -105,6 +105,26 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
+        // J18: a stored row given another field takes its attachment along; after reopening the
+        // row shows the new field and the attachment is counted.
+        [Fact]
+        public void FieldRow_GivenAnotherField_KeepsItsAttachment()
+        {
+            MainForm form = Open(true);
+            AuditFieldType stored = DBHandler.readAuditFields(auditId, 1, 1, "ENG").Single();
+            DBHandler.updateAuditFieldAttachments(new AuditFieldAttachmentType(0, auditId, 1, 1, 1, "ENG", "door.txt", new byte[] { 1 }, stored.Id), true);
+            DataGridView grid = FieldsGrid(form);
+            Click(grid, 0, "FieldName");
+            Ui.Field<ComboBox>(form, "aFieldsComboBox").SelectedIndex = 1;
+            grid.CurrentCell = grid.Rows[1].Cells["Findings"];
+
+            Ui.Call(form, "CloseFile");
+            OpenFile(form);
+            DataGridViewRow row = FieldsGrid(form).Rows[0];
+            Assert.Equal(new object[] { 2, 1 }, new[] { "FieldId", "Attachments" }.Select(c => row.Cells[c].Value));
+            Ui.Close(form);
+        }
+
         // J18: a row rated Poor, then a row left without a rating; each is stored, and shown
         // after reopening, with its own rating.
         [Fact]
