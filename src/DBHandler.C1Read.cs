@@ -63,7 +63,7 @@ namespace SafetyAudit
                     // Double quotes are doubled because insertAuditTrail is given text that ends
                     // up inside a double-quoted SQL literal.
                     insertAuditTrail("Delete Attached File " + attachedFile.AttachedFileName.Replace("\"", "\"\"") +
-                                     " from Field " + fields[0].Description +
+                                     " from Field " + fields[0].Description.Replace("\"", "\"\"") +
                                      " for Audit number " + audit.AuditNum.ToString() + " (Node: " + node.Name.Replace("\"", "\"\"") + ")");
                 }
 
@@ -124,8 +124,8 @@ namespace SafetyAudit
             // other fields will be replicated, but will not be defaulted seperately for each language like Name is
             string sqlCmd = "SELECT C1Progress.TypeId, " +
                             "             MAX(CASE WHEN LangCode=@lang THEN C1Progress.Name ELSE SUBSTR('               ', 1, Languages.DisplayOrder) || C1Progress.Name END), " +
-                            "             MAX(CASE WHEN LangCode=@lang THEN C1Progress.DisplayOrder ELSE C1Progress.DisplayOrder + 1000000 END), " +
-                            "             MAX(CASE WHEN LangCode=@lang THEN C1Progress.LastModified ELSE C1Progress.LastModified + 1000000 END), " +
+                            "             MIN(CASE WHEN LangCode=@lang THEN C1Progress.DisplayOrder ELSE C1Progress.DisplayOrder + 1000000 END), " +
+                            "             MAX(CASE WHEN LangCode=@lang THEN C1Progress.LastModified ELSE -C1Progress.LastModified END), " +
                             "             C1Progress.ColorId, " +
                             "             C1Progress.Factor " +
                             "  FROM C1Progress INNER JOIN Languages ON C1Progress.LangCode = Languages.Code " +
@@ -148,14 +148,12 @@ namespace SafetyAudit
                 // DisplayOrder above 1000000 would be reduced in the same way.
                 if (displayOrder > 1000000)
                     displayOrder -= 1000000;
-                // if lastModified is > 1000000 put it back to its usual value
+                // if lastModified is negative it came from another language, put it back to its usual value
                 int lastModified = rData.GetInt32(3);
-                // Epoch values always exceed 1000000, so this subtraction also runs on rows in the
-                // requested language. A row whose LastModified was 1500000000 comes back as
-                // 1499000000, which will not match an optimistic-lock check against the stored
-                // value.
-                if (lastModified > 1000000)
-                    lastModified -= 1000000;
+                // Rows in the requested language keep their stored LastModified, so an
+                // optimistic-lock check against the stored value matches.
+                if (lastModified < 0)
+                    lastModified = -lastModified;
 
                 // Trim strips the language-priority padding added in the query, so callers see the
                 // plain name whether it was borrowed or not.
@@ -513,14 +511,14 @@ namespace SafetyAudit
 
             string sqlCmd = "SELECT C1Legislation.LegislationId, " +
                             "             MAX(CASE WHEN LangCode=@lang THEN C1Legislation.Name ELSE SUBSTR('               ', 1, Languages.DisplayOrder) || C1Legislation.Name END), " +
-                            "             Version, VersionDate " +
+                            "             Version, VersionDate, " +
                             "  MAX(CASE WHEN LangCode=@lang THEN C1Legislation.AttachedFileName ELSE SUBSTR('               ', 1, Languages.DisplayOrder) || C1Legislation.AttachedFileName END) " +
                             "  FROM C1Legislation INNER JOIN Languages ON C1Legislation.LangCode = Languages.Code " +
                             "  WHERE Languages.DisplayLang = @lang" +
-                "     AND C1Legislation.SectioId = @legislationId";
+                "     AND C1Legislation.LegislationId = @legislationId";
             if (extraWhere != "")
                 sqlCmd += " AND " + extraWhere;
-            sqlCmd += " GROUP BY C1Legislation.LegislationId" +
+            sqlCmd += " GROUP BY C1Legislation.LegislationId, C1Legislation.Version" +
                       "  ORDER BY 3";
 
             SQLiteCommand cmd = sqlCommand(sqlCmd, conn);
@@ -530,12 +528,12 @@ namespace SafetyAudit
             while (rData.Read())
             {
                 DateTime versionDate = Globals.MinDate;
-                if (rData[5] != DBNull.Value)
+                if (rData[3] != DBNull.Value)
                     versionDate = Convert.ToDateTime(rData[3]);
 
                 legislations.Add(new SafetyAuditTypes.C1LegislationType(0,
                                                                         rData.GetInt32(0), lang,
-                                                                        rData.GetInt32(0),
+                                                                        rData.GetInt32(2),
                                                                         versionDate,
                                                                         rData.GetString(1).Trim(), 
                                                                         0, 0, false, 
