@@ -167,12 +167,13 @@ namespace SafetyAudit
                 if (reader[14] != DBNull.Value) c1LegText = reader.GetString(14);
 
                 string c1LegTextTranslation = "";
-                // Column 11 is read with GetInt32 with no null check, so a null legislation id
-                // throws. Any non-zero id needs one extra query per row to fetch the legislation
-                // name in the row's own language.
-                if (reader.GetInt32(11) != 0)
+                // A null legislation id is read as 0. Any non-zero id needs one extra query per
+                // row to fetch the legislation name in the row's own language.
+                int c1LegislationId = 0;
+                if (reader[11] != DBNull.Value) c1LegislationId = reader.GetInt32(11);
+                if (c1LegislationId != 0)
                 {
-                    string[] c1Text = getTextByLang(reader.GetString(3), "C1Legislation", new string[] { "Name" }, "C1Legislation.LegislationId = " + reader.GetInt32(11).ToString());
+                    string[] c1Text = getTextByLang(reader.GetString(3), "C1Legislation", new string[] { "Name" }, "C1Legislation.LegislationId = " + c1LegislationId.ToString());
                     if (c1Text != null) c1LegTextTranslation = c1Text[0];
                 }
 
@@ -187,7 +188,7 @@ namespace SafetyAudit
                                                   law,
                                                   eulaw,
                                                   reader.GetInt32(8),
-                                                  reader.GetInt32(11),
+                                                  c1LegislationId,
                                                   c1SystemId,
                                                   enabled,
                                                   c1LegText,
