@@ -218,8 +218,8 @@ namespace SafetyAudit
                     // session it holds the guid returned by the database. Either way, a non-null
                     // Tag marks a cell with a stored record.
                     SectionsDataGrid.Rows[curRow].Cells[rule.LangCode].Tag = rule.LastModified.ToString();
+                    oldId = rule.SectionId;
                 }
-                oldId = rule.SectionId;
             }
 
             // Handlers stay off for the whole rebuild, because setting cell values raises
