@@ -630,10 +630,10 @@ namespace SafetyAudit
                             auditPanel[sectionInd][0][0].Height = auditSectionPanel[sectionInd].Height;
                         }
                         else {
-                            // Sets the last row's height to the section's height minus that row's
-                            // Top, plus 1.
+                            // Sets the last row's height so that its bottom lines up with the
+                            // bottom of the section panel.
                             auditPanel[sectionInd][auditPanel[sectionInd].Count() - 1][0].Height =
-                                auditSectionPanel[sectionInd].Height - auditPanel[sectionInd][auditPanel[sectionInd].Count() - 1][0].Top + 1;
+                                auditSectionPanel[sectionInd].Top + auditSectionPanel[sectionInd].Height - auditPanel[sectionInd][auditPanel[sectionInd].Count() - 1][0].Top;
                         }
                         for(int panelIndCnt = 1; panelIndCnt < this.auditPanel[sectionInd][auditPanel[sectionInd].Count() - 1].Count(); panelIndCnt++) {
                             this.auditPanel[sectionInd][auditPanel[sectionInd].Count() - 1][panelIndCnt].Height =
