@@ -36,19 +36,19 @@ namespace SafetyAudit
             int minPanelHeight = minRecHeight;
             // The subsection text box height is compared against the section box bottom (Top +
             // Height), but the subsection box's own Top is not added.
-            if (aSubsectionTextBox[sectRecIndex][subRecIndex].Height > minRecHeight)
+            if (subRecIndex > -1 && aSubsectionTextBox[sectRecIndex][subRecIndex].Height > minRecHeight)
             {
                 minRecHeight = aSubsectionTextBox[sectRecIndex][subRecIndex].Height;
             }
             // The grid gets 5 pixels of padding only when it is the tallest element. If the grid
             // is shorter, the padding is not added.
-            if (aFieldsDataGrid[sectRecIndex][subRecIndex].Height > minPanelHeight)
+            if (subRecIndex > -1 && aFieldsDataGrid[sectRecIndex][subRecIndex].Height > minPanelHeight)
             {
                 minPanelHeight = aFieldsDataGrid[sectRecIndex][subRecIndex].Height + 5;
             }
             // The add-subsection button sits in the first panel of whichever subsection row is
             // currently last, so only that row has to grow to fit it.
-            if (auditPanel[sectRecIndex][subRecIndex][0].Contains(AddSubsectionButton[sectRecIndex]))
+            if (subRecIndex > -1 && auditPanel[sectRecIndex][subRecIndex][0].Contains(AddSubsectionButton[sectRecIndex]))
             {
                 if (AddSubsectionButton[sectRecIndex].Top + AddSubsectionButton[sectRecIndex].Height > minRecHeight)
                 {
@@ -56,7 +56,7 @@ namespace SafetyAudit
                 }
             }
 
-            for (int j = 0; j < auditPanel[sectRecIndex][subRecIndex].Count; j++)
+            for (int j = 0; subRecIndex > -1 && j < auditPanel[sectRecIndex][subRecIndex].Count; j++)
             {
                 // Every column panel of the row gets the same minimum height, so the row cannot
                 // shrink below its tallest label content plus 5 pixels.
