@@ -1152,10 +1152,10 @@ namespace SafetyAudit
                     Cursor.Current = Cursors.Default;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 // On any error, the half-built document is closed without saving and Word is shut
-                // down, so no hidden Word process is left. Nothing is reported to the user.
+                // down, so no hidden Word process is left. The error is then shown to the user.
                 if (document != null)
                 {
                     try
@@ -1216,6 +1216,7 @@ namespace SafetyAudit
                     }
                 }
                 Cursor.Current = Cursors.Default;
+                MessageBox.Show(ex.Message, Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
     }
