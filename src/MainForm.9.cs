@@ -533,9 +533,9 @@ namespace SafetyAudit
                         if (AuditParticipantsDataGrid.Columns[AuditParticipantsDataGrid.CurrentCell.ColumnIndex].Name == "AuditFunction")
                         {
                             int rIdx = AuditParticipantsDataGrid.CurrentRow.Index;
-                            // When the current row has an Id cell, Tab from the function column
-                            // moves to the first name of the next row.
-                            if (AuditParticipantsDataGrid.CurrentRow.Cells["Id"] != null)
+                            // When the current row has an Id value and a next row exists, Tab
+                            // from the function column moves to the first name of the next row.
+                            if (AuditParticipantsDataGrid.CurrentRow.Cells["Id"].Value != null && rIdx + 1 < AuditParticipantsDataGrid.Rows.Count)
                             {
                                 ++rIdx;
                             }
