@@ -339,26 +339,23 @@ namespace SafetyAudit
                     // so each language's own record can be found again from the shared row.
                     LegislationDataGrid.Rows[newLegislationId].Cells[leg.LangCode + "Name"].Tag = leg.LastModified.ToString();
                     LegislationDataGrid.Rows[newLegislationId].Cells[leg.LangCode + "Document"].Tag = leg.Id;
+                    LegislationDataGrid.Rows[newLegislationId].Cells["SystemId"].Value = leg.SystemId;
+                    // The enabled flag is kept in the Tag of SystemId, so code reading row state must
+                    // look at the Tag, not the Value. The last record of a group decides it.
+                    LegislationDataGrid.Rows[newLegislationId].Cells["SystemId"].Tag = leg.LegEnabled;
+                    // Disabled wins over system-supplied: a disabled system row is greyed but not
+                    // locked. Only enabled rows with SystemId above zero become read-only.
+                    if (leg.LegEnabled == false)
+                    {
+                        LegislationDataGrid.Rows[newLegislationId].DefaultCellStyle.BackColor = Color.LightGray;
+                    }
+                    else if (leg.SystemId > 0)
+                    {
+                        LegislationDataGrid.Rows[newLegislationId].DefaultCellStyle.BackColor = Color.LightBlue;
+                        LegislationDataGrid.Rows[newLegislationId].ReadOnly = true;
+                    }
+                    oldLegislationId = leg.LegislationId;
                 }
-                // These lines run even when the record's language has no column. If the very first
-                // record has such a language, newLegislationId is still -1 and indexing Rows[-1]
-                // throws.
-                LegislationDataGrid.Rows[newLegislationId].Cells["SystemId"].Value = leg.SystemId;
-                // The enabled flag is kept in the Tag of SystemId, so code reading row state must
-                // look at the Tag, not the Value. The last record of a group decides it.
-                LegislationDataGrid.Rows[newLegislationId].Cells["SystemId"].Tag = leg.LegEnabled;
-                // Disabled wins over system-supplied: a disabled system row is greyed but not
-                // locked. Only enabled rows with SystemId above zero become read-only.
-                if (leg.LegEnabled == false)
-                {
-                    LegislationDataGrid.Rows[newLegislationId].DefaultCellStyle.BackColor = Color.LightGray;
-                }
-                else if (leg.SystemId > 0)
-                {
-                    LegislationDataGrid.Rows[newLegislationId].DefaultCellStyle.BackColor = Color.LightBlue;
-                    LegislationDataGrid.Rows[newLegislationId].ReadOnly = true;
-                }
-                oldLegislationId = leg.LegislationId;
             }
 
             registerChanges = true;
@@ -527,11 +524,8 @@ namespace SafetyAudit
                         FieldsDataGrid.Rows[newFieldId].DefaultCellStyle.BackColor = Color.LightBlue;
                         FieldsDataGrid.Rows[newFieldId].ReadOnly = true;
                     }
+                    oldFieldId = field.FieldId;
                 }
-                // This sits outside the column check, unlike the legislation loop. A record with
-                // no matching column still ends the current group, so a later record with the same
-                // FieldId opens a new row.
-                oldFieldId = field.FieldId;
             }
             registerChanges = true;
         }

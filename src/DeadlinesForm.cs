@@ -177,8 +177,7 @@ namespace SafetyAudit
 
             foreach (DeadlineType deadl in deadlines)
                 {
-                // Records in a language without a column are skipped. newId is still updated for
-                // them below.
+                // Records in a language without a column are skipped and leave newId as it is.
                 if (DeadlinesDataGrid.Columns[deadl.LangCode] != null)
                     {
                     // first let's see whether this id has already been added
@@ -198,8 +197,8 @@ namespace SafetyAudit
                         {
                         DeadlinesDataGrid.Rows[newRow].Cells["DisplayOrder"].Value = deadl.DisplayOrder;
                         }
+                    newId = deadl.DeadlineId;
                     }
-                newId = deadl.DeadlineId;
                 }
             registerChanges = true;
             }

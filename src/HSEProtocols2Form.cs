@@ -263,8 +263,8 @@ namespace SafetyAudit {
                     // The record's LastModified value is kept in the cell's Tag. It is sent back
                     // with updates and deletes of that language's record.
                     SectionsDataGrid.Rows[indx].Cells[hse.LangCode].Tag = hse.LastModified.ToString();
+                    wk = hse.SectionId;
                 }
-                wk = hse.SectionId;
             }
 
             // Switched on only after all rows exist, so RowEnter then loads subsections for the
@@ -545,8 +545,8 @@ namespace SafetyAudit {
                     }
                     SubsectionsDataGrid.Rows[indx].Cells[hsp.LangCode].Value = hsp.Name;
                     SubsectionsDataGrid.Rows[indx].Cells[hsp.LangCode].Tag = hsp.LastModified.ToString();
+                    wk = hsp.SubsectionId;
                 }
-                wk = hsp.SubsectionId;
             }
 
             registerChanges = true;
@@ -595,13 +595,13 @@ namespace SafetyAudit {
                     // Only the Description cell carries the tag, because legislation and citation
                     // are saved in the same record as that language's description.
                     FieldsDataGrid.Rows[indx].Cells[hsf.LangCode + "Description"].Tag = hsf.LastModified.ToString();
+                    wk = hsf.FieldId;
                 }
                 // The EU legislation is written after every record, so the last field's row also
                 // gets it.
                 if (indx > -1) {
                     FieldsDataGrid.Rows[indx].Cells["EULeg"].Value = euLeg;
                 }
-                wk = hsf.FieldId;
             }
 
             registerChanges = true;

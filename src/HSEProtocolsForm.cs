@@ -505,8 +505,8 @@ namespace SafetyAudit
                     }
                     SubsectionsDataGrid.Rows[curRow].Cells[subsection.LangCode].Value = subsection.Name;
                     SubsectionsDataGrid.Rows[curRow].Cells[subsection.LangCode].Tag = subsection.LastModified.ToString();
+                    oldId = subsection.SubsectionId;
                 }
-                oldId = subsection.SubsectionId;
             }
 
             registerChanges = true;

@@ -220,8 +220,8 @@ namespace SafetyAudit
                     {
                         RatingsDataGrid.Rows[rowIndex].Cells["DisplayOrder"].Value = ratingType.DisplayOrder;
                     }
+                    currentOri = ratingType.RatingId;
                 }
-                currentOri = ratingType.RatingId;
             }
             this.registerChanges = true;
         }
