@@ -102,9 +102,10 @@ namespace SafetyAudit
                     word.Quit(ref missing, ref missing, ref missing);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // As in AuditReport: the half-built document is closed unsaved and Word quits.
+                // As in AuditReport: the half-built document is closed unsaved, Word quits and the
+                // error is shown to the user.
                 try
                 {
                     object saveChanges = 0;
@@ -116,6 +117,7 @@ namespace SafetyAudit
                 {
                 }
                 Cursor.Current = Cursors.Default;
+                MessageBox.Show(ex.Message, Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
 
