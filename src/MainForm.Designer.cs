@@ -7,7 +7,7 @@ namespace SafetyAudit
         /// <summary>
         /// Required method for Designer support - do not modify
         /// the contents of this method with the code editor.
-        /// The control fields are declared in MainForm.cs and Dispose is in MainForm.11.cs.
+        /// The control fields are declared in MainForm.cs and Dispose is in MainForm.ControlEvents.cs.
         /// </summary>
         private void InitializeComponent()
         {
