@@ -643,7 +643,7 @@ namespace SafetyAudit
             * use current display lang for other lang rows. 
             * Order by first row, then display order of table lang */
 			/* Avoid show duplicate rows, when opening a file in a lang that has 
-			 * already a row with data (bug1299)
+			 * already a row with data
 			 * Those duplicated row creates a problem showing images */
             SQLiteCommand settingsCommand = sqlCommand(
                 "SELECT 1 as Sort, 0 as DisplayOrder, Settings.LangCode, Settings.LegislationLang, " +

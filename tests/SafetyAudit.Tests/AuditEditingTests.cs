@@ -1,4 +1,4 @@
-// Audits, their general data and their questionnaire (J13, J15, J17, J18), tried from the handlers
+// Audits, their general data and their questionnaire, tried from the handlers
 // of the main window on an audit file made with DBHandler.CreateDB.
 using System;
 using System.Collections.Generic;
@@ -74,7 +74,7 @@ namespace SafetyAudit.Tests
             return node;
         }
 
-        // J13: "Insert Audit" on a site, fill in the general data, Insert: the audit is stored and
+        // "Insert Audit" on a site, fill in the general data, Insert: the audit is stored and
         // its new node is selected and shown.
         [Fact]
         public void InsertAudit_StoresItAndSelectsItsNode()
@@ -98,7 +98,7 @@ namespace SafetyAudit.Tests
             Close(form);
         }
 
-        // J13: the Insert and Cancel buttons of a new audit lie whole below the participants grid,
+        // The Insert and Cancel buttons of a new audit lie whole below the participants grid,
         // in the window as it starts and after the toolbar's Font Size.
         [Fact]
         public void NewAudit_ButtonsBelowParticipantsGrid()
@@ -130,7 +130,7 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // J15: a change of the general data is saved when the user leaves the audit, and is there
+        // A change of the general data is saved when the user leaves the audit, and is there
         // when the file is opened again.
         [Fact]
         public void GeneralData_SavedOnLeavingTheAudit_SurvivesReopen()
@@ -149,7 +149,7 @@ namespace SafetyAudit.Tests
             Close(form);
         }
 
-        // J17: a section and a subsection are picked for the audit's blank rows, then deleted
+        // A section and a subsection are picked for the audit's blank rows, then deleted
         // through their boxes' Delete menu.
         [Fact]
         public void SectionAndSubsection_AddedByPicker_DeletedByMenu()
@@ -183,7 +183,7 @@ namespace SafetyAudit.Tests
             Close(form);
         }
 
-        // J18: "Delete" on a stored field row asks, removes the field from the audit and drops the row.
+        // "Delete" on a stored field row asks, removes the field from the audit and drops the row.
         [Fact]
         public void FieldRow_DeletedAfterConfirmation()
         {

@@ -1,4 +1,4 @@
-// Audit fields, participants, the comment dialog and attachments (J16, J18, J19, J20), tried
+// Audit fields, participants, the comment dialog and attachments, tried
 // through the handlers the main window joins to its grids, on an audit file made behind the
 // licence check with DBHandler.CreateDB.
 using System;
@@ -75,7 +75,7 @@ namespace SafetyAudit.Tests
             Ui.Call(grid, "OnCellClick", new DataGridViewCellEventArgs(grid.Columns[column].Index, row));
         }
 
-        // J18: on the blank row, a field and a rating are picked and findings and a recommendation
+        // On the blank row, a field and a rating are picked and findings and a recommendation
         // typed; leaving the row stores it, and it is shown again after the file is reopened.
         [Fact]
         public void FieldRow_PickedTypedAndLeft_IsStoredAndReread()
@@ -105,7 +105,7 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // J18: a stored row given another field takes its attachment along; after reopening the
+        // A stored row given another field takes its attachment along; after reopening the
         // row shows the new field and the attachment is counted.
         [Fact]
         public void FieldRow_GivenAnotherField_KeepsItsAttachment()
@@ -125,7 +125,7 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // J18: a row rated Poor, then a row left without a rating; each is stored, and shown
+        // A row rated Poor, then a row left without a rating; each is stored, and shown
         // after reopening, with its own rating.
         [Fact]
         public void FieldRows_RatedAndNotRated_KeepTheirOwnRatings()
@@ -190,7 +190,7 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // J16: a participant is typed into the blank row, given a From date through the date
+        // A participant is typed into the blank row, given a From date through the date
         // picker and a function through the functions box, and deleted with Del.
         [Fact]
         public void Participant_AddedEditedAndDeleted()
@@ -219,7 +219,7 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // J16: after a click in the participants' new row, the site and the audit again show the
+        // After a click in the participants' new row, the site and the audit again show the
         // audit's participant with the new row under it, in which another participant is added.
         [Fact]
         public void Participants_ShownAgainAfterTheNewRowWasCurrent()
@@ -246,7 +246,7 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // J19: a double click on a Comments cell (its first press opens the cell's editor, the
+        // A double click on a Comments cell (its first press opens the cell's editor, the
         // second lands on it) opens the comment dialog; its text goes into the cell and is stored
         // when the row is left.
         [Fact]
@@ -269,7 +269,7 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // J20: a double click on the Attachments cell opens the attachments; a file attached
+        // A double click on the Attachments cell opens the attachments; a file attached
         // there is stored and counted in the grid, and removed again.
         [Fact]
         public void Attachment_AttachedCountedAndRemoved()
@@ -289,7 +289,7 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // J20: Del on an attachment's row asks first: No keeps the row, Yes removes that
+        // Del on an attachment's row asks first: No keeps the row, Yes removes that
         // attachment alone, from the window and from the file.
         [Fact]
         public void Attachment_DeletedWithDel_OnlyThatOneAndOnlyWhenConfirmed()

@@ -48,7 +48,7 @@ namespace SafetyAudit.Tests
             return DialogResult.OK;
         }
 
-        // J27: a name typed into the new row inserts a progress type; the row's Delete removes it.
+        // A name typed into the new row inserts a progress type; the row's Delete removes it.
         [Fact]
         public void ProgressType_InsertedFromNewRowAndDeleted()
         {
@@ -69,7 +69,7 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // J21: a progress picked for a field of the questionnaire is saved, with a history row, when
+        // A progress picked for a field of the questionnaire is saved, with a history row, when
         // the user leaves the row; the row's "Progress Change History" then lists it.
         [Fact]
         public void ProgressHistory_ListedAfterProgressChange()
@@ -120,7 +120,7 @@ namespace SafetyAudit.Tests
             Ui.Run(() => form.Close(), f => DialogResult.Yes);
         }
 
-        // J28: the .xlsm import (through the Excel stand-in) adds each merged white heading of
+        // The .xlsm import (through the Excel stand-in) adds each merged white heading of
         // column B as a legislation, with its column A number as system id.
         [Fact]
         public void LegislationImport_FromXlsm()
@@ -161,7 +161,7 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // J28: the .zip import adds the legislation of Legislation.txt and its fields.
+        // The .zip import adds the legislation of Legislation.txt and its fields.
         [Fact]
         public void LegislationImport_FromZip()
         {
@@ -178,7 +178,7 @@ namespace SafetyAudit.Tests
             Assert.Equal("Guards on moving parts", DBHandler.readC1AllSSFields(directive.LegislationId, "").Single().Description);
         }
 
-        // J28: the export writes each field with its own section and subsection, the last one too,
+        // The export writes each field with its own section and subsection, the last one too,
         // so that a re-import keeps them.
         [Fact]
         public void LegislationExport_KeepsTheLastFieldsSection()

@@ -6,7 +6,7 @@ namespace SafetyAudit.Tests
 {
     public class FormsTests
     {
-        // J32/J04: the settings dialog takes the passwords only when each confirmation repeats it.
+        // The settings dialog takes the passwords only when each confirmation repeats it.
         [Fact]
         public void SettingsForm_refuses_a_password_whose_confirmation_differs()
         {
@@ -24,7 +24,7 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // J19: the grid takes CommentsText after the dialog whatever the result, so a cancelled
+        // The grid takes CommentsText after the dialog whatever the result, so a cancelled
         // edit must give back the original comment.
         [Fact]
         public void UserInputForm_cancel_gives_back_the_original_comment()

@@ -1,4 +1,4 @@
-// Master data (J23-J26): the protocol, rating, deadline and audit function forms on a file made as
+// Master data: the protocol, rating, deadline and audit function forms on a file made as
 // New File makes it, driven through their grids as a user types into them.
 using System;
 using System.Collections.Generic;
@@ -118,7 +118,7 @@ namespace SafetyAudit.Tests
             return DBHandler.readAllSSFields(-1, -1, "");
         }
 
-        // J23: a section, subsection and field are typed in, the section renamed, then the field
+        // A section, subsection and field are typed in, the section renamed, then the field
         // and the section (with its subsection) deleted.
         [Fact]
         public void Protocols_CreateChangeDelete()
@@ -151,7 +151,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J23: a section that an audit uses is refused with the code's message.
+        // A section that an audit uses is refused with the code's message.
         [Fact]
         public void Protocols_SectionInUseIsRefused()
         {
@@ -168,7 +168,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J23: the export of two sections (the second one in the last record) reads back: the
+        // The export of two sections (the second one in the last record) reads back: the
         // renamed section gets its name again and the deleted one comes back with its subsection
         // and field.
         [Fact]
@@ -201,7 +201,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J23, Custom1: sections and subsections are kept in HSEProtocolsForm; a subsection that
+        // Custom1: sections and subsections are kept in HSEProtocolsForm; a subsection that
         // still has fields is refused.
         [Fact]
         public void ProtocolsCustom1_CreateAndRefuseSubsectionWithFields()
@@ -223,7 +223,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J24: a rating typed in with its CAR flag ticked is stored with it and shown ticked again.
+        // A rating typed in with its CAR flag ticked is stored with it and shown ticked again.
         [Fact]
         public void Rating_WithCARFlag()
         {
@@ -245,7 +245,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J25: deadlines are typed in; a duplicate name and the deletion of a deadline that a
+        // Deadlines are typed in; a duplicate name and the deletion of a deadline that a
         // rating uses are refused with the code's messages.
         [Fact]
         public void Deadline_CreateDuplicateAndInUse()
@@ -317,7 +317,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J26: an audit function typed in as auditor; once a participant has it, it cannot be
+        // An audit function typed in as auditor; once a participant has it, it cannot be
         // deleted.
         [Fact]
         public void AuditFunction_CreateAndInUse()
@@ -341,7 +341,7 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
-        // J26: a function whose first record is in a language the form shows no column for (a
+        // A function whose first record is in a language the form shows no column for (a
         // former legislation language) still gets its own row.
         [Fact]
         public void AuditFunctions_FirstRecordInALanguageWithoutColumn_KeepsTheRows()

@@ -103,7 +103,7 @@ namespace SafetyAudit.Tests
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), audit.Parent.Text + " - " + audit.Text.Replace('/', '.').Replace(':', ' ') + suffix);
         }
 
-        // J34: the Print button writes the audit report of the selected audit.
+        // The Print button writes the audit report of the selected audit.
         [Fact]
         public void AuditReport_DocxHoldsTheAuditsData()
         {
@@ -124,7 +124,7 @@ namespace SafetyAudit.Tests
                 Assert.Contains(s, text);
         }
 
-        // J35: the CAR report (print menu) lists only the fields whose rating is marked CAR.
+        // The CAR report (print menu) lists only the fields whose rating is marked CAR.
         [Fact]
         public void CARReport_HoldsOnlyCARRatedFields()
         {
@@ -147,7 +147,7 @@ namespace SafetyAudit.Tests
             Assert.Equal("T", MainForm.configManager.AppSettings.Settings["OptionIncludeRecommendations"].Value);
         }
 
-        // J36 (Custom1): the audit's context menu writes the internal audit report, with completion
+        // Custom1: the audit's context menu writes the internal audit report, with completion
         // dates recomputed from the rating's deadline (30 days).
         [Fact]
         public void C1AuditReport_WritesTheWorkbook()
