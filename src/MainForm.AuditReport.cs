@@ -54,9 +54,9 @@ namespace SafetyAudit
             // '/' and ':' are replaced because they cannot appear in a Windows file name, e.g.
             // "01/02/2020" becomes "01.02.2020". The file name is "project - audit" under the
             // user's Documents folder.
-            var str1 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), selectedNode.Parent.Text.Replace('/', '.').Replace(':', ' ') + " - " + selectedNode.Text.Replace('/', '.').Replace(':', ' ') + (optionReportPDFOutput ? ".pdf" : ".docx"));
-            var str2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), selectedNode.Parent.Text.Replace('/', '.').Replace(':', ' ') + " - " + selectedNode.Text.Replace('/', '.').Replace(':', ' ') + ".docx");
-            var flag = false;
+            var reportPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), selectedNode.Parent.Text.Replace('/', '.').Replace(':', ' ') + " - " + selectedNode.Text.Replace('/', '.').Replace(':', ' ') + (optionReportPDFOutput ? ".pdf" : ".docx"));
+            var docxPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), selectedNode.Parent.Text.Replace('/', '.').Replace(':', ' ') + " - " + selectedNode.Text.Replace('/', '.').Replace(':', ' ') + ".docx");
+            var excelWasOpen = false;
             var word = new Microsoft.Office.Interop.Word.Application();
             Document document = null;
             // The audit data, participants, ratings, functions and fields are all read before Word
@@ -85,93 +85,93 @@ namespace SafetyAudit
                     {
                         // Table 6 is the findings header of the details section, and table 7 is
                         // the findings table that the optional columns are trimmed from.
-                        var index1 = 6;
-                        document.Tables[index1].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep6");
-                        document.Tables[index1].Cell(2, 1).Range.Text = Utils.AppLabel("", "Rep7");
-                        ++index1;
-                        var num1 = 0.0f;
-                        for (var index2 = 1; index2 < 8; ++index2)
-                            num1 += (float)document.Tables[index1].Columns[index2].Width;
-                        var num2 = 0;
-                        var num3 = 0;
-                        var num4 = 0;
-                        var num5 = 0;
+                        var tableIndex = 6;
+                        document.Tables[tableIndex].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep6");
+                        document.Tables[tableIndex].Cell(2, 1).Range.Text = Utils.AppLabel("", "Rep7");
+                        ++tableIndex;
+                        var totalColumnWidth = 0.0f;
+                        for (var columnIndex = 1; columnIndex < 8; ++columnIndex)
+                            totalColumnWidth += (float)document.Tables[tableIndex].Columns[columnIndex].Width;
+                        var ratingColumn = 0;
+                        var recommendationsColumn = 0;
+                        var commentsColumn = 0;
+                        var referencesColumn = 0;
                         // Column 1 is removed before the optional columns are placed. Every later
-                        // cell reference therefore subtracts num9 = 1 from the template column
+                        // cell reference therefore subtracts columnShift = 1 from the template column
                         // number.
-                        document.Tables[index1].Columns[1].Delete();
-                        var num7 = 3;
-                        // Each optional column sits at the current num7. A deleted column lets the
-                        // next one shift into the same index, so num7 only advances when a column
-                        // is kept. Its index is stored (num2..num5), and 0 means the column was
+                        document.Tables[tableIndex].Columns[1].Delete();
+                        var nextColumn = 3;
+                        // Each optional column sits at the current nextColumn. A deleted column lets the
+                        // next one shift into the same index, so nextColumn only advances when a column
+                        // is kept. Its index is stored (ratingColumn..referencesColumn), and 0 means the column was
                         // dropped.
                         if (optionReportRatings)
                         {
-                            num2 = num7;
-                            ++num7;
+                            ratingColumn = nextColumn;
+                            ++nextColumn;
                         }
                         else
-                            document.Tables[index1].Columns[num7].Delete();
+                            document.Tables[tableIndex].Columns[nextColumn].Delete();
                         if (optionReportRecommendations && Globals.Settings.Recommendations)
                         {
-                            num3 = num7;
-                            ++num7;
+                            recommendationsColumn = nextColumn;
+                            ++nextColumn;
                         }
                         else
-                            document.Tables[index1].Columns[num7].Delete();
+                            document.Tables[tableIndex].Columns[nextColumn].Delete();
                         if (optionReportComments)
                         {
-                            num4 = num7;
-                            ++num7;
+                            commentsColumn = nextColumn;
+                            ++nextColumn;
                         }
                         else
-                            document.Tables[index1].Columns[num7].Delete();
+                            document.Tables[tableIndex].Columns[nextColumn].Delete();
                         if (optionReportReferences)
                         {
-                            num5 = num7;
-                            ++num7;
+                            referencesColumn = nextColumn;
+                            ++nextColumn;
                         }
                         else
-                            document.Tables[index1].Columns[num7].Delete();
-                        // num7 ends one past the last kept column. Subtracting 2 leaves the
+                            document.Tables[tableIndex].Columns[nextColumn].Delete();
+                        // nextColumn ends one past the last kept column. Subtracting 2 leaves the
                         // columns from index 2 on, and the rating column is then taken out of that
                         // count when it is kept.
-                        var num8 = num7 - 2 - (num2 > 0 ? 1 : 0);
-                        // The seven template columns are summed before any deletion in num1. That
+                        var sharedColumnCount = nextColumn - 2 - (ratingColumn > 0 ? 1 : 0);
+                        // The seven template columns are summed before any deletion in totalColumnWidth. That
                         // total is shared evenly among the columns still present, except column 1
-                        // and the rating column, which keep their widths. Example: num1 = 700,
-                        // column 1 = 150, rating = 50, all four options on gives num7 = 7 and num8
+                        // and the rating column, which keep their widths. Example: totalColumnWidth = 700,
+                        // column 1 = 150, rating = 50, all four options on gives nextColumn = 7 and sharedColumnCount
                         // = 4, so each shared column gets (700 - 150 - 50) / 4 = 125.
-                        var width = (num1 - document.Tables[index1].Columns[1].Width - (num2 > 0 ? document.Tables[index1].Columns[num2].Width : 0.0f)) / num8;
-                        for (var index2 = 2; index2 < num7; ++index2)
+                        var width = (totalColumnWidth - document.Tables[tableIndex].Columns[1].Width - (ratingColumn > 0 ? document.Tables[tableIndex].Columns[ratingColumn].Width : 0.0f)) / sharedColumnCount;
+                        for (var columnIndex = 2; columnIndex < nextColumn; ++columnIndex)
                         {
-                            if (index2 != num2)
-                                document.Tables[index1].Columns[index2].Width = width;
+                            if (columnIndex != ratingColumn)
+                                document.Tables[tableIndex].Columns[columnIndex].Width = width;
                         }
-                        var num9 = 1;
-                        document.Tables[index1].Cell(1, 2 - num9).Range.Text = Utils.AppLabel("", "Rep9");
-                        document.Tables[index1].Cell(1, 3 - num9).Range.Text = Utils.AppLabel("", "Rep11");
+                        var columnShift = 1;
+                        document.Tables[tableIndex].Cell(1, 2 - columnShift).Range.Text = Utils.AppLabel("", "Rep9");
+                        document.Tables[tableIndex].Cell(1, 3 - columnShift).Range.Text = Utils.AppLabel("", "Rep11");
                         if (optionReportRatings)
-                            document.Tables[index1].Cell(1, num2).Range.Text = Utils.AppLabel("", "Rep10");
+                            document.Tables[tableIndex].Cell(1, ratingColumn).Range.Text = Utils.AppLabel("", "Rep10");
                         if (optionReportRecommendations && Globals.Settings.Recommendations)
-                            document.Tables[index1].Cell(1, num3).Range.Text = Utils.AppLabel("", "Rep12");
+                            document.Tables[tableIndex].Cell(1, recommendationsColumn).Range.Text = Utils.AppLabel("", "Rep12");
                         if (optionReportComments)
-                            document.Tables[index1].Cell(1, num4).Range.Text = Utils.AppLabel("", "Rep13");
+                            document.Tables[tableIndex].Cell(1, commentsColumn).Range.Text = Utils.AppLabel("", "Rep13");
                         if (optionReportReferences)
-                            document.Tables[index1].Cell(1, num5).Range.Text = Utils.AppLabel("", "Rep14");
+                            document.Tables[tableIndex].Cell(1, referencesColumn).Range.Text = Utils.AppLabel("", "Rep14");
                         // Section 6 is the page template for one subsection, and it is copied
                         // once. Every subsection after the first gets a page break plus a pasted
                         // copy at the end of the document. The copy adds two tables, so subsection
-                        // k uses tables index3 + 1 (heading) and index3 + 2 (findings).
+                        // k uses tables tableOffset + 1 (heading) and tableOffset + 2 (findings).
                         document.Sections[6].Range.Copy();
-                        var index3 = 5;
+                        var tableOffset = 5;
                         foreach (var auditSectionType in list2)
                         {
                             foreach (var auditSubsectionType in list3.Where(s => s.SectionId == auditSectionType.SectionId).OrderBy<AuditSubsectionType, int>(o => o.SubsectionId))
                             {
                                 // The first subsection fills the template tables already in place.
                                 // Only later ones need a new page and a pasted copy.
-                                if (index3 > 5)
+                                if (tableOffset > 5)
                                 {
                                     var range1 = document.Words.Last;
                                     object Unit1 = WdBreakType.wdPageBreak;
@@ -184,64 +184,64 @@ namespace SafetyAudit
                                     // Ids below 100 are padded to two digits, e.g. 7 gives "07:"
                                     // and 123 gives "123:". Section 0 leaves both heading cells
                                     // blank.
-                                    document.Tables[index3 + 1].Cell(1, 2).Range.Text = (auditSectionType.SectionId > 99 ? auditSectionType.SectionId.ToString() : auditSectionType.SectionId.ToString().PadLeft(2, '0')) + ":";
-                                    document.Tables[index3 + 1].Cell(1, 3).Range.Text = auditSectionType.SectionName;
+                                    document.Tables[tableOffset + 1].Cell(1, 2).Range.Text = (auditSectionType.SectionId > 99 ? auditSectionType.SectionId.ToString() : auditSectionType.SectionId.ToString().PadLeft(2, '0')) + ":";
+                                    document.Tables[tableOffset + 1].Cell(1, 3).Range.Text = auditSectionType.SectionName;
                                 }
                                 else
                                 {
-                                    document.Tables[index3 + 1].Cell(1, 2).Range.Text = "";
-                                    document.Tables[index3 + 1].Cell(1, 3).Range.Text = "";
+                                    document.Tables[tableOffset + 1].Cell(1, 2).Range.Text = "";
+                                    document.Tables[tableOffset + 1].Cell(1, 3).Range.Text = "";
                                 }
                                 if (auditSubsectionType.SubsectionId > 0)
                                 {
                                     // The subsection label combines the padded section id and the
                                     // padded subsection id, e.g. section 3, subsection 4 gives
                                     // "03.04:".
-                                    document.Tables[index3 + 1].Cell(2, 2).Range.Text = (auditSubsectionType.SectionId > 99 ? auditSubsectionType.SectionId.ToString() : auditSubsectionType.SectionId.ToString().PadLeft(2, '0')) + "." + (auditSubsectionType.SubsectionId > 99 ? auditSubsectionType.SubsectionId.ToString() : auditSubsectionType.SubsectionId.ToString().PadLeft(2, '0')) + ":";
-                                    document.Tables[index3 + 1].Cell(2, 3).Range.Text = auditSubsectionType.SubsectionName;
+                                    document.Tables[tableOffset + 1].Cell(2, 2).Range.Text = (auditSubsectionType.SectionId > 99 ? auditSubsectionType.SectionId.ToString() : auditSubsectionType.SectionId.ToString().PadLeft(2, '0')) + "." + (auditSubsectionType.SubsectionId > 99 ? auditSubsectionType.SubsectionId.ToString() : auditSubsectionType.SubsectionId.ToString().PadLeft(2, '0')) + ":";
+                                    document.Tables[tableOffset + 1].Cell(2, 3).Range.Text = auditSubsectionType.SubsectionName;
                                 }
                                 else
                                 {
-                                    document.Tables[index3 + 1].Cell(2, 2).Range.Text = "";
-                                    document.Tables[index3 + 1].Cell(2, 3).Range.Text = "";
+                                    document.Tables[tableOffset + 1].Cell(2, 2).Range.Text = "";
+                                    document.Tables[tableOffset + 1].Cell(2, 3).Range.Text = "";
                                 }
-                                var num10 = 2;
+                                var findingsRow = 2;
                                 foreach (var auditFieldType in DBHandler.readAuditFields(auditById.Id, auditSubsectionType.SectionId, auditSubsectionType.SubsectionId, Globals.CurrentLanguage, "").OrderBy<AuditFieldType, int>(o => o.FieldId))
                                 {
                                     // Row 2 is the template's first data row and is filled as it
                                     // is. Rows are added only from the second field on, so a
                                     // subsection with no fields keeps one empty row.
-                                    if (num10 > 2)
-                                        document.Tables[index3 + 2].Rows.Add();
-                                    document.Tables[index3 + 2].Cell(num10, 2 - num9).Range.Text = auditFieldType.FieldName;
+                                    if (findingsRow > 2)
+                                        document.Tables[tableOffset + 2].Rows.Add();
+                                    document.Tables[tableOffset + 2].Cell(findingsRow, 2 - columnShift).Range.Text = auditFieldType.FieldName;
                                     // Fields flagged C1Compliance get a check mark ahead of their
                                     // findings text.
-                                    document.Tables[index3 + 2].Cell(num10, 3 - num9).Range.Text = (auditFieldType.C1Compliance ? "✓ " : "") + auditFieldType.Findings;
+                                    document.Tables[tableOffset + 2].Cell(findingsRow, 3 - columnShift).Range.Text = (auditFieldType.C1Compliance ? "✓ " : "") + auditFieldType.Findings;
                                     if (optionReportRatings)
-                                        document.Tables[index3 + 2].Cell(num10, num2).Range.Text = auditFieldType.RatingName;
+                                        document.Tables[tableOffset + 2].Cell(findingsRow, ratingColumn).Range.Text = auditFieldType.RatingName;
                                     if (optionReportRecommendations && Globals.Settings.Recommendations)
-                                        document.Tables[index3 + 2].Cell(num10, num3).Range.Text = auditFieldType.Recommendation;
+                                        document.Tables[tableOffset + 2].Cell(findingsRow, recommendationsColumn).Range.Text = auditFieldType.Recommendation;
                                     if (optionReportComments)
-                                        document.Tables[index3 + 2].Cell(num10, num4).Range.Text = auditFieldType.Comments;
+                                        document.Tables[tableOffset + 2].Cell(findingsRow, commentsColumn).Range.Text = auditFieldType.Comments;
                                     if (optionReportReferences)
                                     {
                                         var ssFields = DBHandler.readSSFields(auditFieldType.SectionId, auditFieldType.SubsectionId, Globals.CurrentLanguage, "FieldId=" + auditFieldType.FieldId.ToString(), false);
                                         if (ssFields.Count > 0)
                                         {
-                                            var range = document.Tables[index3 + 2].Cell(num10, num5).Range;
+                                            var range = document.Tables[tableOffset + 2].Cell(findingsRow, referencesColumn).Range;
                                             // The reference text is the legislation name, followed
                                             // by the citation when there is one. The citation gets
                                             // the "C1-33" label in front unless it already starts
                                             // with that label.
-                                            var str4 = DBHandler.readC1Legislation(Globals.CurrentLanguage, "LegislationId = " + ssFields[0].C1LegislationId.ToString())[0].Name + (ssFields[0].Citation == "" ? "" : " " + (!ssFields[0].Citation.StartsWith(Utils.AppLabel("", "C1-33")) ? Utils.AppLabel("", "C1-33") + " " : "") + ssFields[0].Citation);
+                                            var legislationReference = DBHandler.readC1Legislation(Globals.CurrentLanguage, "LegislationId = " + ssFields[0].C1LegislationId.ToString())[0].Name + (ssFields[0].Citation == "" ? "" : " " + (!ssFields[0].Citation.StartsWith(Utils.AppLabel("", "C1-33")) ? Utils.AppLabel("", "C1-33") + " " : "") + ssFields[0].Citation);
                                             // The field's own references are appended after a
                                             // comma, but only when both parts are non-empty.
-                                            range.Text = str4 + (auditFieldType.References == "" ? "" : (str4 == "" ? "" : ", ") + auditFieldType.References);
+                                            range.Text = legislationReference + (auditFieldType.References == "" ? "" : (legislationReference == "" ? "" : ", ") + auditFieldType.References);
                                         }
                                     }
-                                    ++num10;
+                                    ++findingsRow;
                                 }
-                                index3 += 2;
+                                tableOffset += 2;
                             }
                         }
                         // The clipboard held the section copy through the whole loop, so it is
@@ -250,7 +250,7 @@ namespace SafetyAudit
                     }
                 }
                 if (optionReportGraph1 || optionReportGraph2 || optionReportGraph3)
-                    flag = ExcelIsOpen(false);
+                    excelWasOpen = ExcelIsOpen(false);
                 // The chart sections are handled from the back: 5, then 4, then 3, then 2 and 1.
                 // Deleting a later section leaves the section numbers of earlier ones unchanged.
                 // The cover page, whose picture may be replaced, comes last, so InlineShapes 2 to
@@ -281,70 +281,70 @@ namespace SafetyAudit
                     chart1.ChartData.Workbook.Application.WindowState = -4140;
                     // Rating descriptions go down column A from row 2, in DisplayOrder. Each audit
                     // of the same node then fills one column from B on.
-                    var num11 = 2;
+                    var ratingLabelRow = 2;
                     foreach (var rating in list1)
                     {
                         RatingType Rating1 = rating;
-                        chart1.ChartData.Workbook.WorkSheets[1].Cells[num11, 1] = Rating1.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + Rating1.Name + ")" : "");
-                        ++num11;
+                        chart1.ChartData.Workbook.WorkSheets[1].Cells[ratingLabelRow, 1] = Rating1.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + Rating1.Name + ")" : "");
+                        ++ratingLabelRow;
                     }
                     var audits = DBHandler.readAudits(Globals.CurrentLanguage, "NodeId = " + auditById.NodeId.ToString());
-                    var num12 = 2;
+                    var auditColumn = 2;
                     // Audits are ordered by AuditNum, so columns run from the oldest number to the
                     // newest.
                     foreach (var auditType in audits.OrderBy<AuditType, int>(n => n.AuditNum))
                     {
-                        var num13 = 2;
+                        var ratingRow = 2;
                         var fieldsOfAudit = DBHandler.readAuditFields(auditType.Id, Globals.CurrentLanguage, "");
-                        // An audit with no fields still takes its column through ++num12, but that
+                        // An audit with no fields still takes its column through ++auditColumn, but that
                         // column is left empty.
                         if (fieldsOfAudit != null && fieldsOfAudit.Count > 0)
                         {
-                            var num14 = 0;
+                            var eligibleFieldCount = 0;
                             foreach (var auditFieldType in fieldsOfAudit)
                             {
                                 // Under Custom1, fields flagged C1Compliance are left out of both
                                 // the total and the per-rating counts.
                                 if (Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance)
-                                    ++num14;
+                                    ++eligibleFieldCount;
                             }
                             foreach (var rating in list1)
                             {
                                 RatingType ratingType = rating;
-                                var num15 = 0;
+                                var ratingFieldCount = 0;
                                 foreach (var auditFieldType in fieldsOfAudit)
                                 {
                                     if (Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance)
                                     {
                                         if (auditFieldType.RatingId == ratingType.RatingId)
-                                            ++num15;
+                                            ++ratingFieldCount;
                                     }
                                 }
                                 // Each cell holds the share of an audit's counted fields that
                                 // carry this rating. Example: 3 of 12 gives 0.25. An audit with no
                                 // counted fields gets 0, which avoids dividing by zero.
-                                chart1.ChartData.Workbook.WorkSheets[1].Cells[num13, num12] = num14 > 0 ? num15 / (decimal)num14 : new decimal(0);
-                                ++num13;
+                                chart1.ChartData.Workbook.WorkSheets[1].Cells[ratingRow, auditColumn] = eligibleFieldCount > 0 ? ratingFieldCount / (decimal)eligibleFieldCount : new decimal(0);
+                                ++ratingRow;
                             }
                         }
-                        ++num12;
+                        ++auditColumn;
                     }
-                    var num16 = list1.Count + 1;
+                    var lastRow = list1.Count + 1;
                     // The last column letter is 'A' plus the number of audits, and the last row is
                     // the rating count plus the header row. Example: 3 audits and 4 ratings give
                     // "$A1:$D5".
-                    chart1.SetSourceData(chart1.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + audits.Count) + num16.ToString(), XlRowCol.xlColumns);
+                    chart1.SetSourceData(chart1.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + audits.Count) + lastRow.ToString(), XlRowCol.xlColumns);
                     chart1.ChartData.Workbook.Close();
-                    var num17 = 0;
+                    var closeWaitTries = 0;
                     // After Close, the chart's workbook is read every 500 ms until the read
                     // throws. Ten tries give at most 5 seconds before going on.
-                    while (num17 < 10)
+                    while (closeWaitTries < 10)
                     {
                         try
                         {
                             var workbook2 = chart1.ChartData.Workbook;
                             Thread.Sleep(500);
-                            ++num17;
+                            ++closeWaitTries;
                         }
                         catch
                         {
@@ -384,84 +384,84 @@ namespace SafetyAudit
                     chart2.ChartData.Workbook.Application.WindowState = -4140;
                     // For this chart, the ratings run across row 1 from column B, and the
                     // subsections run down column A.
-                    var num17 = 2;
+                    var sheetColumn = 2;
                     foreach (var rating in list1)
                     {
                         RatingType Rating2 = rating;
-                        chart2.ChartData.Workbook.WorkSheets[1].Cells[1, num17] = Rating2.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + Rating2.Name + ")" : "");
-                        ++num17;
+                        chart2.ChartData.Workbook.WorkSheets[1].Cells[1, sheetColumn] = Rating2.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + Rating2.Name + ")" : "");
+                        ++sheetColumn;
                     }
                     // With no audit fields, the chart keeps its template data and only the header
                     // row is relabelled.
                     if (auditFields != null && auditFields.Count > 0)
                     {
-                        var num13 = 2;
+                        var sheetRow = 2;
                         foreach (var auditSectionType in list2)
                         {
                             foreach (var auditSubsectionType in list3.Where(s => s.SectionId == auditSectionType.SectionId).OrderBy<AuditSubsectionType, int>(o => o.SubsectionId))
                             {
-                                num17 = 2;
+                                sheetColumn = 2;
                                 // A subsection with an empty name is shown as "-" so the category
                                 // label is never blank.
-                                chart2.ChartData.Workbook.WorkSheets[1].Cells[num13, 1] = auditSubsectionType.SubsectionName != "" ? auditSubsectionType.SubsectionName : "-";
+                                chart2.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, 1] = auditSubsectionType.SubsectionName != "" ? auditSubsectionType.SubsectionName : "-";
                                 foreach (var rating in list1)
                                 {
                                     RatingType ratingType = rating;
-                                    var num15 = 0;
+                                    var eligibleFieldCount = 0;
                                     foreach (var auditFieldType in auditFields)
                                     {
-                                        // num15 counts the subsection's eligible fields and does
+                                        // eligibleFieldCount counts the subsection's eligible fields and does
                                         // not depend on the rating. A subsection without eligible
                                         // fields gets 0 in every rating column.
                                         if ((Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance) && auditFieldType.SectionId == auditSectionType.SectionId && auditFieldType.SubsectionId == auditSubsectionType.SubsectionId)
-                                            ++num15;
+                                            ++eligibleFieldCount;
                                     }
-                                    if (num15 > 0)
+                                    if (eligibleFieldCount > 0)
                                     {
-                                        var num16 = 0;
+                                        var ratingFieldCount = 0;
                                         foreach (var auditFieldType in auditFields)
                                         {
                                             if ((Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance) && auditFieldType.SectionId == auditSectionType.SectionId && (auditFieldType.SubsectionId == auditSubsectionType.SubsectionId && auditFieldType.RatingId == ratingType.RatingId))
-                                                ++num16;
+                                                ++ratingFieldCount;
                                         }
                                         // This is the share of the subsection's fields with this
                                         // rating, e.g. 2 of 8 gives 0.25.
-                                        chart2.ChartData.Workbook.WorkSheets[1].Cells[num13, num17] = num16 / (decimal)num15;
+                                        chart2.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, sheetColumn] = ratingFieldCount / (decimal)eligibleFieldCount;
                                     }
                                     else
-                                        chart2.ChartData.Workbook.WorkSheets[1].Cells[num13, num17] = 0;
-                                    ++num17;
+                                        chart2.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, sheetColumn] = 0;
+                                    ++sheetColumn;
                                 }
-                                ++num13;
+                                ++sheetRow;
                             }
                         }
-                        var num19 = num13 - 1;
-                        // num17 ends at the number of ratings + 2, so the last column is 'A' plus
-                        // the number of ratings. num13 - 1 is the last filled row.
-                        chart2.SetSourceData(chart2.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + (num17 - 2)) + num19.ToString(), XlRowCol.xlColumns);
+                        var lastRow = sheetRow - 1;
+                        // sheetColumn ends at the number of ratings + 2, so the last column is 'A' plus
+                        // the number of ratings. sheetRow - 1 is the last filled row.
+                        chart2.SetSourceData(chart2.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + (sheetColumn - 2)) + lastRow.ToString(), XlRowCol.xlColumns);
                         if (Globals.Version099OrLater)
                         {
-                            num17 = 0;
+                            sheetColumn = 0;
                             // Series follow the rating columns in order, so series i takes the
                             // colour of list1[i].
                             foreach (var series in chart2.SeriesCollection(Type.Missing))
                             {
-                                series.Border.Color = list1[num17].ColorId;
-                                series.Interior.Color = list1[num17].ColorId;
-                                ++num17;
+                                series.Border.Color = list1[sheetColumn].ColorId;
+                                series.Interior.Color = list1[sheetColumn].ColorId;
+                                ++sheetColumn;
                             }
                         }
                     }
                     var workbook = chart2.ChartData.Workbook;
                     workbook.Close();
-                    var num18 = 0;
-                    while (num18 < 10)
+                    var closeWaitTries = 0;
+                    while (closeWaitTries < 10)
                     {
                         try
                         {
                             var workbook1 = chart2.ChartData.Workbook;
                             Thread.Sleep(500);
-                            ++num18;
+                            ++closeWaitTries;
                         }
                         catch
                         {
@@ -498,29 +498,29 @@ namespace SafetyAudit
                     var chart = document.InlineShapes[2].Chart;
                     chart.ChartData.Activate();
                     chart.ChartData.Workbook.Application.WindowState = -4140;
-                    var num17 = 2;
+                    var sheetRow = 2;
                     if (auditFields != null && auditFields.Count > 0)
                     {
                         foreach (var rating in list1)
                         {
                             RatingType ratingType = rating;
-                            var num14 = 0;
+                            var ratingFieldCount = 0;
                             foreach (var auditFieldType in auditFields)
                             {
                                 if (Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance)
                                 {
                                     if (auditFieldType.RatingId == ratingType.RatingId)
-                                        ++num14;
+                                        ++ratingFieldCount;
                                 }
                             }
-                            chart.ChartData.Workbook.WorkSheets[1].Cells[num17, 1] = ratingType.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + ratingType.Name + ")" : "");
+                            chart.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, 1] = ratingType.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + ratingType.Name + ")" : "");
                             // The absolute count per rating is written here, not a share, unlike
                             // the other two charts.
-                            chart.ChartData.Workbook.WorkSheets[1].Cells[num17, 2] = num14;
-                            ++num17;
+                            chart.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, 2] = ratingFieldCount;
+                            ++sheetRow;
                         }
-                        var num15 = num17 - 1;
-                        chart.SetSourceData(chart.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$B" + num15.ToString(), XlRowCol.xlColumns);
+                        var lastRow = sheetRow - 1;
+                        chart.SetSourceData(chart.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$B" + lastRow.ToString(), XlRowCol.xlColumns);
                     }
                     // The summary chart has a single series with one point per rating, so the
                     // colours are set on each point in list1 order.
@@ -528,12 +528,12 @@ namespace SafetyAudit
                     {
                         foreach (var series1 in chart.SeriesCollection(Type.Missing))
                         {
-                            var num16 = 0;
+                            var pointIndex = 0;
                             foreach (var point in series1.Points())
                             {
-                                point.Border.Color = list1[num16].ColorId;
-                                point.Interior.Color = list1[num16].ColorId;
-                                ++num16;
+                                point.Border.Color = list1[pointIndex].ColorId;
+                                point.Interior.Color = list1[pointIndex].ColorId;
+                                ++pointIndex;
                             }
                         }
                     }
@@ -548,11 +548,11 @@ namespace SafetyAudit
                     range1.Delete(ref missing1, ref missing2);
                 }
                 // Excel is checked again after the charts only if the first check returned false.
-                if (!flag && (optionReportGraph1 || optionReportGraph2 || optionReportGraph3))
-                    flag = ExcelIsOpen(true);
+                if (!excelWasOpen && (optionReportGraph1 || optionReportGraph2 || optionReportGraph3))
+                    excelWasOpen = ExcelIsOpen(true);
                 if (optionReportGeneralData)
                 {
-                    var index1 = 2;
+                    var tableIndex = 2;
                     var range1 = document.Sections[2].Range;
                     // The project is the grandparent of the selected audit node, and the site
                     // (node2) is its parent.
@@ -591,15 +591,15 @@ namespace SafetyAudit
                     object missing17 = Type.Missing;
                     object missing18 = Type.Missing;
                     find3.Execute(ref Range5, ref Range6, ref Range7, ref Range8, ref Range9, ref Range10, ref Range11, ref Range12, ref missing15, ref missing14, ref Range13, ref missing16, ref missing16, ref missing17, ref missing18);
-                    document.Tables[index1].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep20");
-                    document.Tables[index1].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep21");
-                    document.Tables[index1].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep22");
-                    document.Tables[index1].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep23");
-                    document.Tables[index1].Cell(2, 1).Range.Text = node1.Country;
-                    document.Tables[index1].Cell(2, 2).Range.Text = node1.Address;
-                    document.Tables[index1].Cell(2, 3).Range.Text = node1.Contractor;
-                    document.Tables[index1].Cell(2, 4).Range.Text = node1.Subcontractors;
-                    ++index1;
+                    document.Tables[tableIndex].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep20");
+                    document.Tables[tableIndex].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep21");
+                    document.Tables[tableIndex].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep22");
+                    document.Tables[tableIndex].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep23");
+                    document.Tables[tableIndex].Cell(2, 1).Range.Text = node1.Country;
+                    document.Tables[tableIndex].Cell(2, 2).Range.Text = node1.Address;
+                    document.Tables[tableIndex].Cell(2, 3).Range.Text = node1.Contractor;
+                    document.Tables[tableIndex].Cell(2, 4).Range.Text = node1.Subcontractors;
+                    ++tableIndex;
                     var node2 = DBHandler.getCompanyNodeByNodeId(Utils.GetTreeNodeId(selectedNode.Parent), Globals.CurrentLanguage);
                     var find4 = range1.Find;
                     object Range14 = "#SITELABEL";
@@ -618,11 +618,11 @@ namespace SafetyAudit
                     object missing22 = Type.Missing;
                     object missing23 = Type.Missing;
                     find4.Execute(ref Range14, ref Range15, ref Range16, ref Range17, ref Range18, ref Range19, ref Range20, ref Range21, ref missing20, ref missing19, ref Range22, ref missing21, ref missing21, ref missing22, ref missing23);
-                    document.Tables[index1].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep20");
-                    document.Tables[index1].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep21");
-                    document.Tables[index1].Cell(2, 1).Range.Text = node2.Country;
-                    document.Tables[index1].Cell(2, 2).Range.Text = node2.Address;
-                    ++index1;
+                    document.Tables[tableIndex].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep20");
+                    document.Tables[tableIndex].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep21");
+                    document.Tables[tableIndex].Cell(2, 1).Range.Text = node2.Country;
+                    document.Tables[tableIndex].Cell(2, 2).Range.Text = node2.Address;
+                    ++tableIndex;
                     var find5 = range1.Find;
                     object Range23 = "#AUDITLABEL";
                     object label5 = Utils.AppLabel("", "Rep18");
@@ -640,48 +640,48 @@ namespace SafetyAudit
                     object missing33 = Type.Missing;
                     object missing34 = Type.Missing;
                     find5.Execute(ref Range23, ref missing24, ref missing25, ref missing26, ref missing27, ref missing28, ref missing29, ref missing30, ref missing31, ref Find5, ref Range24, ref missing32, ref missing32, ref missing33, ref missing34);
-                    document.Tables[index1].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep24");
-                    document.Tables[index1].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep25");
-                    document.Tables[index1].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep26");
-                    document.Tables[index1].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep27");
+                    document.Tables[tableIndex].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep24");
+                    document.Tables[tableIndex].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep25");
+                    document.Tables[tableIndex].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep26");
+                    document.Tables[tableIndex].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep27");
                     // A LegislationUsed value of -1 means none is set, so the cell stays empty.
                     if (auditById.LegislationUsed != (LegislationUsedType)(-1))
-                        document.Tables[index1].Cell(2, 1).Range.Text = auditById.LegislationUsed.ToString();
+                        document.Tables[tableIndex].Cell(2, 1).Range.Text = auditById.LegislationUsed.ToString();
                     if (Globals.productCustomization == ProductCustomizationType.Custom1)
                     {
                         // Under Custom1, Auditee may have the form "text[[id,id,...]]". The text
                         // before "[[" is kept, with "." standing for none, and each id is replaced
                         // by its audit function name.
-                        var num15 = auditById.Auditee.IndexOf("[[");
-                        if (num15 > -1)
+                        var idListStart = auditById.Auditee.IndexOf("[[");
+                        if (idListStart > -1)
                         {
                             var auditFunctions1 = DBHandler.readAuditFunctions(Globals.CurrentLanguage, "");
-                            var str3 = auditById.Auditee.Substring(0, num15);
-                            if (str3 == ".")
-                                str3 = "";
-                            var strArray = auditById.Auditee.Substring(num15 + 2).Replace("]]", "").Split(',');
-                            var num16 = 0;
-                            foreach (var str4 in strArray)
+                            var auditeeText = auditById.Auditee.Substring(0, idListStart);
+                            if (auditeeText == ".")
+                                auditeeText = "";
+                            var strArray = auditById.Auditee.Substring(idListStart + 2).Replace("]]", "").Split(',');
+                            var idIndex = 0;
+                            foreach (var functionIdText in strArray)
                             {
-                                for (var index2 = 0; index2 < auditFunctions1.Count; ++index2)
+                                for (var functionIndex = 0; functionIndex < auditFunctions1.Count; ++functionIndex)
                                 {
                                     // Every id must parse as an int, or int.Parse throws and the
                                     // report is abandoned through the catch below.
-                                    if (auditFunctions1[index2].FunctionId == int.Parse(str4))
-                                        str3 = str3 + (num16 > 0 ? ", " : str3 != "" ? " " : "") + auditFunctions1[index2].Name;
+                                    if (auditFunctions1[functionIndex].FunctionId == int.Parse(functionIdText))
+                                        auditeeText = auditeeText + (idIndex > 0 ? ", " : auditeeText != "" ? " " : "") + auditFunctions1[functionIndex].Name;
                                 }
-                                ++num16;
+                                ++idIndex;
                             }
-                            document.Tables[index1].Cell(2, 2).Range.Text = str3;
+                            document.Tables[tableIndex].Cell(2, 2).Range.Text = auditeeText;
                         }
                         else
-                            document.Tables[index1].Cell(2, 2).Range.Text = auditById.Auditee;
+                            document.Tables[tableIndex].Cell(2, 2).Range.Text = auditById.Auditee;
                     }
                     else
-                        document.Tables[index1].Cell(2, 2).Range.Text = auditById.Auditee;
-                    document.Tables[index1].Cell(2, 3).Range.Text = auditById.WeatherConditions;
-                    document.Tables[index1].Cell(2, 4).Range.Text = auditById.Other;
-                    ++index1;
+                        document.Tables[tableIndex].Cell(2, 2).Range.Text = auditById.Auditee;
+                    document.Tables[tableIndex].Cell(2, 3).Range.Text = auditById.WeatherConditions;
+                    document.Tables[tableIndex].Cell(2, 4).Range.Text = auditById.Other;
+                    ++tableIndex;
                     var find6 = range1.Find;
                     object Range25 = "#PARTICIPANTSLABEL";
                     object label6 = Utils.AppLabel("", "Rep19");
@@ -699,35 +699,35 @@ namespace SafetyAudit
                     object missing44 = Type.Missing;
                     object missing45 = Type.Missing;
                     find6.Execute(ref Range25, ref missing35, ref missing36, ref missing37, ref missing38, ref missing39, ref missing40, ref missing41, ref missing42, ref Find6, ref Range26, ref missing43, ref missing43, ref missing44, ref missing45);
-                    document.Tables[index1].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep28");
-                    document.Tables[index1].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep29");
-                    document.Tables[index1].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep30");
-                    document.Tables[index1].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep31");
-                    document.Tables[index1].Cell(1, 5).Range.Text = Utils.AppLabel("", "Rep32");
-                    document.Tables[index1].Cell(1, 6).Range.Text = Utils.AppLabel("", "Rep33");
-                    document.Tables[index1].Cell(1, 7).Range.Text = Utils.AppLabel("", "Rep34");
-                    var num18 = 2;
+                    document.Tables[tableIndex].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep28");
+                    document.Tables[tableIndex].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep29");
+                    document.Tables[tableIndex].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep30");
+                    document.Tables[tableIndex].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep31");
+                    document.Tables[tableIndex].Cell(1, 5).Range.Text = Utils.AppLabel("", "Rep32");
+                    document.Tables[tableIndex].Cell(1, 6).Range.Text = Utils.AppLabel("", "Rep33");
+                    document.Tables[tableIndex].Cell(1, 7).Range.Text = Utils.AppLabel("", "Rep34");
+                    var participantRow = 2;
                     foreach (var auditParticipant in auditParticipants)
                     {
                         AuditParticipantType part = auditParticipant;
                         // As with the findings, the first participant fills template row 2, and
                         // rows are added only from the second participant on.
-                        if (num18 > 2)
-                            document.Tables[index1].Rows.Add();
-                        document.Tables[index1].Cell(num18, 1).Range.Text = part.FirstName;
-                        document.Tables[index1].Cell(num18, 2).Range.Text = part.LastName;
-                        document.Tables[index1].Cell(num18, 3).Range.Text = part.ParticipantTitle;
+                        if (participantRow > 2)
+                            document.Tables[tableIndex].Rows.Add();
+                        document.Tables[tableIndex].Cell(participantRow, 1).Range.Text = part.FirstName;
+                        document.Tables[tableIndex].Cell(participantRow, 2).Range.Text = part.LastName;
+                        document.Tables[tableIndex].Cell(participantRow, 3).Range.Text = part.ParticipantTitle;
                         // A date equal to Globals.MinDate counts as unset and prints as an empty
                         // cell.
-                        document.Tables[index1].Cell(num18, 4).Range.Text = part.FromDate == Globals.MinDate ? "" : part.FromDate.ToShortDateString();
-                        document.Tables[index1].Cell(num18, 5).Range.Text = part.ToDate == Globals.MinDate ? "" : part.ToDate.ToShortDateString();
-                        document.Tables[index1].Cell(num18, 6).Range.Text = part.Company;
+                        document.Tables[tableIndex].Cell(participantRow, 4).Range.Text = part.FromDate == Globals.MinDate ? "" : part.FromDate.ToShortDateString();
+                        document.Tables[tableIndex].Cell(participantRow, 5).Range.Text = part.ToDate == Globals.MinDate ? "" : part.ToDate.ToShortDateString();
+                        document.Tables[tableIndex].Cell(participantRow, 6).Range.Text = part.Company;
                         // The function name in the current language is used first, then one in any
                         // language. When no function matches, the cell is left blank.
                         var auditFunctionType = auditFunctions.FirstOrDefault(f => f.FunctionId == part.FunctionId && f.LangCode == Globals.CurrentLanguage) ?? auditFunctions.FirstOrDefault(f => f.FunctionId == part.FunctionId);
                         if (auditFunctionType != null)
-                            document.Tables[index1].Cell(num18, 7).Range.Text = auditFunctionType.Name;
-                        ++num18;
+                            document.Tables[tableIndex].Cell(participantRow, 7).Range.Text = auditFunctionType.Name;
+                        ++participantRow;
                     }
                 }
                 else
@@ -1032,9 +1032,9 @@ namespace SafetyAudit
                     object missing152 = Type.Missing;
                     find12.Execute(ref Range86, ref missing140, ref missing141, ref missing142, ref missing143, ref missing144, ref missing145, ref missing146, ref missing147, ref missing148, ref Find12, ref missing149, ref missing151, ref missing150, ref missing152);
                 }
-                // For PDF output, the Word file is saved under the .docx name (str2) and the PDF
-                // is exported to str1. Otherwise str1 itself is the .docx.
-                document.SaveAs2(FileName: optionReportPDFOutput ? str2 : str1);
+                // For PDF output, the Word file is saved under the .docx name (docxPath) and the PDF
+                // is exported to reportPath. Otherwise reportPath itself is the .docx.
+                document.SaveAs2(FileName: optionReportPDFOutput ? docxPath : reportPath);
                 Cursor.Current = Cursors.Default;
                 // Word is shown and brought to the front. In the .docx case this is the last step,
                 // and the document stays open for the user.
@@ -1042,21 +1042,21 @@ namespace SafetyAudit
                 word.Activate();
                 if (optionReportPDFOutput)
                 {
-                    if (File.Exists(str1))
+                    if (File.Exists(reportPath))
                     {
                         try
                         {
                             // An existing PDF is deleted first. If that fails, for example while
                             // another program holds the file, message 123 is shown and nothing is
                             // exported.
-                            File.Delete(str1);
+                            File.Delete(reportPath);
                             object FixedFormatExtClassPtr = Type.Missing;
-                            document.ExportAsFixedFormat(str1, WdExportFormat.wdExportFormatPDF, false, WdExportOptimizeFor.wdExportOptimizeForPrint, WdExportRange.wdExportAllDocument, 1, 1, WdExportItem.wdExportDocumentContent, false, true, WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, false, ref FixedFormatExtClassPtr);
+                            document.ExportAsFixedFormat(reportPath, WdExportFormat.wdExportFormatPDF, false, WdExportOptimizeFor.wdExportOptimizeForPrint, WdExportRange.wdExportAllDocument, 1, 1, WdExportItem.wdExportDocumentContent, false, true, WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, false, ref FixedFormatExtClassPtr);
                             try
                             {
                                 // A failure to open the PDF in the default viewer is ignored,
                                 // because the file has already been written.
-                                Process.Start(str1);
+                                Process.Start(reportPath);
                             }
                             catch
                             {
@@ -1064,7 +1064,7 @@ namespace SafetyAudit
                         }
                         catch
                         {
-                            MessageBox.Show(string.Format(Utils.AppMessage("123"), (object)str1), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            MessageBox.Show(string.Format(Utils.AppMessage("123"), reportPath), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }
                     }
                     else
@@ -1072,10 +1072,10 @@ namespace SafetyAudit
                         try
                         {
                             object FixedFormatExtClassPtr = Type.Missing;
-                            document.ExportAsFixedFormat(str1, WdExportFormat.wdExportFormatPDF, false, WdExportOptimizeFor.wdExportOptimizeForPrint, WdExportRange.wdExportAllDocument, 1, 1, WdExportItem.wdExportDocumentContent, false, true, WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, false, ref FixedFormatExtClassPtr);
+                            document.ExportAsFixedFormat(reportPath, WdExportFormat.wdExportFormatPDF, false, WdExportOptimizeFor.wdExportOptimizeForPrint, WdExportRange.wdExportAllDocument, 1, 1, WdExportItem.wdExportDocumentContent, false, true, WdExportCreateBookmarks.wdExportCreateNoBookmarks, true, true, false, ref FixedFormatExtClassPtr);
                             try
                             {
-                                Process.Start(str1);
+                                Process.Start(reportPath);
                             }
                             catch
                             {
@@ -1083,7 +1083,7 @@ namespace SafetyAudit
                         }
                         catch
                         {
-                            MessageBox.Show(string.Format(Utils.AppMessage("124"), (object)str1), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            MessageBox.Show(string.Format(Utils.AppMessage("124"), reportPath), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }
                     }
                     // Word is closed and released only for PDF output, after the export. Each step
@@ -1094,10 +1094,10 @@ namespace SafetyAudit
                         {
                             // 0 closes the document without saving it again. The .docx was already
                             // saved above.
-                            int num1 = 0;
+                            int saveChanges = 0;
                             object missing1 = Type.Missing;
                             object missing2 = Type.Missing;
-                            document.Close((object)num1, missing1, missing2);
+                            document.Close((object)saveChanges, missing1, missing2);
                         }
                         catch
                         {
@@ -1106,7 +1106,7 @@ namespace SafetyAudit
                         {
                             try
                             {
-                                Marshal.ReleaseComObject((object)document);
+                                Marshal.ReleaseComObject(document);
                             }
                             catch
                             {
@@ -1141,7 +1141,7 @@ namespace SafetyAudit
                             {
                                 try
                                 {
-                                    Marshal.ReleaseComObject((object)word);
+                                    Marshal.ReleaseComObject(word);
                                 }
                                 catch
                                 {
@@ -1172,7 +1172,7 @@ namespace SafetyAudit
                     {
                         try
                         {
-                            Marshal.ReleaseComObject((object)document);
+                            Marshal.ReleaseComObject(document);
                         }
                         catch
                         {
@@ -1207,7 +1207,7 @@ namespace SafetyAudit
                         {
                             try
                             {
-                                Marshal.ReleaseComObject((object)word);
+                                Marshal.ReleaseComObject(word);
                             }
                             catch
                             {
