@@ -38,7 +38,7 @@ namespace SafetyAudit
                 // runs before the transaction is begun here, so whatever it writes is outside this
                 // method's rollback.
                 checkInsertLanguage(node.LangCode);
-                String str1 = "INSERT INTO CompanyStructure (Id, ParentId, NodeLevel, LastModified) VALUES (" + node.Id.ToString() + ", " + node.ParentId.ToString() + ",  " + ((int)node.Level).ToString() + ", " + lastModified.ToString() + ")";
+                String structureSql = "INSERT INTO CompanyStructure (Id, ParentId, NodeLevel, LastModified) VALUES (" + node.Id.ToString() + ", " + node.ParentId.ToString() + ",  " + ((int)node.Level).ToString() + ", " + lastModified.ToString() + ")";
 
                 // A transaction whose Connection is null has already been committed or rolled
                 // back. A fresh one is then started so every write below can be undone together.
@@ -48,7 +48,7 @@ namespace SafetyAudit
                 }
                 // When zero rows are inserted, the transaction is rolled back and no name row is
                 // written.
-                if (sqlCommand(str1, conn).ExecuteNonQuery() == 0)
+                if (sqlCommand(structureSql, conn).ExecuteNonQuery() == 0)
                 {
                     if (transaction.Connection != null)
                     {
@@ -87,11 +87,11 @@ namespace SafetyAudit
                 // Text fields are put inside double quotes, and each embedded double quote is
                 // doubled. For example, Acme "North" becomes "Acme ""North""". Only the language
                 // code is passed as a parameter.
-                String str2 = "INSERT INTO CompanyStructureNames (NodeId, LangCode, Name, Country, Address, Contractor, Subcontractors, ParentId, LastModified) VALUES (" + node.Id.ToString() + ", @langCode, \"" + node.Name.Replace("\"", "\"\"") + "\", \"" + node.Country.Replace("\"", "\"\"") + "\", \"" + node.Address.Replace("\"", "\"\"") + "\", \"" + node.Contractor.Replace("\"", "\"\"") + "\", \"" + node.Subcontractors.Replace("\"", "\"\"") + "\", " + node.ParentId.ToString() + ",  " + EpochNow().ToString() + ")";
+                String namesSql = "INSERT INTO CompanyStructureNames (NodeId, LangCode, Name, Country, Address, Contractor, Subcontractors, ParentId, LastModified) VALUES (" + node.Id.ToString() + ", @langCode, \"" + node.Name.Replace("\"", "\"\"") + "\", \"" + node.Country.Replace("\"", "\"\"") + "\", \"" + node.Address.Replace("\"", "\"\"") + "\", \"" + node.Contractor.Replace("\"", "\"\"") + "\", \"" + node.Subcontractors.Replace("\"", "\"\"") + "\", " + node.ParentId.ToString() + ",  " + EpochNow().ToString() + ")";
 
-                SQLiteCommand cmd2 = sqlCommand(str2, conn);
-                cmd2.Parameters.AddWithValue("@langCode", node.LangCode);
-                if (cmd2.ExecuteNonQuery() == 1)
+                SQLiteCommand namesCmd = sqlCommand(namesSql, conn);
+                namesCmd.Parameters.AddWithValue("@langCode", node.LangCode);
+                if (namesCmd.ExecuteNonQuery() == 1)
                 {
                     // The audit trail row is written inside the same transaction, so it is
                     // committed or rolled back together with the node.
@@ -157,7 +157,7 @@ namespace SafetyAudit
                     transaction = conn.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
                 }
 
-                String str1 = "UPDATE CompanyStructure"
+                String structureSql = "UPDATE CompanyStructure"
                             + "   SET ParentId = " + node.ParentId.ToString()
                             + "     , NodeLevel = " + ((int)node.Level).ToString()
                             + "     , LastModified = " + lastModified.ToString()
@@ -167,7 +167,7 @@ namespace SafetyAudit
 
                 // Zero rows means the Id is gone or its LastModified has moved on. Both cases are
                 // reported as UpdatedByOtherUser.
-                if (sqlCommand(str1, conn).ExecuteNonQuery() == 0)
+                if (sqlCommand(structureSql, conn).ExecuteNonQuery() == 0)
                 {
                     if (transaction.Connection != null)
                     {
@@ -199,7 +199,7 @@ namespace SafetyAudit
                     conn.Open();
                 }
                 
-                String str2 = "UPDATE CompanyStructureNames"
+                String namesSql = "UPDATE CompanyStructureNames"
                         + "   SET Name = \"" + node.Name.Replace("\"", "\"\"") + "\""
                         + "     , Country = \"" + node.Country.Replace("\"", "\"\"") + "\""
                         + "     , Address = \"" + node.Address.Replace("\"", "\"\"") + "\""
@@ -210,16 +210,16 @@ namespace SafetyAudit
                         + " WHERE NodeId = " + node.Id.ToString()
                         + "   AND LangCode = @langCode";
                 
-                SQLiteCommand updateCmd = sqlCommand(str2, conn);
+                SQLiteCommand updateCmd = sqlCommand(namesSql, conn);
                 updateCmd.Parameters.AddWithValue("@langCode", node.LangCode);
                 // When no name row exists yet for this language, one is inserted. Editing a node
                 // in a language it was never named in therefore adds that translation instead of
                 // failing.
                 if(updateCmd.ExecuteNonQuery() == 0)
                 {
-                    String str3 = "INSERT INTO CompanyStructureNames (NodeId, LangCode, Name, Country, Address, Contractor, Subcontractors, ParentId, LastModified) VALUES (" + node.Id.ToString() + ", @langCode, \"" + node.Name.Replace("\"", "\"\"") + "\", \"" + node.Country.Replace("\"", "\"\"") + "\", \"" + node.Address.Replace("\"", "\"\"") + "\", \"" + node.Contractor.Replace("\"", "\"\"") + "\", \"" + node.Subcontractors.Replace("\"", "\"\"") + "\", " + node.ParentId.ToString() + ",  " + lastModified.ToString() + ")";
+                    String insertNamesSql = "INSERT INTO CompanyStructureNames (NodeId, LangCode, Name, Country, Address, Contractor, Subcontractors, ParentId, LastModified) VALUES (" + node.Id.ToString() + ", @langCode, \"" + node.Name.Replace("\"", "\"\"") + "\", \"" + node.Country.Replace("\"", "\"\"") + "\", \"" + node.Address.Replace("\"", "\"\"") + "\", \"" + node.Contractor.Replace("\"", "\"\"") + "\", \"" + node.Subcontractors.Replace("\"", "\"\"") + "\", " + node.ParentId.ToString() + ",  " + lastModified.ToString() + ")";
 
-                    SQLiteCommand insertCmd = sqlCommand(str3, conn);
+                    SQLiteCommand insertCmd = sqlCommand(insertNamesSql, conn);
                     insertCmd.Parameters.AddWithValue("@langCode", node.LangCode);
                     if (insertCmd.ExecuteNonQuery() == 0)
                     {
@@ -484,12 +484,12 @@ namespace SafetyAudit
 					    // at this point, so later Ids in the same copy see this row.
 					    int newNodeId = getMaxNodeId() + 1;
 
-                        String str1 = "INSERT INTO CompanyStructure (Id, ParentId, NodeLevel, LastModified) VALUES ("
+                        String structureSql = "INSERT INTO CompanyStructure (Id, ParentId, NodeLevel, LastModified) VALUES ("
 											    + newNodeId.ToString() + ", "
 											    + destNodeId.ToString() + ", "
 											    + ((int)sourceNode.Level).ToString() + ", "
 											    + EpochNow().ToString() + ")";
-                        if (sqlCommand(str1, conn).ExecuteNonQuery() == 0)
+                        if (sqlCommand(structureSql, conn).ExecuteNonQuery() == 0)
 						{
                             if (transaction.Connection != null)
                             {
@@ -502,7 +502,7 @@ namespace SafetyAudit
                         // values just loaded. The statement after it copies every other language
                         // straight from the source rows.
                         checkInsertLanguage(lang);
-                        String str2 = "INSERT INTO CompanyStructureNames (NodeId, ParentId, LangCode, Name, Country, Address, Contractor, Subcontractors, LastModified) VALUES ("
+                        String namesSql = "INSERT INTO CompanyStructureNames (NodeId, ParentId, LangCode, Name, Country, Address, Contractor, Subcontractors, LastModified) VALUES ("
 												+ newNodeId.ToString() + ", "
 												+ destNodeId.ToString() + ", @lang, \""
 												+ sourceNode.Name.Replace("\"", "\"\"") + "\", \""
@@ -511,9 +511,9 @@ namespace SafetyAudit
                                                 + sourceNode.Contractor.Replace("\"", "\"\"") + "\", \""
                                                 + sourceNode.Subcontractors.Replace("\"", "\"\"") + "\", "
 												+ EpochNow().ToString() + ")";
-                        SQLiteCommand cmd2 = sqlCommand(str2, conn);
-                        cmd2.Parameters.AddWithValue("@lang", lang);
-                        if (cmd2.ExecuteNonQuery() == 0)
+                        SQLiteCommand namesCmd = sqlCommand(namesSql, conn);
+                        namesCmd.Parameters.AddWithValue("@lang", lang);
+                        if (namesCmd.ExecuteNonQuery() == 0)
 						{
                             if (transaction.Connection != null)
                             {
@@ -522,7 +522,7 @@ namespace SafetyAudit
                             return false;
 						}
 
-						String str3 = "INSERT INTO CompanyStructureNames (NodeId, ParentId, LangCode, Name, Country, Address, Contractor, Subcontractors, LastModified) "
+						String otherLanguagesSql = "INSERT INTO CompanyStructureNames (NodeId, ParentId, LangCode, Name, Country, Address, Contractor, Subcontractors, LastModified) "
 										+ " SELECT " + newNodeId.ToString() + ", "
 											    + destNodeId.ToString() + ", "
 											    + "LangCode, Name, Country, Address, Contractor, Subcontractors, "
@@ -530,11 +530,11 @@ namespace SafetyAudit
 									    + "   FROM CompanyStructureNames "
 									    + "  WHERE NodeId = " + sourceNode.Id.ToString()
 									    + "    AND LangCode <> @lang";
-						SQLiteCommand cmd3 = sqlCommand(str3, conn);
-						cmd3.Parameters.AddWithValue("@lang", lang);
+						SQLiteCommand otherLanguagesCmd = sqlCommand(otherLanguagesSql, conn);
+						otherLanguagesCmd.Parameters.AddWithValue("@lang", lang);
 						// The row count is not checked here. A source that has only the one
 						// language copies zero rows here, which is normal.
-						cmd3.ExecuteNonQuery();
+						otherLanguagesCmd.ExecuteNonQuery();
 
 						nodeId = newNodeId;
 				    }
