@@ -9,9 +9,9 @@ namespace SafetyAudit
 {
     public partial class DBHandler
     {
-        private static SQLiteConnection conn = (SQLiteConnection)null;
+        private static SQLiteConnection conn = null;
         private static string connectString = Utils.Dec(Properties.Resources.ConnectString).Substring(10);
-        private static SQLiteTransaction transaction = (SQLiteTransaction)null;
+        private static SQLiteTransaction transaction = null;
         private static string lastErrorMessage = "";
         private static bool collectiveTransactionOpen = false;
 

@@ -30,7 +30,7 @@ namespace SafetyAudit {
             aFieldsDataGrid[sectionInd][subsectionInd].BorderStyle = BorderStyle.None;
             // The display*Combo methods split this "sectionInd|subsectionInd" tag back into array
             // indexes, so both sides must keep the same format.
-            aFieldsDataGrid[sectionInd][subsectionInd].Tag = (object)(sectionInd + "|" + subsectionInd);
+            aFieldsDataGrid[sectionInd][subsectionInd].Tag = sectionInd + "|" + subsectionInd;
             aFieldsDataGrid[sectionInd][subsectionInd].AllowUserToAddRows = enabled;
             aFieldsDataGrid[sectionInd][subsectionInd].AllowUserToDeleteRows = enabled;
             // Rows are cleared before columns so the grid holds no rows while its column set is
@@ -285,7 +285,7 @@ namespace SafetyAudit {
 
                     // Mono fills the box from its DataSource only when the box is already on a
                     // panel, so it is placed (with its Tag) before the DataSource is set.
-                    aFieldsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aFieldsComboBox.Tag = sectionInd + "|" + subsectionInd;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aFieldsComboBox);
                     aFieldsComboBox.DataSource = new BindingSource(aFieldsList, null);
                     aFieldsComboBox.DisplayMember = "Key";
@@ -302,7 +302,7 @@ namespace SafetyAudit {
                     fieldsComboAct = false;
                     aFieldsComboBox.SelectedValue = Convert.ToInt32(dg.Rows[rowIndex].Cells["FieldId"].Value);
                     fieldsComboAct = savedFieldsComboAct;
-                    aFieldsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aFieldsComboBox.Tag = sectionInd + "|" + subsectionInd;
                     // The picker is placed in the same panel as the grid, so the cell rectangle
                     // plus the grid's offset positions it exactly over the cell.
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aFieldsComboBox);
@@ -354,7 +354,7 @@ namespace SafetyAudit {
 
                     // Mono fills the box from its DataSource only when the box is already on a
                     // panel, so it is placed (with its Tag) before the DataSource is set.
-                    aRatingsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aRatingsComboBox.Tag = sectionInd + "|" + subsectionInd;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aRatingsComboBox);
                     aRatingsComboBox.DataSource = new BindingSource(aRatingsList, null);
                     aRatingsComboBox.DisplayMember = "Key";
@@ -370,7 +370,7 @@ namespace SafetyAudit {
                     // Convert.ToInt32 of a null Tag gives 0, which selects the blank entry.
                     aRatingsComboBox.SelectedValue = Convert.ToInt32(dg.Rows[rowIndex].Cells["Rating"].Tag);
                     ratingsComboAct = savedRatingsComboAct;
-                    aRatingsComboBox.Tag = (object)(sectionInd + "|" + subsectionInd + "|" + rowIndex);
+                    aRatingsComboBox.Tag = sectionInd + "|" + subsectionInd + "|" + rowIndex;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aRatingsComboBox);
 
                     aRatingsComboBox.Visible = true;
@@ -416,7 +416,7 @@ namespace SafetyAudit {
 
                     // Mono fills the box from its DataSource only when the box is already on a
                     // panel, so it is placed (with its Tag) before the DataSource is set.
-                    aC1ProgressComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aC1ProgressComboBox.Tag = sectionInd + "|" + subsectionInd;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1ProgressComboBox);
                     aC1ProgressComboBox.DataSource = new BindingSource(aProgressList, null);
                     aC1ProgressComboBox.DisplayMember = "Key";
@@ -434,7 +434,7 @@ namespace SafetyAudit {
                     string progressVal = dg.Rows[rowIndex].Cells["C1Progress"].Tag != null ? dg.Rows[rowIndex].Cells["C1Progress"].Tag.ToString() : "0";
                     aC1ProgressComboBox.SelectedValue = Convert.ToInt32(progressVal.Contains("|") ? progressVal.Substring(0, progressVal.IndexOf("|")) : progressVal);
                     ProgressComboAct = savedProgressComboAct;
-                    aC1ProgressComboBox.Tag = (object)(sectionInd + "|" + subsectionInd + "|" + rowIndex);
+                    aC1ProgressComboBox.Tag = sectionInd + "|" + subsectionInd + "|" + rowIndex;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1ProgressComboBox);
 
                     aC1ProgressComboBox.Visible = true;
@@ -472,7 +472,7 @@ namespace SafetyAudit {
 
                     // Mono fills the box from its DataSource only when the box is already on a
                     // panel, so it is placed (with its Tag) before the DataSource is set.
-                    aC1DeadlinesComboBox.Tag = (object)(sectionInd + "|" + subsectionInd);
+                    aC1DeadlinesComboBox.Tag = sectionInd + "|" + subsectionInd;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1DeadlinesComboBox);
                     aC1DeadlinesComboBox.DataSource = new BindingSource(aDeadlinesList, null);
                     aC1DeadlinesComboBox.DisplayMember = "Key";
@@ -488,7 +488,7 @@ namespace SafetyAudit {
                     // A null Tag converts to 0 and selects the blank entry.
                     aC1DeadlinesComboBox.SelectedValue = Convert.ToInt32(dg.Rows[rowIndex].Cells["C1Deadline"].Tag);
                     deadlinesComboAct = savedDeadlinesComboAct;
-                    aC1DeadlinesComboBox.Tag = (object)(sectionInd + "|" + subsectionInd + "|" + rowIndex);
+                    aC1DeadlinesComboBox.Tag = sectionInd + "|" + subsectionInd + "|" + rowIndex;
                     auditPanel[sectionInd][subsectionInd][1].Controls.Add(aC1DeadlinesComboBox);
 
                     aC1DeadlinesComboBox.Visible = true;
