@@ -317,7 +317,7 @@ namespace SafetyAudit
             Collection<SafetyAuditTypes.C1LegislationType> aLegislation = DBHandler.readAllC1Legislation("");
 
             int oldLegislationId = -1;
-            int newLegislationId = -1;
+            int legislationRow = -1;
             LegislationDataGrid.Rows.Clear();
             foreach (SafetyAuditTypes.C1LegislationType leg in aLegislation)
             {
@@ -329,30 +329,30 @@ namespace SafetyAudit
                     // other; otherwise one legislation is split over several rows.
                     if (leg.LegislationId != oldLegislationId)
                     {
-                        newLegislationId++;
+                        legislationRow++;
                         LegislationDataGrid.Rows.Add();
-                        LegislationDataGrid.Rows[newLegislationId].Cells["LegislationId"].Value = leg.LegislationId;
+                        LegislationDataGrid.Rows[legislationRow].Cells["LegislationId"].Value = leg.LegislationId;
                     }
-                    LegislationDataGrid.Rows[newLegislationId].Cells[leg.LangCode + "Name"].Value = leg.Name;
-                    LegislationDataGrid.Rows[newLegislationId].Cells[leg.LangCode + "Document"].Value = leg.AttachedFileName;
+                    LegislationDataGrid.Rows[legislationRow].Cells[leg.LangCode + "Name"].Value = leg.Name;
+                    LegislationDataGrid.Rows[legislationRow].Cells[leg.LangCode + "Document"].Value = leg.AttachedFileName;
                     // The LastModified text and the per-language record Id are kept in cell Tags,
                     // so each language's own record can be found again from the shared row.
-                    LegislationDataGrid.Rows[newLegislationId].Cells[leg.LangCode + "Name"].Tag = leg.LastModified.ToString();
-                    LegislationDataGrid.Rows[newLegislationId].Cells[leg.LangCode + "Document"].Tag = leg.Id;
-                    LegislationDataGrid.Rows[newLegislationId].Cells["SystemId"].Value = leg.SystemId;
+                    LegislationDataGrid.Rows[legislationRow].Cells[leg.LangCode + "Name"].Tag = leg.LastModified.ToString();
+                    LegislationDataGrid.Rows[legislationRow].Cells[leg.LangCode + "Document"].Tag = leg.Id;
+                    LegislationDataGrid.Rows[legislationRow].Cells["SystemId"].Value = leg.SystemId;
                     // The enabled flag is kept in the Tag of SystemId, so code reading row state must
                     // look at the Tag, not the Value. The last record of a group decides it.
-                    LegislationDataGrid.Rows[newLegislationId].Cells["SystemId"].Tag = leg.LegEnabled;
+                    LegislationDataGrid.Rows[legislationRow].Cells["SystemId"].Tag = leg.LegEnabled;
                     // Disabled wins over system-supplied: a disabled system row is greyed but not
                     // locked. Only enabled rows with SystemId above zero become read-only.
                     if (leg.LegEnabled == false)
                     {
-                        LegislationDataGrid.Rows[newLegislationId].DefaultCellStyle.BackColor = Color.LightGray;
+                        LegislationDataGrid.Rows[legislationRow].DefaultCellStyle.BackColor = Color.LightGray;
                     }
                     else if (leg.SystemId > 0)
                     {
-                        LegislationDataGrid.Rows[newLegislationId].DefaultCellStyle.BackColor = Color.LightBlue;
-                        LegislationDataGrid.Rows[newLegislationId].ReadOnly = true;
+                        LegislationDataGrid.Rows[legislationRow].DefaultCellStyle.BackColor = Color.LightBlue;
+                        LegislationDataGrid.Rows[legislationRow].ReadOnly = true;
                     }
                     oldLegislationId = leg.LegislationId;
                 }
@@ -478,7 +478,7 @@ namespace SafetyAudit
             Collection<SafetyAuditTypes.SSFieldType> aSSFields = DBHandler.readC1AllSSFields(legislationId, "");
 
             int oldFieldId = -1;
-            int newFieldId = -1;
+            int fieldRow = -1;
             Collection<SafetyAuditTypes.SectionType> aSections = DBHandler.readSections(Globals.CurrentLanguage);
             Collection<SafetyAuditTypes.SubsectionType> aSubsections = DBHandler.readAllSubsections(-1);
             
@@ -491,38 +491,38 @@ namespace SafetyAudit
                     // arrive together, ordered by FieldId, for each field to get exactly one row.
                     if (field.FieldId != oldFieldId)
                     {
-                        newFieldId++;
+                        fieldRow++;
                         FieldsDataGrid.Rows.Add();
-                        FieldsDataGrid.Rows[newFieldId].Cells["SectionId"].Value = field.SectionId;
-                        FieldsDataGrid.Rows[newFieldId].Cells["SubsectionId"].Value = field.SubsectionId;
-                        FieldsDataGrid.Rows[newFieldId].Cells["LegislationId"].Value = legislationId;
-                        FieldsDataGrid.Rows[newFieldId].Cells["FieldId"].Value = field.FieldId;
+                        FieldsDataGrid.Rows[fieldRow].Cells["SectionId"].Value = field.SectionId;
+                        FieldsDataGrid.Rows[fieldRow].Cells["SubsectionId"].Value = field.SubsectionId;
+                        FieldsDataGrid.Rows[fieldRow].Cells["LegislationId"].Value = legislationId;
+                        FieldsDataGrid.Rows[fieldRow].Cells["FieldId"].Value = field.FieldId;
                     }
-                    FieldsDataGrid.Rows[newFieldId].Cells[field.LangCode + "Description"].Value = field.Description;
-                    FieldsDataGrid.Rows[newFieldId].Cells[field.LangCode + "Citation"].Value = field.Citation;
-                    FieldsDataGrid.Rows[newFieldId].Cells[field.LangCode + "Description"].Tag = field.LastModified.ToString();
+                    FieldsDataGrid.Rows[fieldRow].Cells[field.LangCode + "Description"].Value = field.Description;
+                    FieldsDataGrid.Rows[fieldRow].Cells[field.LangCode + "Citation"].Value = field.Citation;
+                    FieldsDataGrid.Rows[fieldRow].Cells[field.LangCode + "Description"].Tag = field.LastModified.ToString();
 
-                    FieldsDataGrid.Rows[newFieldId].Cells["SectionId"].Value = field.SectionId;
+                    FieldsDataGrid.Rows[fieldRow].Cells["SectionId"].Value = field.SectionId;
                     // SectionId 0 means no section and shows an empty name. Any other id must
                     // exist in the sections read for the current language, because FirstOrDefault
                     // returns null when it does not, and reading Name then throws.
-                    FieldsDataGrid.Rows[newFieldId].Cells["SectionName"].Value = (field.SectionId == 0) ? "" : aSections.Where(s => ((s.SectionId == field.SectionId))).FirstOrDefault().Name;
-                    FieldsDataGrid.Rows[newFieldId].Cells["SubsectionId"].Value = field.SubsectionId;
+                    FieldsDataGrid.Rows[fieldRow].Cells["SectionName"].Value = (field.SectionId == 0) ? "" : aSections.Where(s => ((s.SectionId == field.SectionId))).FirstOrDefault().Name;
+                    FieldsDataGrid.Rows[fieldRow].Cells["SubsectionId"].Value = field.SubsectionId;
                     // The subsection is matched on both SectionId and SubsectionId, because
                     // subsection ids are only unique within a section. readAllSubsections(-1) is
                     // used to load subsections of all sections.
-                    FieldsDataGrid.Rows[newFieldId].Cells["SubsectionName"].Value = (field.SubsectionId == 0) ? "" : aSubsections.Where(s => ((s.SectionId == field.SectionId) && (s.SubsectionId == field.SubsectionId))).FirstOrDefault().Name;
-                    FieldsDataGrid.Rows[newFieldId].Cells["SystemId"].Value = field.C1SystemId;
-                    FieldsDataGrid.Rows[newFieldId].Cells["SystemId"].Tag = field.FieldEnabled;
+                    FieldsDataGrid.Rows[fieldRow].Cells["SubsectionName"].Value = (field.SubsectionId == 0) ? "" : aSubsections.Where(s => ((s.SectionId == field.SectionId) && (s.SubsectionId == field.SubsectionId))).FirstOrDefault().Name;
+                    FieldsDataGrid.Rows[fieldRow].Cells["SystemId"].Value = field.C1SystemId;
+                    FieldsDataGrid.Rows[fieldRow].Cells["SystemId"].Tag = field.FieldEnabled;
 
                     if (field.FieldEnabled == false)
                     {
-                        FieldsDataGrid.Rows[newFieldId].DefaultCellStyle.BackColor = Color.LightGray;
+                        FieldsDataGrid.Rows[fieldRow].DefaultCellStyle.BackColor = Color.LightGray;
                     }
                     else if (field.C1SystemId > 0)
                     {
-                        FieldsDataGrid.Rows[newFieldId].DefaultCellStyle.BackColor = Color.LightBlue;
-                        FieldsDataGrid.Rows[newFieldId].ReadOnly = true;
+                        FieldsDataGrid.Rows[fieldRow].DefaultCellStyle.BackColor = Color.LightBlue;
+                        FieldsDataGrid.Rows[fieldRow].ReadOnly = true;
                     }
                     oldFieldId = field.FieldId;
                 }

@@ -172,16 +172,16 @@ namespace SafetyAudit
             // All records of one id must therefore come back adjacent, or the id gets a second
             // row.
             Collection<DeadlineType> deadlines = DBHandler.readAllDeadlines("");
-            int newId = -1;
+            int prevId = -1;
             int newRow = -1;
 
             foreach (DeadlineType deadl in deadlines)
                 {
-                // Records in a language without a column are skipped and leave newId as it is.
+                // Records in a language without a column are skipped and leave prevId as it is.
                 if (DeadlinesDataGrid.Columns[deadl.LangCode] != null)
                     {
                     // first let's see whether this id has already been added
-                    if (deadl.DeadlineId != newId)
+                    if (deadl.DeadlineId != prevId)
                         {
                         newRow++;
                         DeadlinesDataGrid.Rows.Add();
@@ -197,7 +197,7 @@ namespace SafetyAudit
                         {
                         DeadlinesDataGrid.Rows[newRow].Cells["DisplayOrder"].Value = deadl.DisplayOrder;
                         }
-                    newId = deadl.DeadlineId;
+                    prevId = deadl.DeadlineId;
                     }
                 }
             registerChanges = true;

@@ -247,12 +247,12 @@ namespace SafetyAudit {
             // The reader returns one record per section and language. Consecutive records with the
             // same SectionId fill one grid row, so the result must be ordered by SectionId.
             // Records in a language with no column are skipped.
-            int wk = -1;
+            int prevId = -1;
             int indx = -1;
             SectionsDataGrid.Rows.Clear();
             foreach (SafetyAuditTypes.SectionType hse in hses) {
                 if (SectionsDataGrid.Columns[hse.LangCode] != null) {
-                    if (hse.SectionId != wk) {
+                    if (hse.SectionId != prevId) {
                         indx++;
                         SectionsDataGrid.Rows.Add();
                         SectionsDataGrid.Rows[indx].Cells["SectionId"].Value = hse.SectionId;
@@ -263,7 +263,7 @@ namespace SafetyAudit {
                     // The record's LastModified value is kept in the cell's Tag. It is sent back
                     // with updates and deletes of that language's record.
                     SectionsDataGrid.Rows[indx].Cells[hse.LangCode].Tag = hse.LastModified.ToString();
-                    wk = hse.SectionId;
+                    prevId = hse.SectionId;
                 }
             }
 
@@ -528,12 +528,12 @@ namespace SafetyAudit {
             // Subsections come one record per language. Consecutive records with the same
             // SubsectionId share a grid row.
             Collection<SafetyAuditTypes.SubsectionType> hsps = DBHandler.readAllSubsections(sectionId, "");
-            int wk = -1;
+            int prevId = -1;
             int indx = -1;
             SubsectionsDataGrid.Rows.Clear();
             foreach (SafetyAuditTypes.SubsectionType hsp in hsps) {
                 if (SubsectionsDataGrid.Columns[hsp.LangCode] != null) {
-                    if (hsp.SubsectionId != wk) {
+                    if (hsp.SubsectionId != prevId) {
                         indx++;
                         SubsectionsDataGrid.Rows.Add();
                         SubsectionsDataGrid.Rows[indx].Cells["SectionId"].Value = sectionId;
@@ -545,7 +545,7 @@ namespace SafetyAudit {
                     }
                     SubsectionsDataGrid.Rows[indx].Cells[hsp.LangCode].Value = hsp.Name;
                     SubsectionsDataGrid.Rows[indx].Cells[hsp.LangCode].Tag = hsp.LastModified.ToString();
-                    wk = hsp.SubsectionId;
+                    prevId = hsp.SubsectionId;
                 }
             }
 
@@ -565,13 +565,13 @@ namespace SafetyAudit {
             registerChanges = false;
 
             Collection<SafetyAuditTypes.SSFieldType> hsfs = DBHandler.readAllSSFields(sectionId, subsectionId, "");
-            int wk = -1;
+            int prevId = -1;
             string euLeg = "";
             int indx = -1;
             FieldsDataGrid.Rows.Clear();
             foreach (SafetyAuditTypes.SSFieldType hsf in hsfs) {
                 if (FieldsDataGrid.Columns[hsf.LangCode + "Description"] != null) {
-                    if (hsf.FieldId != wk) {
+                    if (hsf.FieldId != prevId) {
                         // EU legislation is per field. It is taken from the first record of each
                         // field and written to that field's row.
                         if (indx > -1) {
@@ -595,7 +595,7 @@ namespace SafetyAudit {
                     // Only the Description cell carries the tag, because legislation and citation
                     // are saved in the same record as that language's description.
                     FieldsDataGrid.Rows[indx].Cells[hsf.LangCode + "Description"].Tag = hsf.LastModified.ToString();
-                    wk = hsf.FieldId;
+                    prevId = hsf.FieldId;
                 }
                 // The EU legislation is written after every record, so the last field's row also
                 // gets it.

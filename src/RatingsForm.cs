@@ -169,13 +169,13 @@ namespace SafetyAudit
             // RatingId fill the same grid row, so the records must arrive grouped by RatingId or a
             // rating is split over several rows. Records whose language has no column are skipped.
             Collection<SafetyAuditTypes.RatingType> ratingTypes = DBHandler.readAllRatings("");
-            int currentOri = -1;
+            int prevId = -1;
             int rowIndex = -1;
             foreach (SafetyAuditTypes.RatingType ratingType in ratingTypes)
             {
                 if (this.RatingsDataGrid.Columns[ratingType.LangCode] != null)
                 {
-                    if (ratingType.RatingId != currentOri)
+                    if (ratingType.RatingId != prevId)
                     {
                         rowIndex++;
                         RatingsDataGrid.Rows.Add();
@@ -220,7 +220,7 @@ namespace SafetyAudit
                     {
                         RatingsDataGrid.Rows[rowIndex].Cells["DisplayOrder"].Value = ratingType.DisplayOrder;
                     }
-                    currentOri = ratingType.RatingId;
+                    prevId = ratingType.RatingId;
                 }
             }
             this.registerChanges = true;
