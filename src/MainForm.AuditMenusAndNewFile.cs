@@ -291,7 +291,7 @@ namespace SafetyAudit
         {
             ContextMenuStrip menu = new ContextMenuStrip();
 
-            var Item1 = new ToolStripItem[] {
+            var items = new ToolStripItem[] {
                 new ToolStripMenuItem(Utils.AppLabel("Insert Site","131"),
                           null,
                           new EventHandler(MenuInsertNodeHandler),
@@ -308,7 +308,7 @@ namespace SafetyAudit
                           id),
             };
 
-            menu.Items.AddRange(Item1);
+            menu.Items.AddRange(items);
 
             menu.Items.Add(new ToolStripSeparator());
             menu.Items.Add(new ToolStripMenuItem(Utils.AppLabel("Copy Sites", "139"),
@@ -329,7 +329,7 @@ namespace SafetyAudit
         {
             ContextMenuStrip menu = new ContextMenuStrip();
 
-            var Item1 = new ToolStripItem[] {
+            var items = new ToolStripItem[] {
 
             new ToolStripMenuItem(Utils.AppLabel("Insert Audit", "132"),
                           null,
@@ -347,7 +347,7 @@ namespace SafetyAudit
                           id),
             };
 
-            menu.Items.AddRange(Item1);
+            menu.Items.AddRange(items);
 
             menu.Items.Add(new ToolStripSeparator());
             menu.Items.Add(new ToolStripMenuItem(Utils.AppLabel("Copy Audits", "142a"),
