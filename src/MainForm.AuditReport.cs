@@ -64,7 +64,7 @@ namespace SafetyAudit
             // depends on that order.
             var auditById = DBHandler.getAudit(Utils.GetTreeNodeId(selectedNode), Globals.CurrentLanguage);
             var auditParticipants = DBHandler.readAuditParticipants(auditById.Id, Globals.CurrentLanguage, "");
-            var list1 = DBHandler.readRatings(Globals.CurrentLanguage, "").OrderBy<RatingType, int>(r => r.DisplayOrder).ToList();
+            var ratings = DBHandler.readRatings(Globals.CurrentLanguage, "").OrderBy<RatingType, int>(r => r.DisplayOrder).ToList();
             var auditFunctions = DBHandler.readAllAuditFunctions("");
             var auditFields = DBHandler.readAuditFields(auditById.Id, Globals.CurrentLanguage, "");
             try
@@ -77,11 +77,11 @@ namespace SafetyAudit
                 object DocumentType = Type.Missing;
                 object Visible = Type.Missing;
                 document = documents.Add(ref Template, ref NewTemplate, ref DocumentType, ref Visible);
-                var list2 = DBHandler.readAuditSections(auditById.Id, Globals.CurrentLanguage, "").OrderBy(o => o.SectionId).ToList();
-                var list3 = DBHandler.readAuditSubsections(auditById.Id, -1, Globals.CurrentLanguage, "");
+                var auditSections = DBHandler.readAuditSections(auditById.Id, Globals.CurrentLanguage, "").OrderBy(o => o.SectionId).ToList();
+                var auditSubsections = DBHandler.readAuditSubsections(auditById.Id, -1, Globals.CurrentLanguage, "");
                 if (optionReportDetails)
                 {
-                    if (list2.Count > 0)
+                    if (auditSections.Count > 0)
                     {
                         // Table 6 is the findings header of the details section, and table 7 is
                         // the findings table that the optional columns are trimmed from.
@@ -97,14 +97,14 @@ namespace SafetyAudit
                         var commentsColumn = 0;
                         var referencesColumn = 0;
                         // Column 1 is removed before the optional columns are placed. Every later
-                        // cell reference therefore subtracts columnShift = 1 from the template column
-                        // number.
+                        // cell reference therefore subtracts columnShift = 1 from the template
+                        // column number.
                         document.Tables[tableIndex].Columns[1].Delete();
                         var nextColumn = 3;
-                        // Each optional column sits at the current nextColumn. A deleted column lets the
-                        // next one shift into the same index, so nextColumn only advances when a column
-                        // is kept. Its index is stored (ratingColumn..referencesColumn), and 0 means the column was
-                        // dropped.
+                        // Each optional column sits at the current nextColumn. A deleted column
+                        // lets the next one shift into the same index, so nextColumn only advances
+                        // when a column is kept. Its index is stored
+                        // (ratingColumn..referencesColumn), and 0 means the column was dropped.
                         if (optionReportRatings)
                         {
                             ratingColumn = nextColumn;
@@ -137,11 +137,12 @@ namespace SafetyAudit
                         // columns from index 2 on, and the rating column is then taken out of that
                         // count when it is kept.
                         var sharedColumnCount = nextColumn - 2 - (ratingColumn > 0 ? 1 : 0);
-                        // The seven template columns are summed before any deletion in totalColumnWidth. That
-                        // total is shared evenly among the columns still present, except column 1
-                        // and the rating column, which keep their widths. Example: totalColumnWidth = 700,
-                        // column 1 = 150, rating = 50, all four options on gives nextColumn = 7 and sharedColumnCount
-                        // = 4, so each shared column gets (700 - 150 - 50) / 4 = 125.
+                        // The seven template columns are summed before any deletion in
+                        // totalColumnWidth. That total is shared evenly among the columns still
+                        // present, except column 1 and the rating column, which keep their widths.
+                        // Example: totalColumnWidth = 700, column 1 = 150, rating = 50, all four
+                        // options on gives nextColumn = 7 and sharedColumnCount = 4, so each
+                        // shared column gets (700 - 150 - 50) / 4 = 125.
                         var width = (totalColumnWidth - document.Tables[tableIndex].Columns[1].Width - (ratingColumn > 0 ? document.Tables[tableIndex].Columns[ratingColumn].Width : 0.0f)) / sharedColumnCount;
                         for (var columnIndex = 2; columnIndex < nextColumn; ++columnIndex)
                         {
@@ -165,19 +166,19 @@ namespace SafetyAudit
                         // k uses tables tableOffset + 1 (heading) and tableOffset + 2 (findings).
                         document.Sections[6].Range.Copy();
                         var tableOffset = 5;
-                        foreach (var auditSectionType in list2)
+                        foreach (var auditSectionType in auditSections)
                         {
-                            foreach (var auditSubsectionType in list3.Where(s => s.SectionId == auditSectionType.SectionId).OrderBy<AuditSubsectionType, int>(o => o.SubsectionId))
+                            foreach (var auditSubsectionType in auditSubsections.Where(s => s.SectionId == auditSectionType.SectionId).OrderBy<AuditSubsectionType, int>(o => o.SubsectionId))
                             {
                                 // The first subsection fills the template tables already in place.
                                 // Only later ones need a new page and a pasted copy.
                                 if (tableOffset > 5)
                                 {
-                                    var range1 = document.Words.Last;
-                                    object Unit1 = WdBreakType.wdPageBreak;
-                                    range1.InsertBreak(ref Unit1);
-                                    var range2 = document.Range(document.Content.End - 1);
-                                    range2.Paste();
+                                    var lastWord = document.Words.Last;
+                                    object breakType = WdBreakType.wdPageBreak;
+                                    lastWord.InsertBreak(ref breakType);
+                                    var documentEnd = document.Range(document.Content.End - 1);
+                                    documentEnd.Paste();
                                 }
                                 if (auditSectionType.SectionId > 0)
                                 {
@@ -276,16 +277,16 @@ namespace SafetyAudit
                     find1.Execute(ref Range1, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref Find1, ref Range2, ref missing11, ref missing12, ref missing13, ref missing13);
                     // InlineShapes[4] is the chart in section 5. Sections 3 and 4 are still
                     // present at this point, so this index holds.
-                    var chart1 = document.InlineShapes[4].Chart;
-                    chart1.ChartData.Activate();
-                    chart1.ChartData.Workbook.Application.WindowState = -4140;
+                    var monitoringChart = document.InlineShapes[4].Chart;
+                    monitoringChart.ChartData.Activate();
+                    monitoringChart.ChartData.Workbook.Application.WindowState = -4140;
                     // Rating descriptions go down column A from row 2, in DisplayOrder. Each audit
                     // of the same node then fills one column from B on.
                     var ratingLabelRow = 2;
-                    foreach (var rating in list1)
+                    foreach (var rating in ratings)
                     {
-                        RatingType Rating1 = rating;
-                        chart1.ChartData.Workbook.WorkSheets[1].Cells[ratingLabelRow, 1] = Rating1.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + Rating1.Name + ")" : "");
+                        RatingType ratingType = rating;
+                        monitoringChart.ChartData.Workbook.WorkSheets[1].Cells[ratingLabelRow, 1] = ratingType.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + ratingType.Name + ")" : "");
                         ++ratingLabelRow;
                     }
                     var audits = DBHandler.readAudits(Globals.CurrentLanguage, "NodeId = " + auditById.NodeId.ToString());
@@ -296,8 +297,8 @@ namespace SafetyAudit
                     {
                         var ratingRow = 2;
                         var fieldsOfAudit = DBHandler.readAuditFields(auditType.Id, Globals.CurrentLanguage, "");
-                        // An audit with no fields still takes its column through ++auditColumn, but that
-                        // column is left empty.
+                        // An audit with no fields still takes its column through ++auditColumn,
+                        // but that column is left empty.
                         if (fieldsOfAudit != null && fieldsOfAudit.Count > 0)
                         {
                             var eligibleFieldCount = 0;
@@ -308,7 +309,7 @@ namespace SafetyAudit
                                 if (Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance)
                                     ++eligibleFieldCount;
                             }
-                            foreach (var rating in list1)
+                            foreach (var rating in ratings)
                             {
                                 RatingType ratingType = rating;
                                 var ratingFieldCount = 0;
@@ -323,18 +324,18 @@ namespace SafetyAudit
                                 // Each cell holds the share of an audit's counted fields that
                                 // carry this rating. Example: 3 of 12 gives 0.25. An audit with no
                                 // counted fields gets 0, which avoids dividing by zero.
-                                chart1.ChartData.Workbook.WorkSheets[1].Cells[ratingRow, auditColumn] = eligibleFieldCount > 0 ? ratingFieldCount / (decimal)eligibleFieldCount : new decimal(0);
+                                monitoringChart.ChartData.Workbook.WorkSheets[1].Cells[ratingRow, auditColumn] = eligibleFieldCount > 0 ? ratingFieldCount / (decimal)eligibleFieldCount : new decimal(0);
                                 ++ratingRow;
                             }
                         }
                         ++auditColumn;
                     }
-                    var lastRow = list1.Count + 1;
+                    var lastRow = ratings.Count + 1;
                     // The last column letter is 'A' plus the number of audits, and the last row is
                     // the rating count plus the header row. Example: 3 audits and 4 ratings give
                     // "$A1:$D5".
-                    chart1.SetSourceData(chart1.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + audits.Count) + lastRow.ToString(), XlRowCol.xlColumns);
-                    chart1.ChartData.Workbook.Close();
+                    monitoringChart.SetSourceData(monitoringChart.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + audits.Count) + lastRow.ToString(), XlRowCol.xlColumns);
+                    monitoringChart.ChartData.Workbook.Close();
                     var closeWaitTries = 0;
                     // After Close, the chart's workbook is read every 500 ms until the read
                     // throws. Ten tries give at most 5 seconds before going on.
@@ -342,7 +343,7 @@ namespace SafetyAudit
                     {
                         try
                         {
-                            var workbook2 = chart1.ChartData.Workbook;
+                            var probedWorkbook = monitoringChart.ChartData.Workbook;
                             Thread.Sleep(500);
                             ++closeWaitTries;
                         }
@@ -355,10 +356,10 @@ namespace SafetyAudit
                 else
                 {
                     // When this chart is not wanted, its whole section is removed.
-                    var range3 = document.Sections[5].Range;
+                    var sectionRange = document.Sections[5].Range;
                     object missing1 = Type.Missing;
                     object missing2 = Type.Missing;
-                    range3.Delete(ref missing1, ref missing2);
+                    sectionRange.Delete(ref missing1, ref missing2);
                 }
                 if (optionReportGraph2)
                 {
@@ -379,16 +380,16 @@ namespace SafetyAudit
                     object missing12 = Type.Missing;
                     object missing13 = Type.Missing;
                     find2.Execute(ref Range3, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref Find2, ref Range4, ref missing11, ref missing12, ref missing13, ref missing13);
-                    var chart2 = document.InlineShapes[3].Chart;
-                    chart2.ChartData.Activate();
-                    chart2.ChartData.Workbook.Application.WindowState = -4140;
+                    var perSubsectionChart = document.InlineShapes[3].Chart;
+                    perSubsectionChart.ChartData.Activate();
+                    perSubsectionChart.ChartData.Workbook.Application.WindowState = -4140;
                     // For this chart, the ratings run across row 1 from column B, and the
                     // subsections run down column A.
                     var sheetColumn = 2;
-                    foreach (var rating in list1)
+                    foreach (var rating in ratings)
                     {
-                        RatingType Rating2 = rating;
-                        chart2.ChartData.Workbook.WorkSheets[1].Cells[1, sheetColumn] = Rating2.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + Rating2.Name + ")" : "");
+                        RatingType ratingType = rating;
+                        perSubsectionChart.ChartData.Workbook.WorkSheets[1].Cells[1, sheetColumn] = ratingType.Description + (Globals.productCustomization != ProductCustomizationType.Custom1 ? " (" + ratingType.Name + ")" : "");
                         ++sheetColumn;
                     }
                     // With no audit fields, the chart keeps its template data and only the header
@@ -396,23 +397,23 @@ namespace SafetyAudit
                     if (auditFields != null && auditFields.Count > 0)
                     {
                         var sheetRow = 2;
-                        foreach (var auditSectionType in list2)
+                        foreach (var auditSectionType in auditSections)
                         {
-                            foreach (var auditSubsectionType in list3.Where(s => s.SectionId == auditSectionType.SectionId).OrderBy<AuditSubsectionType, int>(o => o.SubsectionId))
+                            foreach (var auditSubsectionType in auditSubsections.Where(s => s.SectionId == auditSectionType.SectionId).OrderBy<AuditSubsectionType, int>(o => o.SubsectionId))
                             {
                                 sheetColumn = 2;
                                 // A subsection with an empty name is shown as "-" so the category
                                 // label is never blank.
-                                chart2.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, 1] = auditSubsectionType.SubsectionName != "" ? auditSubsectionType.SubsectionName : "-";
-                                foreach (var rating in list1)
+                                perSubsectionChart.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, 1] = auditSubsectionType.SubsectionName != "" ? auditSubsectionType.SubsectionName : "-";
+                                foreach (var rating in ratings)
                                 {
                                     RatingType ratingType = rating;
                                     var eligibleFieldCount = 0;
                                     foreach (var auditFieldType in auditFields)
                                     {
-                                        // eligibleFieldCount counts the subsection's eligible fields and does
-                                        // not depend on the rating. A subsection without eligible
-                                        // fields gets 0 in every rating column.
+                                        // eligibleFieldCount counts the subsection's eligible
+                                        // fields and does not depend on the rating. A subsection
+                                        // without eligible fields gets 0 in every rating column.
                                         if ((Globals.productCustomization != ProductCustomizationType.Custom1 || !auditFieldType.C1Compliance) && auditFieldType.SectionId == auditSectionType.SectionId && auditFieldType.SubsectionId == auditSubsectionType.SubsectionId)
                                             ++eligibleFieldCount;
                                     }
@@ -426,40 +427,40 @@ namespace SafetyAudit
                                         }
                                         // This is the share of the subsection's fields with this
                                         // rating, e.g. 2 of 8 gives 0.25.
-                                        chart2.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, sheetColumn] = ratingFieldCount / (decimal)eligibleFieldCount;
+                                        perSubsectionChart.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, sheetColumn] = ratingFieldCount / (decimal)eligibleFieldCount;
                                     }
                                     else
-                                        chart2.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, sheetColumn] = 0;
+                                        perSubsectionChart.ChartData.Workbook.WorkSheets[1].Cells[sheetRow, sheetColumn] = 0;
                                     ++sheetColumn;
                                 }
                                 ++sheetRow;
                             }
                         }
                         var lastRow = sheetRow - 1;
-                        // sheetColumn ends at the number of ratings + 2, so the last column is 'A' plus
-                        // the number of ratings. sheetRow - 1 is the last filled row.
-                        chart2.SetSourceData(chart2.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + (sheetColumn - 2)) + lastRow.ToString(), XlRowCol.xlColumns);
+                        // sheetColumn ends at the number of ratings + 2, so the last column is 'A'
+                        // plus the number of ratings. sheetRow - 1 is the last filled row.
+                        perSubsectionChart.SetSourceData(perSubsectionChart.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$" + (char)(65 + (sheetColumn - 2)) + lastRow.ToString(), XlRowCol.xlColumns);
                         if (Globals.Version099OrLater)
                         {
                             sheetColumn = 0;
                             // Series follow the rating columns in order, so series i takes the
-                            // colour of list1[i].
-                            foreach (var series in chart2.SeriesCollection(Type.Missing))
+                            // colour of ratings[i].
+                            foreach (var series in perSubsectionChart.SeriesCollection(Type.Missing))
                             {
-                                series.Border.Color = list1[sheetColumn].ColorId;
-                                series.Interior.Color = list1[sheetColumn].ColorId;
+                                series.Border.Color = ratings[sheetColumn].ColorId;
+                                series.Interior.Color = ratings[sheetColumn].ColorId;
                                 ++sheetColumn;
                             }
                         }
                     }
-                    var workbook = chart2.ChartData.Workbook;
+                    var workbook = perSubsectionChart.ChartData.Workbook;
                     workbook.Close();
                     var closeWaitTries = 0;
                     while (closeWaitTries < 10)
                     {
                         try
                         {
-                            var workbook1 = chart2.ChartData.Workbook;
+                            var probedWorkbook = perSubsectionChart.ChartData.Workbook;
                             Thread.Sleep(500);
                             ++closeWaitTries;
                         }
@@ -471,10 +472,10 @@ namespace SafetyAudit
                 }
                 else
                 {
-                    var range1 = document.Sections[4].Range;
+                    var sectionRange = document.Sections[4].Range;
                     object missing1 = Type.Missing;
                     object missing2 = Type.Missing;
-                    range1.Delete(ref missing1, ref missing2);
+                    sectionRange.Delete(ref missing1, ref missing2);
                 }
                 if (optionReportGraph1)
                 {
@@ -501,7 +502,7 @@ namespace SafetyAudit
                     var sheetRow = 2;
                     if (auditFields != null && auditFields.Count > 0)
                     {
-                        foreach (var rating in list1)
+                        foreach (var rating in ratings)
                         {
                             RatingType ratingType = rating;
                             var ratingFieldCount = 0;
@@ -523,7 +524,7 @@ namespace SafetyAudit
                         chart.SetSourceData(chart.ChartData.Workbook.WorkSheets[1].Name + "!$A1:$B" + lastRow.ToString(), XlRowCol.xlColumns);
                     }
                     // The summary chart has a single series with one point per rating, so the
-                    // colours are set on each point in list1 order.
+                    // colours are set on each point in ratings order.
                     if (Globals.Version099OrLater)
                     {
                         foreach (var series1 in chart.SeriesCollection(Type.Missing))
@@ -531,8 +532,8 @@ namespace SafetyAudit
                             var pointIndex = 0;
                             foreach (var point in series1.Points())
                             {
-                                point.Border.Color = list1[pointIndex].ColorId;
-                                point.Interior.Color = list1[pointIndex].ColorId;
+                                point.Border.Color = ratings[pointIndex].ColorId;
+                                point.Interior.Color = ratings[pointIndex].ColorId;
                                 ++pointIndex;
                             }
                         }
@@ -542,10 +543,10 @@ namespace SafetyAudit
                 }
                 else
                 {
-                    var range1 = document.Sections[3].Range;
+                    var sectionRange = document.Sections[3].Range;
                     object missing1 = Type.Missing;
                     object missing2 = Type.Missing;
-                    range1.Delete(ref missing1, ref missing2);
+                    sectionRange.Delete(ref missing1, ref missing2);
                 }
                 // Excel is checked again after the charts only if the first check returned false.
                 if (!excelWasOpen && (optionReportGraph1 || optionReportGraph2 || optionReportGraph3))
@@ -553,11 +554,11 @@ namespace SafetyAudit
                 if (optionReportGeneralData)
                 {
                     var tableIndex = 2;
-                    var range1 = document.Sections[2].Range;
+                    var generalDataRange = document.Sections[2].Range;
                     // The project is the grandparent of the selected audit node, and the site
-                    // (node2) is its parent.
-                    var node1 = DBHandler.getCompanyNodeByNodeId(Utils.GetTreeNodeId(selectedNode.Parent.Parent), Globals.CurrentLanguage);
-                    var find2 = range1.Find;
+                    // (siteNode) is its parent.
+                    var projectNode = DBHandler.getCompanyNodeByNodeId(Utils.GetTreeNodeId(selectedNode.Parent.Parent), Globals.CurrentLanguage);
+                    var find2 = generalDataRange.Find;
                     object Range3 = "#GENERALDATALABEL";
                     object label2 = Utils.AppLabel("", "Rep17");
                     object missing3 = Type.Missing;
@@ -574,9 +575,9 @@ namespace SafetyAudit
                     object missing12 = Type.Missing;
                     object missing13 = Type.Missing;
                     find2.Execute(ref Range3, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref Find2, ref Range4, ref missing11, ref missing12, ref missing13, ref missing10);
-                    var find3 = range1.Find;
+                    var find3 = generalDataRange.Find;
                     object Range5 = "#PROJECTLABEL";
-                    object label3 = Utils.AppLabel("", "Rep2") + ": " + node1.Name;
+                    object label3 = Utils.AppLabel("", "Rep2") + ": " + projectNode.Name;
                     object Range6 = Type.Missing;
                     object Range7 = Type.Missing;
                     object Range8 = Type.Missing;
@@ -595,15 +596,15 @@ namespace SafetyAudit
                     document.Tables[tableIndex].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep21");
                     document.Tables[tableIndex].Cell(1, 3).Range.Text = Utils.AppLabel("", "Rep22");
                     document.Tables[tableIndex].Cell(1, 4).Range.Text = Utils.AppLabel("", "Rep23");
-                    document.Tables[tableIndex].Cell(2, 1).Range.Text = node1.Country;
-                    document.Tables[tableIndex].Cell(2, 2).Range.Text = node1.Address;
-                    document.Tables[tableIndex].Cell(2, 3).Range.Text = node1.Contractor;
-                    document.Tables[tableIndex].Cell(2, 4).Range.Text = node1.Subcontractors;
+                    document.Tables[tableIndex].Cell(2, 1).Range.Text = projectNode.Country;
+                    document.Tables[tableIndex].Cell(2, 2).Range.Text = projectNode.Address;
+                    document.Tables[tableIndex].Cell(2, 3).Range.Text = projectNode.Contractor;
+                    document.Tables[tableIndex].Cell(2, 4).Range.Text = projectNode.Subcontractors;
                     ++tableIndex;
-                    var node2 = DBHandler.getCompanyNodeByNodeId(Utils.GetTreeNodeId(selectedNode.Parent), Globals.CurrentLanguage);
-                    var find4 = range1.Find;
+                    var siteNode = DBHandler.getCompanyNodeByNodeId(Utils.GetTreeNodeId(selectedNode.Parent), Globals.CurrentLanguage);
+                    var find4 = generalDataRange.Find;
                     object Range14 = "#SITELABEL";
-                    object label4 = Utils.AppLabel("", "Rep15") + ": " + node2.Name;
+                    object label4 = Utils.AppLabel("", "Rep15") + ": " + siteNode.Name;
                     object Range15 = Type.Missing;
                     object Range16 = Type.Missing;
                     object Range17 = Type.Missing;
@@ -620,10 +621,10 @@ namespace SafetyAudit
                     find4.Execute(ref Range14, ref Range15, ref Range16, ref Range17, ref Range18, ref Range19, ref Range20, ref Range21, ref missing20, ref missing19, ref Range22, ref missing21, ref missing21, ref missing22, ref missing23);
                     document.Tables[tableIndex].Cell(1, 1).Range.Text = Utils.AppLabel("", "Rep20");
                     document.Tables[tableIndex].Cell(1, 2).Range.Text = Utils.AppLabel("", "Rep21");
-                    document.Tables[tableIndex].Cell(2, 1).Range.Text = node2.Country;
-                    document.Tables[tableIndex].Cell(2, 2).Range.Text = node2.Address;
+                    document.Tables[tableIndex].Cell(2, 1).Range.Text = siteNode.Country;
+                    document.Tables[tableIndex].Cell(2, 2).Range.Text = siteNode.Address;
                     ++tableIndex;
-                    var find5 = range1.Find;
+                    var find5 = generalDataRange.Find;
                     object Range23 = "#AUDITLABEL";
                     object label5 = Utils.AppLabel("", "Rep18");
                     object missing24 = Type.Missing;
@@ -655,20 +656,20 @@ namespace SafetyAudit
                         var idListStart = auditById.Auditee.IndexOf("[[");
                         if (idListStart > -1)
                         {
-                            var auditFunctions1 = DBHandler.readAuditFunctions(Globals.CurrentLanguage, "");
+                            var localizedAuditFunctions = DBHandler.readAuditFunctions(Globals.CurrentLanguage, "");
                             var auditeeText = auditById.Auditee.Substring(0, idListStart);
                             if (auditeeText == ".")
                                 auditeeText = "";
-                            var strArray = auditById.Auditee.Substring(idListStart + 2).Replace("]]", "").Split(',');
+                            var functionIdTexts = auditById.Auditee.Substring(idListStart + 2).Replace("]]", "").Split(',');
                             var idIndex = 0;
-                            foreach (var functionIdText in strArray)
+                            foreach (var functionIdText in functionIdTexts)
                             {
-                                for (var functionIndex = 0; functionIndex < auditFunctions1.Count; ++functionIndex)
+                                for (var functionIndex = 0; functionIndex < localizedAuditFunctions.Count; ++functionIndex)
                                 {
                                     // Every id must parse as an int, or int.Parse throws and the
                                     // report is abandoned through the catch below.
-                                    if (auditFunctions1[functionIndex].FunctionId == int.Parse(functionIdText))
-                                        auditeeText = auditeeText + (idIndex > 0 ? ", " : auditeeText != "" ? " " : "") + auditFunctions1[functionIndex].Name;
+                                    if (localizedAuditFunctions[functionIndex].FunctionId == int.Parse(functionIdText))
+                                        auditeeText = auditeeText + (idIndex > 0 ? ", " : auditeeText != "" ? " " : "") + localizedAuditFunctions[functionIndex].Name;
                                 }
                                 ++idIndex;
                             }
@@ -682,7 +683,7 @@ namespace SafetyAudit
                     document.Tables[tableIndex].Cell(2, 3).Range.Text = auditById.WeatherConditions;
                     document.Tables[tableIndex].Cell(2, 4).Range.Text = auditById.Other;
                     ++tableIndex;
-                    var find6 = range1.Find;
+                    var find6 = generalDataRange.Find;
                     object Range25 = "#PARTICIPANTSLABEL";
                     object label6 = Utils.AppLabel("", "Rep19");
                     object missing35 = Type.Missing;
@@ -732,10 +733,10 @@ namespace SafetyAudit
                 }
                 else
                 {
-                    var range2 = document.Sections[2].Range;
+                    var sectionRange = document.Sections[2].Range;
                     object missing46 = Type.Missing;
                     object missing47 = Type.Missing;
-                    range2.Delete(ref missing46, ref missing47);
+                    sectionRange.Delete(ref missing46, ref missing47);
                 }
                 // The special first-page header and footer are turned off for the whole document.
                 // They are turned on again only for the cover section when it is kept.
@@ -743,12 +744,12 @@ namespace SafetyAudit
                 if (optionReportCoverPage)
                 {
                     document.Sections[1].PageSetup.DifferentFirstPageHeaderFooter = -1;
-                    var range1 = document.Sections[1].Range;
+                    var coverRange = document.Sections[1].Range;
                     if (Globals.Settings.ImageStream != null)
                     {
                         // Only the first inline shape is looked at. If it is a picture, the
                         // configured image is pasted at its place and the original is removed.
-                        foreach (InlineShape c in range1.InlineShapes)
+                        foreach (InlineShape c in coverRange.InlineShapes)
                         {
                             if (c.Type != WdInlineShapeType.wdInlineShapePicture)
                                 break;
@@ -756,7 +757,7 @@ namespace SafetyAudit
                             c.Range.Paste();
                             // The loop stops after one shape, so only the first inline shape in
                             // the cover range is capped to a height of 100 points.
-                            foreach (InlineShape inlineShape in range1.InlineShapes)
+                            foreach (InlineShape inlineShape in coverRange.InlineShapes)
                             {
                                 if (inlineShape.Height > 100f)
                                     inlineShape.Height = 100f;
@@ -767,7 +768,7 @@ namespace SafetyAudit
                             break;
                         }
                     }
-                    var find2 = range1.Find;
+                    var find2 = coverRange.Find;
                     object Range3 = "#REPORTTITLE";
                     object label2 = Utils.AppLabel("", "Rep1");
                     object missing3 = Type.Missing;
@@ -795,19 +796,19 @@ namespace SafetyAudit
                 }
                 else
                 {
-                    var range1 = document.Sections[1].Range;
+                    var sectionRange = document.Sections[1].Range;
                     object missing46 = Type.Missing;
                     object missing47 = Type.Missing;
-                    range1.Delete(ref missing46, ref missing47);
+                    sectionRange.Delete(ref missing46, ref missing47);
                 }
                 if (!optionReportDetails)
                 {
                     // The last section is the details section. Starting one character before it
                     // also removes the section break ahead of it.
-                    var range1 = document.Sections[document.Sections.Count].Range;
+                    var detailsRange = document.Sections[document.Sections.Count].Range;
                     object missing46 = Type.Missing;
                     object missing47 = Type.Missing;
-                    document.Range(range1.Start - 1, range1.End).Delete(ref missing46, ref missing47);
+                    document.Range(detailsRange.Start - 1, detailsRange.End).Delete(ref missing46, ref missing47);
                 }
                 // Headers and footers of every remaining section get their placeholders replaced,
                 // since each section has its own.
@@ -830,14 +831,14 @@ namespace SafetyAudit
                     object missing12 = Type.Missing;
                     object missing13 = Type.Missing;
                     find2.Execute(ref Range3, ref missing3, ref missing4, ref missing5, ref missing6, ref missing7, ref missing8, ref missing9, ref missing10, ref Find2, ref Range4, ref missing11, ref missing12, ref missing13, ref missing13);
-                    var range1 = section.Footers[WdHeaderFooterIndex.wdHeaderFooterPrimary].Range;
+                    var footerRange = section.Footers[WdHeaderFooterIndex.wdHeaderFooterPrimary].Range;
                     // Each footer placeholder is replaced in two passes. First it becomes a bold
                     // label followed by the placeholder again, then the placeholder becomes the
                     // non-bold value. The label and the value end up with different formatting.
-                    range1.Find.Text = "#FOOTERPROJECT";
-                    range1.Find.Replacement.Font.Bold = 1;
-                    range1.Find.Replacement.Text = Utils.AppLabel("", "Rep2") + ":  #FOOTERPROJECT";
-                    var find3 = range1.Find;
+                    footerRange.Find.Text = "#FOOTERPROJECT";
+                    footerRange.Find.Replacement.Font.Bold = 1;
+                    footerRange.Find.Replacement.Text = Utils.AppLabel("", "Rep2") + ":  #FOOTERPROJECT";
+                    var find3 = footerRange.Find;
                     object Range5 = "#FOOTERPROJECT";
                     object missing14 = Type.Missing;
                     object missing15 = Type.Missing;
@@ -854,9 +855,9 @@ namespace SafetyAudit
                     object missing25 = Type.Missing;
                     object missing26 = Type.Missing;
                     find3.Execute(ref Range5, ref missing14, ref missing15, ref missing16, ref missing17, ref missing18, ref missing19, ref missing20, ref missing21, ref missing22, ref Find3, ref missing23, ref missing25, ref missing24, ref missing26);
-                    range1.Find.Replacement.Font.Bold = 0;
-                    range1.Find.Replacement.Text = selectedNode.Parent.Parent.Text;
-                    var find4 = range1.Find;
+                    footerRange.Find.Replacement.Font.Bold = 0;
+                    footerRange.Find.Replacement.Text = selectedNode.Parent.Parent.Text;
+                    var find4 = footerRange.Find;
                     object Range14 = "#FOOTERPROJECT";
                     object missing28 = Type.Missing;
                     object missing29 = Type.Missing;
@@ -873,10 +874,10 @@ namespace SafetyAudit
                     object missing39 = Type.Missing;
                     object missing40 = Type.Missing;
                     find4.Execute(ref Range14, ref missing28, ref missing29, ref missing30, ref missing31, ref missing32, ref missing33, ref missing34, ref missing35, ref missing36, ref Find4, ref missing37, ref missing39, ref missing38, ref missing40);
-                    range1.Find.Text = "#FOOTERSITE";
-                    range1.Find.Replacement.Font.Bold = 1;
-                    range1.Find.Replacement.Text = Utils.AppLabel("", "Rep15") + ":  #FOOTERSITE";
-                    var find5 = range1.Find;
+                    footerRange.Find.Text = "#FOOTERSITE";
+                    footerRange.Find.Replacement.Font.Bold = 1;
+                    footerRange.Find.Replacement.Text = Utils.AppLabel("", "Rep15") + ":  #FOOTERSITE";
+                    var find5 = footerRange.Find;
                     object Range23 = "#FOOTERSITE";
                     object missing42 = Type.Missing;
                     object missing43 = Type.Missing;
@@ -893,9 +894,9 @@ namespace SafetyAudit
                     object missing53 = Type.Missing;
                     object missing54 = Type.Missing;
                     find5.Execute(ref Range23, ref missing42, ref missing43, ref missing44, ref missing45, ref missing46, ref missing47, ref missing48, ref missing49, ref missing50, ref Find5, ref missing51, ref missing53, ref missing52, ref missing54);
-                    range1.Find.Replacement.Font.Bold = 0;
-                    range1.Find.Replacement.Text = selectedNode.Parent.Text;
-                    var find6 = range1.Find;
+                    footerRange.Find.Replacement.Font.Bold = 0;
+                    footerRange.Find.Replacement.Text = selectedNode.Parent.Text;
+                    var find6 = footerRange.Find;
                     object Range32 = "#FOOTERSITE";
                     object missing56 = Type.Missing;
                     object missing57 = Type.Missing;
@@ -912,10 +913,10 @@ namespace SafetyAudit
                     object missing67 = Type.Missing;
                     object missing68 = Type.Missing;
                     find6.Execute(ref Range32, ref missing56, ref missing57, ref missing58, ref missing59, ref missing60, ref missing61, ref missing62, ref missing63, ref missing64, ref Find6, ref missing65, ref missing67, ref missing66, ref missing68);
-                    range1.Find.Text = "#FOOTERAUDIT";
-                    range1.Find.Replacement.Font.Bold = -1;
-                    range1.Find.Replacement.Text = Utils.AppLabel("", "Rep3") + ":  #FOOTERAUDIT";
-                    var find7 = range1.Find;
+                    footerRange.Find.Text = "#FOOTERAUDIT";
+                    footerRange.Find.Replacement.Font.Bold = -1;
+                    footerRange.Find.Replacement.Text = Utils.AppLabel("", "Rep3") + ":  #FOOTERAUDIT";
+                    var find7 = footerRange.Find;
                     object Range41 = "#FOOTERAUDIT";
                     object missing70 = Type.Missing;
                     object missing71 = Type.Missing;
@@ -932,12 +933,12 @@ namespace SafetyAudit
                     object missing81 = Type.Missing;
                     object missing82 = Type.Missing;
                     find7.Execute(ref Range41, ref missing70, ref missing71, ref missing72, ref missing73, ref missing74, ref missing75, ref missing76, ref missing77, ref missing78, ref Find7, ref missing79, ref missing81, ref missing80, ref missing82);
-                    range1.Find.Replacement.Font.Bold = 0;
+                    footerRange.Find.Replacement.Font.Bold = 0;
                     // The audit placeholder is carried forward after each value. The number, start
                     // date and end date are chained into the same footer line, each with its own
                     // bold label.
-                    range1.Find.Replacement.Text = auditById.AuditNum.ToString() + "          #FOOTERAUDIT";
-                    var find8 = range1.Find;
+                    footerRange.Find.Replacement.Text = auditById.AuditNum.ToString() + "          #FOOTERAUDIT";
+                    var find8 = footerRange.Find;
                     object Range50 = "#FOOTERAUDIT";
                     object missing84 = Type.Missing;
                     object missing85 = Type.Missing;
@@ -954,9 +955,9 @@ namespace SafetyAudit
                     object missing95 = Type.Missing;
                     object missing96 = Type.Missing;
                     find8.Execute(ref Range50, ref missing84, ref missing85, ref missing86, ref missing87, ref missing88, ref missing89, ref missing90, ref missing91, ref missing92, ref Find8, ref missing93, ref missing95, ref missing94, ref missing96);
-                    range1.Find.Replacement.Font.Bold = -1;
-                    range1.Find.Replacement.Text = Utils.AppLabel("", "Rep4") + ":  #FOOTERAUDIT";
-                    var find9 = range1.Find;
+                    footerRange.Find.Replacement.Font.Bold = -1;
+                    footerRange.Find.Replacement.Text = Utils.AppLabel("", "Rep4") + ":  #FOOTERAUDIT";
+                    var find9 = footerRange.Find;
                     object Range59 = "#FOOTERAUDIT";
                     object missing98 = Type.Missing;
                     object missing99 = Type.Missing;
@@ -973,9 +974,9 @@ namespace SafetyAudit
                     object missing109 = Type.Missing;
                     object missing110 = Type.Missing;
                     find9.Execute(ref Range59, ref missing98, ref missing99, ref missing100, ref missing101, ref missing102, ref missing103, ref missing104, ref missing105, ref missing106, ref Find9, ref missing107, ref missing109, ref missing108, ref missing110);
-                    range1.Find.Replacement.Font.Bold = 0;
-                    range1.Find.Replacement.Text = auditById.StartDate.ToShortDateString() + "          #FOOTERAUDIT";
-                    var find10 = range1.Find;
+                    footerRange.Find.Replacement.Font.Bold = 0;
+                    footerRange.Find.Replacement.Text = auditById.StartDate.ToShortDateString() + "          #FOOTERAUDIT";
+                    var find10 = footerRange.Find;
                     object Range68 = "#FOOTERAUDIT";
                     object missing112 = Type.Missing;
                     object missing113 = Type.Missing;
@@ -992,9 +993,9 @@ namespace SafetyAudit
                     object missing123 = Type.Missing;
                     object missing124 = Type.Missing;
                     find10.Execute(ref Range68, ref missing112, ref missing113, ref missing114, ref missing115, ref missing116, ref missing117, ref missing118, ref missing119, ref missing120, ref Find10, ref missing121, ref missing123, ref missing122, ref missing124);
-                    range1.Find.Replacement.Font.Bold = -1;
-                    range1.Find.Replacement.Text = Utils.AppLabel("", "Rep5") + ":  #FOOTERAUDIT";
-                    var find11 = range1.Find;
+                    footerRange.Find.Replacement.Font.Bold = -1;
+                    footerRange.Find.Replacement.Text = Utils.AppLabel("", "Rep5") + ":  #FOOTERAUDIT";
+                    var find11 = footerRange.Find;
                     object Range77 = "#FOOTERAUDIT";
                     object missing126 = Type.Missing;
                     object missing127 = Type.Missing;
@@ -1011,10 +1012,10 @@ namespace SafetyAudit
                     object missing137 = Type.Missing;
                     object missing138 = Type.Missing;
                     find11.Execute(ref Range77, ref missing126, ref missing127, ref missing128, ref missing129, ref missing130, ref missing131, ref missing132, ref missing133, ref missing134, ref Find11, ref missing135, ref missing137, ref missing136, ref missing138);
-                    range1.Find.Replacement.Font.Bold = 0;
+                    footerRange.Find.Replacement.Font.Bold = 0;
                     // The last replacement adds no placeholder, so no #FOOTERAUDIT text remains.
-                    range1.Find.Replacement.Text = auditById.EndDate.ToShortDateString();
-                    var find12 = range1.Find;
+                    footerRange.Find.Replacement.Text = auditById.EndDate.ToShortDateString();
+                    var find12 = footerRange.Find;
                     object Range86 = "#FOOTERAUDIT";
                     object missing140 = Type.Missing;
                     object missing141 = Type.Missing;
@@ -1032,8 +1033,8 @@ namespace SafetyAudit
                     object missing152 = Type.Missing;
                     find12.Execute(ref Range86, ref missing140, ref missing141, ref missing142, ref missing143, ref missing144, ref missing145, ref missing146, ref missing147, ref missing148, ref Find12, ref missing149, ref missing151, ref missing150, ref missing152);
                 }
-                // For PDF output, the Word file is saved under the .docx name (docxPath) and the PDF
-                // is exported to reportPath. Otherwise reportPath itself is the .docx.
+                // For PDF output, the Word file is saved under the .docx name (docxPath) and the
+                // PDF is exported to reportPath. Otherwise reportPath itself is the .docx.
                 document.SaveAs2(FileName: optionReportPDFOutput ? docxPath : reportPath);
                 Cursor.Current = Cursors.Default;
                 // Word is shown and brought to the front. In the .docx case this is the last step,
