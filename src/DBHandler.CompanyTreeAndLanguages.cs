@@ -11,10 +11,6 @@ namespace SafetyAudit
 {
     public partial class DBHandler
     {
-        // Depth of the nested calls that deleteCompanyNode and copyCompanyNodeStructure make into
-        // themselves. Only the outermost call commits.
-        private static int deleteNodeDepth = 0;
-        private static int copyNodeDepth = 0;
 	    /// <summary>
 	    /// Adds a node in two steps: the CompanyStructure row, then its CompanyStructureNames row
 	    /// for node.LangCode. Both run in the shared transaction. It is committed here only when no
@@ -269,7 +265,7 @@ namespace SafetyAudit
         /// its child nodes first. A site deletes its audits first. The node's own name rows and
         /// structure row are removed last, so no child or audit is left pointing at a missing node.
         /// </summary>
-        public static SafetyAuditTypes.RecordUpdateStateType deleteCompanyNode(SafetyAuditTypes.StructureNodeType node)
+        public static SafetyAuditTypes.RecordUpdateStateType deleteCompanyNode(SafetyAuditTypes.StructureNodeType node, bool doCommit = true)
 	    {
 		    try
 		    {
@@ -284,8 +280,9 @@ namespace SafetyAudit
                 }
 
                 // For company and project levels, the children are found by ParentId and each is
-                // deleted recursively. The recursive calls share this transaction. An inner
-                // failure rolls it back, and the deletion stops with the child's result.
+                // deleted recursively. The recursive calls share this transaction and leave the
+                // commit to this call. An inner failure rolls it back, and the deletion stops with
+                // the child's result.
                 if (node.Level == SafetyAuditTypes.StructureLevelType.Contract || node.Level == SafetyAuditTypes.StructureLevelType.Project)
                 {
                     SQLiteDataReader rdr = sqlCommand("SELECT Id, NodeLevel"
@@ -295,24 +292,11 @@ namespace SafetyAudit
                     {
                         // The child is built with empty text fields and LastModified 0. Deletion
                         // uses only its Id and Level. Name is used only in the audit trail text.
-                        SafetyAuditTypes.RecordUpdateStateType childResult;
-                        deleteNodeDepth++;
-                        try
-                        {
-                            childResult = deleteCompanyNode(new SafetyAuditTypes.StructureNodeType(rdr.GetInt32(0), Globals.CurrentLanguage,
-                                                       "", "", "", "", "", node.Id, (SafetyAuditTypes.StructureLevelType)rdr.GetInt32(1), 0));
-                        }
-                        finally
-                        {
-                            deleteNodeDepth--;
-                        }
+                        SafetyAuditTypes.RecordUpdateStateType childResult = deleteCompanyNode(new SafetyAuditTypes.StructureNodeType(rdr.GetInt32(0), Globals.CurrentLanguage,
+                                                       "", "", "", "", "", node.Id, (SafetyAuditTypes.StructureLevelType)rdr.GetInt32(1), 0), false);
                         if (childResult != SafetyAuditTypes.RecordUpdateStateType.Successful)
                         {
                             rdr.Close();
-                            if (transaction.Connection != null)
-                            {
-                                transaction.Rollback();
-                            }
                             return childResult;
                         }
                     }
@@ -373,7 +357,7 @@ namespace SafetyAudit
                 insertAuditTrail("Delete project/site: " + node.Name.Replace("\"", "\"\""));
 
 
-                if (!collectiveTransactionOpen && deleteNodeDepth == 0 && transaction.Connection != null)
+                if (!collectiveTransactionOpen && doCommit && transaction.Connection != null)
                 {
                     transaction.Commit();
                 }
@@ -451,7 +435,7 @@ namespace SafetyAudit
         /// is false, only the source's children or audits are copied, straight under destNodeId.
         /// The copy flags are passed on to every copied audit.
         /// </summary>
-        public static bool copyCompanyNodeStructure(int sourceNodeId, int destNodeId, string lang, bool includeSourceNode, bool copyFindings, bool copyRatings, bool copyComments, bool copyRecommendation, bool copyReferences, bool copyAttachments)
+        public static bool copyCompanyNodeStructure(int sourceNodeId, int destNodeId, string lang, bool includeSourceNode, bool copyFindings, bool copyRatings, bool copyComments, bool copyRecommendation, bool copyReferences, bool copyAttachments, bool doCommit = true)
 	    {
 		    // Copying a node onto itself, or using Id 0 on either side, does nothing and counts as
 		    // success.
@@ -549,17 +533,7 @@ namespace SafetyAudit
 					    {
 						    // Each child is copied with includeSourceNode true, so it gets a new
 						    // Id under the copy made at this level.
-						    bool copied;
-						    copyNodeDepth++;
-						    try
-						    {
-							    copied = copyCompanyNodeStructure(node.Id, nodeId, lang, true, copyFindings, copyRatings, copyComments, copyRecommendation, copyReferences, copyAttachments);
-						    }
-						    finally
-						    {
-							    copyNodeDepth--;
-						    }
-						    if(!copied)
+						    if(!copyCompanyNodeStructure(node.Id, nodeId, lang, true, copyFindings, copyRatings, copyComments, copyRecommendation, copyReferences, copyAttachments, false))
 						    {
                                 if (transaction.Connection != null)
                                 {
@@ -611,7 +585,7 @@ namespace SafetyAudit
 
 			    insertAuditTrail("Copy structure from " + source.Name.Replace("\"","\"\"") + " to " + dest.Name.Replace("\"","\"\""));
 
-                if (!collectiveTransactionOpen && copyNodeDepth == 0 && transaction.Connection != null)
+                if (!collectiveTransactionOpen && doCommit && transaction.Connection != null)
                 {
                     transaction.Commit();
                 }
