@@ -279,8 +279,9 @@ namespace SafetyAudit
 						}
 						catch (Exception ex)
 						{
-							// Any parse or indexing error ends up here, but the collective
-							// transaction is neither committed nor rolled back on this path.
+							// Any parse or indexing error ends up here; the lines imported
+							// before it are rolled back.
+							DBHandler.rollbackCollectiveTransaction();
 							MessageBox.Show(Utils.AppMessage("139"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Information);
 						}
 					}
@@ -305,35 +306,49 @@ namespace SafetyAudit
 						List<int> colSpans = new List<int>();
 						List<int> bookmarkStarts = new List<int>();
 						DBHandler.beginCollectiveTransaction();
-						// UsedRange is re-read on every pass, and rows are counted from 1 because
-						// Excel ranges are 1-based.
-						while (i <= ws.UsedRange.Rows.Count)
+						try
 						{
-							// Only rows with an id in column A, text in column B, a white fill,
-							// and not a continuation of an open merged block are imported; the one
-							// named header text is excluded.
-							if (excel.Cells[i, 1].Value != null && excel.Cells[i, 1].Value.ToString() != "" && excel.Cells[i, 2].Value != null && excel.Cells[i, 2].Value != "" && excel.Cells[i, 2].Value != "ΠΕΔΙΟ" && (double)excel.Cells[i, 2].Interior.Color == 0xFFFFFF && !(startMerging && excel.Cells[i, 2].MergeCells))
+							// UsedRange is re-read on every pass, and rows are counted from 1 because
+							// Excel ranges are 1-based.
+							while (i <= ws.UsedRange.Rows.Count)
 							{
-								// The first merged cell opens a block and is imported as a
-								// legislation heading with its column position.
-								if (!startMerging && excel.Cells[i, 2].MergeCells)
+								// Only rows with an id in column A, text in column B, a white fill,
+								// and not a continuation of an open merged block are imported; the one
+								// named header text is excluded.
+								if (excel.Cells[i, 1].Value != null && excel.Cells[i, 1].Value.ToString() != "" && excel.Cells[i, 2].Value != null && excel.Cells[i, 2].Value != "" && excel.Cells[i, 2].Value != "ΠΕΔΙΟ" && (double)excel.Cells[i, 2].Interior.Color == 0xFFFFFF && !(startMerging && excel.Cells[i, 2].MergeCells))
 								{
-									startMerging = true;
-									colSpan++;
-									rowSpan = 0;
-									colSpans.Add(int.Parse(excel.Cells[i, 1].Value.ToString()));
-									DBHandler.importC1LegislationFromXlsm(int.Parse(excel.Cells[i, 1].Value.ToString()), lang, excel.Cells[i, 2].Value, colSpan, out mergeStart, out mergeEnd, false);
+									// The first merged cell opens a block and is imported as a
+									// legislation heading with its column position.
+									if (!startMerging && excel.Cells[i, 2].MergeCells)
+									{
+										startMerging = true;
+										colSpan++;
+										rowSpan = 0;
+										colSpans.Add(int.Parse(excel.Cells[i, 1].Value.ToString()));
+										DBHandler.importC1LegislationFromXlsm(int.Parse(excel.Cells[i, 1].Value.ToString()), lang, excel.Cells[i, 2].Value, colSpan, out mergeStart, out mergeEnd, false);
+									}
+									else
+									{
+										// A non-merged row after a merged block closes that block.
+										if (startMerging && !excel.Cells[i, 2].MergeCells)
+											startMerging = false;
+										rowSpan++;
+										colSpans.Add(int.Parse(excel.Cells[i, 1].Value.ToString()));
+									}
 								}
-								else
-								{
-									// A non-merged row after a merged block closes that block.
-									if (startMerging && !excel.Cells[i, 2].MergeCells)
-										startMerging = false;
-									rowSpan++;
-									colSpans.Add(int.Parse(excel.Cells[i, 1].Value.ToString()));
-								}
+								i++;
 							}
-							i++;
+						}
+						catch (Exception)
+						{
+							// A row whose id is not a whole number, or a cell that cannot be
+							// read, imports nothing: the rows before it are rolled back and Excel
+							// is closed.
+							DBHandler.rollbackCollectiveTransaction();
+							workbook.Close(0);
+							excel.Quit();
+							MessageBox.Show(Utils.AppMessage("139"), Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+							return;
 						}
 						
 						DBHandler.commitCollectiveTransaction();

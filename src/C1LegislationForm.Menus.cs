@@ -118,8 +118,8 @@ namespace SafetyAudit
                 if (dg.CurrentRow.Cells["LegislationId"].Value != null) dg.CurrentRow.Selected = true;
                 // The Tag of the SystemId cell holds the row's active flag; only rows in the same
                 // state as the current row are toggled, so a mixed selection is never flipped both
-                // ways.
-                activate = (bool)dg.CurrentRow.Cells["SystemId"].Tag;
+                // ways. The new row has no Tag and toggles nothing.
+                if (dg.CurrentRow.Cells["SystemId"].Tag != null) activate = (bool)dg.CurrentRow.Cells["SystemId"].Tag;
             }
             if (dg.SelectedRows.Count > 0)
             {
@@ -162,8 +162,8 @@ namespace SafetyAudit
             if (dg.SelectedRows.Count == 0)
             {
                 if (dg.CurrentRow != null && dg.CurrentRow.Cells["FieldId"].Value != null) dg.CurrentRow.Selected = true;
-                // CurrentRow is read here even when it was found null on the line above.
-                activate = (bool)dg.CurrentRow.Cells["SystemId"].Tag;
+                // The new row has no Tag and toggles nothing.
+                if (dg.CurrentRow != null && dg.CurrentRow.Cells["SystemId"].Tag != null) activate = (bool)dg.CurrentRow.Cells["SystemId"].Tag;
             }
             if (dg.SelectedRows.Count > 0)
             {

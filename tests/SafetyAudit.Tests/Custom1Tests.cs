@@ -147,6 +147,63 @@ namespace SafetyAudit.Tests
             Assert.Equal(100, act.SystemId);
         }
 
+        // An import that meets a row it cannot take (in Legislation.txt a field of a legislation
+        // it does not hold, in the sheet a column A "x") gives message 139 and keeps none of the
+        // rows before it.
+        [Fact]
+        public void LegislationImport_BadRow_ImportsNothing()
+        {
+            string zipFile = Path.Combine(dir, "Legislation.zip"), sheetFile = Path.Combine(dir, "Legislation_ENG.xlsm");
+            using (ZipArchive zip = ZipFile.Open(zipFile, ZipArchiveMode.Create))
+            using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
+            {
+                text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
+                text.WriteLine("1\tMachinery Directive\t\t\t\t0");
+                text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
+                text.WriteLine("9\t\tGuards on moving parts\tArt. 4\t\t\t\t\t0");
+            }
+            using (XLWorkbook book = new XLWorkbook())
+            {
+                IXLWorksheet sheet = book.AddWorksheet("Legislation");
+                sheet.Cell(1, 1).SetValue(100);
+                sheet.Cell(1, 2).SetValue("Safety at Work Act");
+                sheet.Range(1, 2, 1, 3).Merge();
+                sheet.Cell(2, 1).SetValue("x");
+                sheet.Cell(2, 2).SetValue("Art. 1 Duties of the employer");
+                book.SaveAs(sheetFile);
+            }
+
+            using (C1LegislationForm form = new C1LegislationForm())
+            {
+                form.Show();
+                foreach (string file in new[] { zipFile, sheetFile })
+                {
+                    var dialogs = Ui.Run(() => Ui.Call(form, "ImportButton_Click", form, EventArgs.Empty), f => Pick(f, file));
+                    Assert.Contains(Utils.AppMessage("139"), dialogs.Last());
+                    Assert.DoesNotContain(DBHandler.readAllC1Legislation(""), l => l.Name == "Machinery Directive" || l.Name == "Safety at Work Act");
+                }
+            }
+        }
+
+        // Activate in the menu of either grid's new row changes nothing.
+        [Fact]
+        public void ActivateMenu_OnTheNewRow_ChangesNothing()
+        {
+            using (C1LegislationForm form = new C1LegislationForm())
+            {
+                form.Show();
+                foreach (string grid in new[] { "LegislationDataGrid", "FieldsDataGrid" })
+                {
+                    DataGridView dg = Ui.Field<DataGridView>(form, grid);
+                    int rows = dg.Rows.Count;
+                    dg.CurrentCell = dg.Rows[dg.NewRowIndex].Cells[dg.Columns.Cast<DataGridViewColumn>().First(c => c.Visible).Index];
+                    dg.ClearSelection();
+                    Ui.Call(form, grid == "FieldsDataGrid" ? "MenuActivateFieldHandler" : "MenuActivateLegislationHandler", form, EventArgs.Empty);
+                    Assert.Equal(rows, dg.Rows.Count);
+                }
+            }
+        }
+
         // A .zip holding Legislation.txt with the Machinery Directive and its field Guards on
         // moving parts, in the section and subsection columns given.
         static void LegislationZip(string file, string sectionAndSubsection)
