@@ -449,6 +449,7 @@ namespace SafetyAudit
 			// newly chosen language's file.
 			SaveLangFile();
 			KeyValuePair<string, string> item = (KeyValuePair<string, string>)LanguageSelectionComboBox.Items[LanguageSelectionComboBox.SelectedIndex];
+			string prevLang = currLang;
 			currLang = item.Value;
 			try
 			{
@@ -471,7 +472,12 @@ namespace SafetyAudit
 				FillGrid();
 				SetFont();
 			}
-			catch (Exception) { }
+			catch (Exception ex)
+			{
+				// The grid still holds the previous language, so its saves stay in that file.
+				currLang = prevLang;
+				MessageBox.Show(ex.Message, Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 
 		private void LanguageSelectionComboBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -566,9 +572,16 @@ namespace SafetyAudit
 					success = (DBHandler.insertLanguage(insertAbbrev, insertName, LanguageSelectionComboBox.Items.Count) == RecordUpdateStateType.Successful);
 				if (success && (popLabelFile != ""))
 				{
-					// A failed copy stops the insert before any list or file is changed.
+					// A failed copy stops the insert before any list or file is changed, and takes
+					// the language out of the database again.
 					try { File.Copy(popLabelFile, Path.Combine(Globals.PublicAppDocumentsDir, "Lang", (insertAbbrev + ".lng")), true); }
-					catch { success = false; }
+					catch (Exception ex)
+					{
+						success = false;
+						if (DBHandler.isConnectedToDB())
+							DBHandler.deleteLanguage(insertAbbrev);
+						MessageBox.Show(string.Format(Utils.AppMessage("124"), insertAbbrev + ".lng") + "\r\n(" + ex.Message + ")", Utils.AppMessage("SafetyAudit"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+					}
 				}
 				if (success)
 				{
