@@ -727,8 +727,8 @@ namespace SafetyAudit
 
 		/// <summary>
 		/// Two modes. When newFieldId &gt; 0, all attachments of the item, in the given language,
-		/// are repointed to that field. Otherwise the item's attachment name and bytes are
-		/// replaced, or a new attachment is inserted when none matches.
+		/// are repointed to that field. Otherwise the name and bytes of the item's attachment
+		/// with attachedFile.Id are replaced, or a new attachment is inserted when none matches.
 		/// </summary>
 		static public SafetyAuditTypes.RecordUpdateStateType updateAuditFieldAttachments(SafetyAuditTypes.AuditFieldAttachmentType attachedFile, bool doCommit, int newFieldId = 0)
 		{
@@ -752,8 +752,6 @@ namespace SafetyAudit
 				}
 				else
 				{
-				    // This UPDATE has no Id filter, so every attachment matching the item and
-				    // language gets the same name and file.
 				    afaQuery += " SET AttachedFileName = @fileName" +
 				        " , AttachedFile = @file ";
                 }
@@ -768,12 +766,18 @@ namespace SafetyAudit
                     afaQuery += " AND AuditFieldId = " + attachedFile.AuditFieldId.ToString();
                 }
 				afaQuery += " AND LangCode = @langCode";
+				// Only the one attachment is replaced; a move takes all of the item's.
+				if (newFieldId <= 0)
+				{
+				    afaQuery += " AND Id = @id";
+				}
 
 				SQLiteCommand updFAFile = sqlCommand(afaQuery, conn);
 				updFAFile.Parameters.AddWithValue("@langCode", attachedFile.LangCode);
 				if (newFieldId <= 0)
 				{
 					updFAFile.Parameters.AddWithValue("@fileName", attachedFile.AttachedFileName);
+					updFAFile.Parameters.AddWithValue("@id", attachedFile.Id);
 				}
 
 				if (attachedFile.AttachedFile != null)

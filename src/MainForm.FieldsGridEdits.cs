@@ -106,8 +106,9 @@ namespace SafetyAudit
                     {
                         DataGridViewCheckBoxCell vCell = (DataGridViewCheckBoxCell)aFieldsDataGrid[vCurrentSectionRow][vCurrentSubsectionRow].Rows[e.RowIndex].Cells["C1Compliance"];
                         // The checkbox is toggled by hand and the edit is committed at once, so a
-                        // single click changes the value.
-                        if (vCell.Value == vCell.TrueValue)
+                        // single click changes the value. The values are compared as text, as a
+                        // loaded "True" and the bool true both stand for checked.
+                        if (Convert.ToString(vCell.Value) == Convert.ToString(vCell.TrueValue))
                         {
                             aFieldsDataGrid[vCurrentSectionRow][vCurrentSubsectionRow].Rows[e.RowIndex].Cells["C1Compliance"].Value = vCell.FalseValue;
                             vCell.Value = vCell.FalseValue;
@@ -124,13 +125,17 @@ namespace SafetyAudit
                         aFieldsDataGrid[vCurrentSectionRow][vCurrentSubsectionRow].BeginEdit(false);
                     }
                 }
-                // If the picker is still open when another column is clicked, its date is written
-                // into the clicked row and the picker closes.
+                // If the picker is still open when another column or a header is clicked, its date
+                // is written into the row it was opened on, which is marked changed, and the
+                // picker closes.
                 if (C1CompletionDateTimePicker.Visible
                     && C1CompletionDateTimePicker.Tag != null
-                    && vFieldsDataGrid.Columns[e.ColumnIndex].Name != "C1CompletionDate")
+                    && (e.ColumnIndex < 0 || vFieldsDataGrid.Columns[e.ColumnIndex].Name != "C1CompletionDate"))
                 {
-                    vFieldsDataGrid.Rows[e.RowIndex].Cells["C1CompletionDate"].Value = C1CompletionDateTimePicker.Value.ToShortDateString();
+                    string[] pickerTag = C1CompletionDateTimePicker.Tag.ToString().Split('|');
+                    DataGridViewRow pickerRow = aFieldsDataGrid[Convert.ToInt32(pickerTag[0])][Convert.ToInt32(pickerTag[1])].Rows[Convert.ToInt32(pickerTag[2])];
+                    pickerRow.Cells["C1CompletionDate"].Value = C1CompletionDateTimePicker.Value.ToShortDateString();
+                    pickerRow.Cells["RowChanged"].Value = "True";
                     C1CompletionDateTimePicker.Visible = false;
                     C1CompletionDateTimePicker.Tag = "||";
                     aFieldsDataGrid[vCurrentSectionRow][vCurrentSubsectionRow].Focus();
@@ -374,12 +379,14 @@ namespace SafetyAudit
                     }
                     else
                     {
-                        // Deletion happens only for a row with an RAId value and only after the
-                        // user answers Yes.
-                        if (aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["RAId"].Value != null
+                        // Deletion happens only for a row with an Id value and only after the
+                        // user answers Yes. The record is found by the row's Id and stored field id.
+                        if (aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["Id"].Value != null
                             && MessageBox.Show(string.Format(Utils.AppMessage("111"), aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["FieldName"].Value.ToString()),
                             Utils.AppMessage("SafetyAudit"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
+                            auditField.Id = Convert.ToInt32(aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["Id"].Value);
+                            auditField.FieldId = Convert.ToInt32(aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows[rowIndex].Cells["FieldId"].Tag);
                             DBHandler.deleteAuditFields(auditField, true);
                             aFieldsDataGrid[currentSectionRow][currentSubsectionRow].Rows.RemoveAt(rowIndex);
                         }

@@ -190,6 +190,44 @@ namespace SafetyAudit.Tests
             }
         }
 
+        // Custom1: a second click on the compliance box unchecks it; the completion date picker,
+        // left open by a click on a header or on another row, puts its date into its own row,
+        // which is then stored.
+        [Fact]
+        public void C1FieldRow_ComplianceUncheckedAndDateKeptOnItsRow()
+        {
+            Ui.SetGlobal("productCustomization", ProductCustomizationType.Custom1);
+            try
+            {
+                MainForm form = Open(false);
+                DataGridView grid = FieldsGrid(form);
+                for (int row = 0; row < 2; row++)
+                {
+                    Click(grid, row, "FieldName");
+                    Ui.Field<ComboBox>(form, "aFieldsComboBox").SelectedIndex = 0;
+                    grid.Rows[row].Cells["Findings"].Value = "Finding " + row;
+                    grid.CurrentCell = grid.Rows[1 - row].Cells["Findings"];
+                }
+                Click(grid, 0, "C1Compliance");
+                Click(grid, 0, "C1Compliance");
+                Ui.Field<TabControl>(form, "AuditTabControl").SelectedIndex = 1;
+                Click(grid, 0, "C1CompletionDate");
+                // A header click, as .NET raises it (Mono raises no CellClick for headers).
+                Ui.Call(form, "aFieldsDataGrid_CellClick", grid, new DataGridViewCellEventArgs(grid.Columns["Findings"].Index, -1));
+                Click(grid, 0, "C1CompletionDate");
+                Click(grid, 1, "Findings");
+
+                Assert.Null(grid.Rows[1].Cells["C1CompletionDate"].Value);
+                AuditFieldType stored = DBHandler.readAuditFields(auditId, 1, 1, "ENG").Single(f => f.FieldId == 1);
+                Assert.Equal(new object[] { false, DateTime.Today }, new object[] { stored.C1Compliance, stored.C1CompletionDate.Date });
+                Ui.Close(form);
+            }
+            finally
+            {
+                Ui.SetGlobal("productCustomization", ProductCustomizationType.None);
+            }
+        }
+
         // A participant is typed into the blank row, given a From date through the date
         // picker and a function through the functions box, and deleted with Del.
         [Fact]
@@ -317,6 +355,22 @@ namespace SafetyAudit.Tests
             });
             Assert.Equal(new[] { "plan.txt", "door.txt", "plan.txt,door.txt", "door.txt" }, shown);
             Assert.Equal("door.txt", DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG").Single().AttachedFileName);
+            Ui.Close(form);
+        }
+
+        // Two files attached to one item are two attachments; replacing one (by its id) leaves
+        // the other as it was.
+        [Fact]
+        public void Attachment_ReplacedById_LeavesTheOther()
+        {
+            MainForm form = Open(true);
+            int id = DBHandler.readAuditFields(auditId, 1, 1, "ENG").Single().Id;
+            foreach (string name in new[] { "plan.txt", "door.txt" })
+                DBHandler.updateAuditFieldAttachments(new AuditFieldAttachmentType(0, auditId, 1, 1, 1, "ENG", name, new byte[] { 1 }, id), true);
+            AuditFieldAttachmentType plan = DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG").First(a => a.AttachedFileName == "plan.txt");
+            DBHandler.updateAuditFieldAttachments(new AuditFieldAttachmentType(plan.Id, auditId, 1, 1, 1, "ENG", "plan2.txt", new byte[] { 2 }, id), true);
+
+            Assert.Equal(new[] { "door.txt", "plan2.txt" }, DBHandler.readAuditFieldAttachments(auditId, 1, 1, 1, 0, 0, "ENG").Select(a => a.AttachedFileName).OrderBy(n => n));
             Ui.Close(form);
         }
 
