@@ -724,10 +724,10 @@ namespace SafetyAudit
                                 bool found = false;
                                 for (int r = 0; r < rowNr; r++)
                                     {
-                                    // Length - 2 covers the language columns and DisplayOrder but
-                                    // not Id. A line counts as already present when any one of
-                                    // these fields equals the same cell in any row.
-                                    for (int i = 0; i < details.Length - 2; i++)
+                                    // Length - 3 covers the language columns but not DisplayOrder
+                                    // and Id. A line counts as already present when any one of
+                                    // its names equals the same cell in any row.
+                                    for (int i = 0; i < details.Length - 3; i++)
                                         {
                                         if (DeadlinesDataGrid.Rows[r].Cells[i].Value != null && DeadlinesDataGrid.Rows[r].Cells[i].Value.ToString() == details[i])
                                             {

@@ -419,10 +419,13 @@ namespace SafetyAudit
                     rating = dg.Rows[e.RowIndex].Cells["Name"].Value.ToString();
                 }
                 // A row without RatingId has never been saved; it takes the next free id, written
-                // to the hidden cell while changes are suppressed.
+                // to the hidden cell while changes are suppressed. Ids of rows not saved yet (a
+                // name without a description) are not free either.
                 if (dg.Rows[e.RowIndex].Cells["RatingId"].Value == null || dg.Rows[e.RowIndex].Cells["RatingId"].Value.ToString() == "")
                 {
                     ratingId = DBHandler.getMaxRatingId() + 1;
+                    foreach (DataGridViewRow row in dg.Rows)
+                        if (row.Cells["RatingId"].Value != null && row.Cells["RatingId"].Value.ToString() != "" && (int)row.Cells["RatingId"].Value >= ratingId) ratingId = (int)row.Cells["RatingId"].Value + 1;
                     dg.Rows[e.RowIndex].Cells["RatingId"].Value = ratingId;
                 }
                 else
@@ -867,7 +870,8 @@ namespace SafetyAudit
                                     else if (RatingsDataGrid.Columns[i].Name == "DeadlineName" && items[i] != "")
                                     {
                                         // Deadlines are matched by name; an unknown name is
-                                        // created as a new ENG deadline with the next free id.
+                                        // created as a new ENG deadline with the next free id,
+                                        // which later lines then find.
                                         SafetyAuditTypes.DeadlineType dt = deadlines.FirstOrDefault(p => p.Name == items[i]);
                                         if (dt != null)
                                         {
@@ -878,6 +882,7 @@ namespace SafetyAudit
                                             int newTag = 0;
                                             int dlId = DBHandler.getMaxDeadlineId() + 1;
                                             DBHandler.insertDeadline(dlId, "ENG", items[i], 0, out newTag, true);
+                                            deadlines = DBHandler.readAllDeadlines("");
                                             RatingsDataGrid.Rows[rowIndex].Cells[i].Tag = dlId;
                                         }
                                     }

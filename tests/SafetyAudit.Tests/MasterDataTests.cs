@@ -245,6 +245,46 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
+        // Names typed into two new rows before either gets a description: each rating keeps
+        // its own id and description.
+        [Fact]
+        public void Ratings_TwoNamesBeforeTheirDescriptions()
+        {
+            NewFile();
+            RatingsForm form = Open<RatingsForm>();
+            DataGridView grid = Grid(form, "RatingsDataGrid");
+
+            Type(grid, 0, "Name", "Serious");
+            Type(grid, 1, "Name", "Minor");
+            Type(grid, 0, "ENG", "Serious finding");
+            Type(grid, 1, "ENG", "Minor finding");
+            form.Close();
+
+            Assert.Equal(new[] { "1 Serious Serious finding", "2 Minor Minor finding" },
+                DBHandler.readAllRatings("").OrderBy(r => r.RatingId).Select(r => r.RatingId + " " + r.Name + " " + r.Description));
+        }
+
+        // Imports: two rating lines naming the same new deadline create it once; deadline lines
+        // with new names and the same display order are all imported.
+        [Fact]
+        public void Imports_NewDeadlineNamedTwiceAndDeadlineSharingAnOrder()
+        {
+            string dir = NewFile();
+            string ratings = Path.Combine(dir, "ratings.csv"), deadlines = Path.Combine(dir, "deadlines.csv");
+            File.WriteAllLines(ratings, new[] { "#Name;ENG;Deadline;CAR;Color;Order;Id;",
+                "Serious;Serious finding;30 days;True;0000FF;1;;", "Major;Major finding;30 days;True;00FFFF;2;;" });
+            RatingsForm form = Open<RatingsForm>();
+            Ui.Run(() => Ui.Call(form, "ImportButton_Click", null, EventArgs.Empty), FileDialog(ratings));
+            form.Close();
+            Assert.Equal(new[] { "30 days" }, DBHandler.readAllDeadlines("").Select(d => d.Name));
+
+            File.WriteAllLines(deadlines, new[] { "#ENG;Order;Id;", "60 days;1;7;", "90 days;1;8;" });
+            DeadlinesForm deadlinesForm = Open<DeadlinesForm>();
+            Ui.Run(() => Ui.Call(deadlinesForm, "ImportButton_Click", null, EventArgs.Empty), FileDialog(deadlines));
+            deadlinesForm.Close();
+            Assert.Equal(new[] { "30 days", "60 days", "90 days" }, DBHandler.readAllDeadlines("").Select(d => d.Name).OrderBy(n => n));
+        }
+
         // Deadlines are typed in; a duplicate name and the deletion of a deadline that a
         // rating uses are refused with the code's messages.
         [Fact]
