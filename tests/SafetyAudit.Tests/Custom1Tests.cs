@@ -154,14 +154,7 @@ namespace SafetyAudit.Tests
         public void LegislationImport_BadRow_ImportsNothing()
         {
             string zipFile = Path.Combine(dir, "Legislation.zip"), sheetFile = Path.Combine(dir, "Legislation_ENG.xlsm");
-            using (ZipArchive zip = ZipFile.Open(zipFile, ZipArchiveMode.Create))
-            using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
-            {
-                text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
-                text.WriteLine("1\tMachinery Directive\t\t\t\t0");
-                text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
-                text.WriteLine("9\t\tGuards on moving parts\tArt. 4\t\t\t\t\t0");
-            }
+            LegislationZip(zipFile, "\t", 9);
             using (XLWorkbook book = new XLWorkbook())
             {
                 IXLWorksheet sheet = book.AddWorksheet("Legislation");
@@ -204,9 +197,10 @@ namespace SafetyAudit.Tests
             }
         }
 
-        // A .zip holding Legislation.txt with the Machinery Directive and its field Guards on
-        // moving parts, in the section and subsection columns given.
-        static void LegislationZip(string file, string sectionAndSubsection)
+        // A .zip holding Legislation.txt with the Machinery Directive (id 1) and the field Guards
+        // on moving parts of legislation fieldLegislation, in the section and subsection columns
+        // given.
+        static void LegislationZip(string file, string sectionAndSubsection, int fieldLegislation = 1)
         {
             using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
             using (StreamWriter text = new StreamWriter(zip.CreateEntry("Legislation.txt").Open()))
@@ -214,7 +208,7 @@ namespace SafetyAudit.Tests
                 text.WriteLine("#Id\tENGName\tENGDocument\tENGName\tENGDocument\tSysId");
                 text.WriteLine("1\tMachinery Directive\t\t\t\t0");
                 text.WriteLine("#LegislationId\tField Nr\tENGField\tENGCitation\tENGField\tENGCitation\tSection\tSubsection\tSysId");
-                text.WriteLine("1\t\tGuards on moving parts\tArt. 4\t\t\t" + sectionAndSubsection + "\t0");
+                text.WriteLine(fieldLegislation + "\t\tGuards on moving parts\tArt. 4\t\t\t" + sectionAndSubsection + "\t0");
             }
         }
 
