@@ -548,12 +548,10 @@ namespace SafetyAudit
 				}
 
 				ReadLangFile("ENG", out ENGLangs, out ENGApplicationLabels, out ENGApplicationMessages);
-				Dictionary<string, string> comboBoxLanguageData = new Dictionary<string, string>();
-				foreach (LanguageType lang in Globals.AllLangs)
-					comboBoxLanguageData.Add(lang.Name, lang.Code);
-				LanguageSelectionComboBox.DataSource = new BindingSource(comboBoxLanguageData, null);
-				LanguageSelectionComboBox.DisplayMember = "Key";
-				LanguageSelectionComboBox.ValueMember = "Value";
+				// The combo is filled again as Load fills it, so the flags and orders follow its items.
+				cbFlagFiles.Clear();
+				prevLangOrder.Clear();
+				FillLanguagesComboBox();
 			}
 		}
 
@@ -585,7 +583,7 @@ namespace SafetyAudit
 				}
 				if (success)
 				{
-					LanguageType newLangType = new LanguageType(insertAbbrev, currLang, insertName, (Globals.AllLangs.Count + 1), flagFile, 0);
+					LanguageType newLangType = new LanguageType(insertAbbrev, Globals.CurrentLanguage, insertName, (Globals.AllLangs.Count + 1), flagFile, 0);
 					Globals.AllLangs.Add(newLangType);
 
 					foreach (LanguageType langtype in Globals.AllLangs)

@@ -47,10 +47,11 @@ namespace SafetyAudit.Tests
             Ui.Close(form);
         }
 
-        // With a file open, each in a new editor: a language inserted and then deleted leaves
-        // the file; one whose labels file cannot be copied is refused with message 124 and
-        // leaves no row; one whose flag is missing gives the error, and the editor stays on the
-        // language it showed.
+        // With a file open, each in a new editor: a language inserted while another inserted one
+        // is shown is listed and shown, and deleted leaves the file and the flags in step with the
+        // list; one whose labels file cannot be copied is refused with message 124 and leaves no
+        // row; one whose flag is missing gives the error, and the editor stays on the language it
+        // showed.
         [Fact]
         public void Languages_InsertedAndDeletedWithAFileOpen()
         {
@@ -58,26 +59,33 @@ namespace SafetyAudit.Tests
             MainForm form = Ui.Start(dir);
             Ui.Open(form, Ui.MakeAuditFile(dir), "secret");
             var shown = new System.Collections.Generic.List<string>();
+            Func<Form, string[], System.Collections.Generic.List<string>> insert = (f, language) =>
+                Ui.Run(() => Ui.Call(f, "InsertLanguageButton_Click", null, EventArgs.Empty), d =>
+                {
+                    if (d == f)
+                        return DialogResult.None;
+                    if (!(d is LanguageInsertForm dialog))
+                        return DialogResult.Yes;
+                    dialog.LanguageInsertNameText.Text = "Test " + language[0];
+                    dialog.LanguageInsertAbbreviationText.Text = language[0];
+                    dialog.LanguageInsertFlagFileText.Text = language[1];
+                    dialog.LanguageInsertLabelsText.Text = language[2];
+                    return DialogResult.OK;
+                });
             foreach (string[] language in new[] { new[] { "TST", "ENG.png", "" }, new[] { "CPY", "ENG.png", Path.Combine(dir, "none.lng") }, new[] { "FLG", "none.png", "" } })
             {
                 Form editor = null;
                 Ui.Run(() => Ui.Call(form, "ApplicationLabelsButton_Click", null, EventArgs.Empty), f =>
                 {
                     editor = f;
-                    shown.AddRange(Ui.Run(() => Ui.Call(f, "InsertLanguageButton_Click", null, EventArgs.Empty), d =>
-                    {
-                        if (d == f)
-                            return DialogResult.None;
-                        if (!(d is LanguageInsertForm insert))
-                            return DialogResult.Yes;
-                        insert.LanguageInsertNameText.Text = "Test " + language[0];
-                        insert.LanguageInsertAbbreviationText.Text = language[0];
-                        insert.LanguageInsertFlagFileText.Text = language[1];
-                        insert.LanguageInsertLabelsText.Text = language[2];
-                        return DialogResult.OK;
-                    }));
+                    shown.AddRange(insert(f, language));
                     if (language[0] == "TST")
+                    {
+                        shown.AddRange(insert(f, new[] { "UUU", "ENG.png", "" }));
+                        Assert.Equal("UUU", Ui.Field<string>(f, "currLang"));
                         shown.AddRange(Ui.Run(() => Ui.Call(f, "DeleteLanguageButton_Click", null, EventArgs.Empty), d => d == f ? DialogResult.None : DialogResult.Yes));
+                        Assert.Equal(Ui.Field<ComboBox>(f, "LanguageSelectionComboBox").Items.Count, Ui.Field<System.Collections.ObjectModel.Collection<string>>(f, "cbFlagFiles").Count);
+                    }
                     Assert.Equal("ENG", Ui.Field<string>(f, "currLang"));
                     return DialogResult.OK;
                 });
@@ -86,10 +94,10 @@ namespace SafetyAudit.Tests
                 editor.Dispose();
             }
 
-            Assert.Contains(shown, t => t.Contains(string.Format(Utils.AppMessage("12"), "Test TST")));
+            Assert.Contains(shown, t => t.Contains(string.Format(Utils.AppMessage("12"), "Test UUU")));
             Assert.Contains(shown, t => t.Contains(string.Format(Utils.AppMessage("124"), "CPY.lng")));
             Assert.Contains(shown, t => t.Contains("none.png"));
-            Assert.Equal(new[] { "ENG", "FLG" }, DBHandler.readLanguages().Select(l => l.Code).Distinct().OrderBy(c => c));
+            Assert.Equal(new[] { "ENG", "FLG", "TST" }, DBHandler.readLanguages().Select(l => l.Code).Distinct().OrderBy(c => c));
             Assert.Equal(SafetyAuditTypes.RecordUpdateStateType.CannotDelete, DBHandler.deleteLanguage("ENG"));
             Ui.Close(form);
         }
