@@ -495,8 +495,9 @@ namespace SafetyAudit
                     // language columns only because langColFrom is 0.
                     for (int c = 0; c < langColTo-langColFrom+1; c++)
                         {
-                        // Empty cells have no record, so there is nothing to delete.
-                        if (row.Cells[c].Value != null)
+                        // Empty cells, and cells cleared since, have no record, so there is nothing
+                        // to delete.
+                        if (row.Cells[c].Value != null && row.Cells[c].Value.ToString() != "")
                             {
                             switch (DBHandler.deleteDeadline(new DeadlineType(id, dg.Columns[c].Name, "", 0, Convert.ToInt32(row.Cells[c].Tag))))
                                 {
@@ -646,10 +647,11 @@ namespace SafetyAudit
                         if (DeadlinesDataGrid.Rows[r].Cells["DeadlineId"].Value != null)
                             {
                             string tmpLine = "";
-                            foreach (DataGridViewCell cell in DeadlinesDataGrid.Rows[r].Cells)
+                            foreach (DataGridViewCell cell in DeadlinesDataGrid.Rows[r].Cells.Cast<DataGridViewCell>().OrderBy(c => c.OwningColumn.Name == "ENG" ? 0 : 1))
                                 {
-                                // Cells are written in column index order, not display order, and
-                                // each line ends with a separator. For example, "Name;Nome;5;12;"
+                                // ENG comes first, as the header names it, and the other cells follow
+                                // in column index order, whichever language the grid shows first.
+                                // Each line ends with a separator. For example, "Name;Nome;5;12;"
                                 // splits into 5 fields.
                                 tmpLine += (cell.Value == null ? "" : cell.Value.ToString()) + ";";
                                 }
@@ -705,6 +707,9 @@ namespace SafetyAudit
                     try
                         {
                         string[] lines = File.ReadAllLines(fileName, Encoding.Default);
+                        // The fields follow the export's order: ENG first, then the grid's other
+                        // columns in index order.
+                        List<DataGridViewColumn> fileColumns = DeadlinesDataGrid.Columns.Cast<DataGridViewColumn>().OrderBy(c => c.Name == "ENG" ? 0 : 1).ToList();
 
                         foreach (string curLine in lines)
                             {
@@ -729,7 +734,7 @@ namespace SafetyAudit
                                     // its names equals the same cell in any row.
                                     for (int i = 0; i < details.Length - 3; i++)
                                         {
-                                        if (DeadlinesDataGrid.Rows[r].Cells[i].Value != null && DeadlinesDataGrid.Rows[r].Cells[i].Value.ToString() == details[i])
+                                        if (DeadlinesDataGrid.Rows[r].Cells[fileColumns[i].Index].Value != null && DeadlinesDataGrid.Rows[r].Cells[fileColumns[i].Index].Value.ToString() == details[i])
                                             {
                                             found = true;
                                             break;
@@ -749,9 +754,9 @@ namespace SafetyAudit
                                     rr = DeadlinesDataGrid.NewRowIndex;
                                     for (int i = 0; i < details.Length - 2; i++)
                                         {
-                                        DeadlinesDataGrid.CurrentCell = DeadlinesDataGrid.Rows[rr].Cells[i];
+                                        DeadlinesDataGrid.CurrentCell = DeadlinesDataGrid.Rows[rr].Cells[fileColumns[i].Index];
                                         origCellValue = "";
-                                        DeadlinesDataGrid.Rows[rr].Cells[i].Value = details[i];
+                                        DeadlinesDataGrid.Rows[rr].Cells[fileColumns[i].Index].Value = details[i];
                                         DeadlinesDataGrid.NotifyCurrentCellDirty(true);
                                         DeadlinesDataGrid.EndEdit();
                                         DeadlinesDataGrid.NotifyCurrentCellDirty(false);

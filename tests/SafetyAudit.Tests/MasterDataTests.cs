@@ -335,6 +335,36 @@ namespace SafetyAudit.Tests
             form.Close();
         }
 
+        // With the legislation language GRE current, and so its column first, an imported line
+        // and an exported one put ENG first, as the header names it; a row whose GRE name was
+        // cleared is deleted after its one confirmation.
+        [Fact]
+        public void Deadlines_FileColumnsENGFirst_AndRowDeletedAfterANameWasCleared()
+        {
+            string dir = NewFile();
+            SettingsType settings = DBHandler.readSettings("ENG");
+            settings.LegislationLang = "GRE";
+            Ui.SetGlobal("Settings", settings);
+            Ui.SetGlobal("AllLangs", new Collection<LanguageType> { new LanguageType("ENG", "ENG", "English", 1, "ENG.png", 0), new LanguageType("GRE", "ENG", "Greek", 2, "ENG.png", 0) });
+            Ui.SetGlobal("CurrentLanguage", "GRE");
+            string imported = Path.Combine(dir, "imported.csv"), exported = Path.Combine(dir, "exported.csv");
+            File.WriteAllLines(imported, new[] { "#ENG;GRE;DisplayOrder;Id", "30 days;30 imeres;1;5;" });
+            DeadlinesForm form = Open<DeadlinesForm>();
+            DataGridView grid = Grid(form, "DeadlinesDataGrid");
+            Ui.Run(() => Ui.Call(form, "ImportButton_Click", null, EventArgs.Empty), FileDialog(imported));
+            string[] stored = DBHandler.readAllDeadlines("").Select(d => d.LangCode + " " + d.Name).OrderBy(n => n).ToArray();
+            Ui.Run(() => Ui.Call(form, "ExportButton_Click", null, EventArgs.Empty), FileDialog(exported));
+            Type(grid, 0, "GRE", "");
+            List<string> deleting = MenuDelete(form, grid, 0, "MenuDeleteHandler");
+            form.Close();
+            Ui.SetGlobal("CurrentLanguage", "ENG");
+
+            Assert.Equal(new[] { "ENG 30 days", "GRE 30 imeres" }, stored);
+            Assert.StartsWith("30 days;30 imeres;1;", File.ReadAllLines(exported)[1]);
+            Assert.Contains(Utils.AppMessage("35"), deleting.Single());
+            Assert.Empty(DBHandler.readAllDeadlines(""));
+        }
+
         // A description edit after a display order change, and the delete, give no message 24; an
         // order "x" gives 29b and leaves the stored order.
         [Fact]
