@@ -603,6 +603,17 @@ namespace SafetyAudit
             }
 
         // -------------------------------
+        // FileColumns()
+        // -------------------------------
+        // The columns in the order of an exported or imported line's fields: ENG first, as the
+        // header names it, then the others in column index order, whichever language the grid
+        // shows first.
+        private List<DataGridViewColumn> FileColumns()
+            {
+            return DeadlinesDataGrid.Columns.Cast<DataGridViewColumn>().OrderBy(c => c.Name == "ENG" ? 0 : 1).ToList();
+            }
+
+        // -------------------------------
         // ExportButton_Click()
         // -------------------------------
         private void ExportButton_Click(object sender, EventArgs e)
@@ -642,16 +653,16 @@ namespace SafetyAudit
                     string line = "#ENG;" + Globals.Settings.LegislationLang + ";DisplayOrder;Id"; 
 
                     lines.Add(line);
+                    List<DataGridViewColumn> fileColumns = FileColumns();
                     for (int r = 0; r < DeadlinesDataGrid.RowCount; r++)
                         {
                         if (DeadlinesDataGrid.Rows[r].Cells["DeadlineId"].Value != null)
                             {
                             string tmpLine = "";
-                            foreach (DataGridViewCell cell in DeadlinesDataGrid.Rows[r].Cells.Cast<DataGridViewCell>().OrderBy(c => c.OwningColumn.Name == "ENG" ? 0 : 1))
+                            foreach (DataGridViewCell cell in fileColumns.Select(c => DeadlinesDataGrid.Rows[r].Cells[c.Index]))
                                 {
-                                // ENG comes first, as the header names it, and the other cells follow
-                                // in column index order, whichever language the grid shows first.
-                                // Each line ends with a separator. For example, "Name;Nome;5;12;"
+                                // Cells are written in FileColumns order, and each line ends with a
+                                // separator. For example, "Name;Nome;5;12;"
                                 // splits into 5 fields.
                                 tmpLine += (cell.Value == null ? "" : cell.Value.ToString()) + ";";
                                 }
@@ -707,9 +718,8 @@ namespace SafetyAudit
                     try
                         {
                         string[] lines = File.ReadAllLines(fileName, Encoding.Default);
-                        // The fields follow the export's order: ENG first, then the grid's other
-                        // columns in index order.
-                        List<DataGridViewColumn> fileColumns = DeadlinesDataGrid.Columns.Cast<DataGridViewColumn>().OrderBy(c => c.Name == "ENG" ? 0 : 1).ToList();
+                        // The fields are read in the order the export writes them.
+                        List<DataGridViewColumn> fileColumns = FileColumns();
 
                         foreach (string curLine in lines)
                             {
